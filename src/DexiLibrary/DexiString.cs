@@ -1,6 +1,5 @@
 namespace DexiLibrary
 {
-    using Echoes;
     using System;
 
     /// <summary>
