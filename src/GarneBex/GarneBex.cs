@@ -3,7 +3,7 @@ namespace GarneBex {
   using System.Collections.Generic;
   using System.Linq;
 
-  using RemObjects.Elements.RTL;
+  using RemObjects.Elements.RTL; using String = System.String; using Math = System.Math; using Convert = RemObjects.Elements.RTL.Convert;
 
   #region RptTextPage: List<string>
   // This is just a list of string, each representing a line of text.

@@ -337,6 +337,14 @@ public static class Values
     return lNewInt;
   }
 
+  /// <summary>
+  /// Low and High separated by ':', for example "1:3"; the form StrToIntInt reads.
+  /// </summary>
+  public static String IntIntToStr(IntInterval aIntInt)
+  {
+    return Utils.IntToStr(aIntInt.Low) + ":" + Utils.IntToStr(aIntInt.High);
+  }
+
   public static IntInterval StrToIntInt(String s)
   {
     IntInterval Result = new IntInterval();
@@ -431,6 +439,11 @@ public static class Values
     return (Utils.FloatEq(aFltInt1.Low, aFltInt2.Low) && Utils.FloatEq(aFltInt1.High, aFltInt2.High)) || (Utils.FloatEq(aFltInt1.Low, aFltInt2.High) && Utils.FloatEq(aFltInt1.High, aFltInt2.Low));
   }
  
+  public static String FltIntToStr(FltInterval aFltInt, Boolean aInvariant, Int32 aDecimals)
+  {
+    return Utils.FltToStr(aFltInt.Low, aDecimals, aInvariant) + ":" + Utils.FltToStr(aFltInt.High, aDecimals, aInvariant);
+  }
+
   public static FltInterval StrToFltInt(String s, Boolean aInvariant = true)
   {
     FltInterval Result = new FltInterval();
@@ -750,6 +763,24 @@ public static class Values
   }
 
 // Distribution
+
+  /// <summary>
+  /// Base, then ':' and the weights separated by ';', for example "1:0.5;0;1".
+  /// </summary>
+  public static String DistrToStr(Distribution aDistr, Boolean aInvariant, Int32 aDecimals)
+  {
+    return Utils.IntToStr(aDistr.Base) + ":" + Utils.FltArrayToStr(aDistr.Distr, aDecimals, aInvariant);
+  }
+
+  public static Distribution StrToDistr(String s, Boolean aInvariant)
+  {
+    var lStr = Utils.RightOf(s, ":");
+    var lStrs = String.IsNullOrEmpty(lStr) ? new String[0] : lStr.Split(';');
+    var lDistr = Utils.NewFltArray(lStrs.Length, 0);
+    for (Int32 i = 0; i < lStrs.Length; i++)
+      lDistr[i] = Utils.StrToFlt(lStrs[i], aInvariant);
+    return Distr(Utils.StrToInt(Utils.LeftOf(s, ":")), lDistr);
+  }
 
   public static Distribution EmptyDistr()
   {
