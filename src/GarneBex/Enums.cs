@@ -5,8 +5,8 @@ namespace GarneBex
   /// <summary>Outcome of comparing two values by preference.</summary>
   public enum PrefCompare { Equal, Lower, Greater, No, Incomparable, prefDifferent }
 
-  /// <summary>How a distribution is normalized.</summary>
-  public enum Normalization { normNone, normSum, normMax, normSet, normFuzzy, normProb }
+  /// <summary>How a distribution is normalized; normProb, as probabilities, sums to 1 like normSum.</summary>
+  public enum Normalization { normNone, normSum, normMax, normSet, normFuzzy, normProb = normSum }
 
   /// <summary>Which side an exact .5 offset goes to when it is split into an integer and an offset.</summary>
   public enum OffsetRounding { Down, Up }

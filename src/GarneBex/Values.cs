@@ -1298,7 +1298,6 @@ public static class Values
       case Normalization.normNone:
           break;
       case Normalization.normSum:
-      case Normalization.normProb:
           DistrDiv(ref aDistr, DistrSum(aDistr));
           break;
       case Normalization.normMax:
