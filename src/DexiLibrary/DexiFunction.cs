@@ -11,6 +11,13 @@ namespace DexiLibrary
 	public enum ActualScaleOrder { None, Ascending, Descending, Constant }
 
 	/// <summary>
+	/// Compares two values by their value forms only; DexiTabularFunction.CompareValuesMethod picks
+	/// one for a pair of values and DexiScale.MetaClass.CompareValues applies the scale's order to
+	/// its result.
+	/// </summary>
+	public delegate PrefCompare DexiCompareValuesMethod(DexiValue aValue1, DexiValue aValue2);
+
+	/// <summary>
 	/// Base of the functions that aggregate an attribute's inputs into its value. A function knows
 	/// only the attribute it is defined on; the answers below are those of a function that has no
 	/// rules, and the actual functions override them.
