@@ -3,7 +3,6 @@
 namespace DexiLibrary
 {
 
-	using DexiLibrary;
 	using GarneBex;
 	using RemObjects.Elements.RTL;
 	using System;
