@@ -4,7 +4,7 @@ namespace DexiLibrary
 {
 
 	using GarneBex;
-	using RemObjects.Elements.RTL;
+	using RemObjects.Elements.RTL; using String = System.String;
 	using System;
 	using System.Collections.Generic;
 	using System.Diagnostics;
