@@ -49,17 +49,18 @@ namespace DexiLibrary
 			List<string> result = new List<string>();
 			for (int i = 0; i < Count; i++)
 			{
-				string val;
-				int low = get_RuleValLow(i);
-				int high = get_RuleValHigh(i);
-				if (!get_RuleDefined(i))
-					val = "-";
-				else if (low == high)
-					val = IntToExtVal(low);
-				else if ((low == 0) && (high == OutValCount - 1))
-					val = "*";
-				else
-					val = IntToExtVal(low) + IntToExtVal(high);
+				string val = "-";
+				if (get_RuleDefined(i))
+				{
+					int low = get_RuleValLow(i);
+					int high = get_RuleValHigh(i);
+					if (low == high)
+						val = IntToExtVal(low);
+					else if ((low == 0) && (high == OutValCount - 1))
+						val = "*";
+					else
+						val = IntToExtVal(low) + IntToExtVal(high);
+				}
 				result.Add(fRules[i].Text + (get_RuleEntered(i) ? ":" : "?") + val);
 			}
 			return String.Join(" ", result);
@@ -194,11 +195,15 @@ namespace DexiLibrary
 								if ((t[k] < lLow[k]) || (t[k] > lHigh[k]))
 									inside = false;
 							if (inside && Owner.get_RuleDefined(r))
-								ok = IsInClass(t);
+								ok = InClass(t);
 						}
 						BeenThere[lLow + lHigh] = ok;
 					}
 					return BeenThere[lLow + lHigh];
+				}
+				bool InClass(string lText)
+				{
+					return ArgsToIndex.ContainsKey(lText) && Owner.get_RuleDefined(ArgsToIndex[lText]) && IsInClass(lText);
 				}
 				string Step(string lText, int lArg, int lDelta)
 				{
@@ -209,7 +214,7 @@ namespace DexiLibrary
 					if (ExtToIntVal(aHigh[i]) < Owner.Attribute[i].Scale.Count - 1)
 					{
 						string h = Step(aHigh, i, 1);
-						if (IsInClass(h) && IsPure(aLow, h))
+						if (InClass(h) && IsPure(aLow, h))
 						{
 							fh(aLow, h);
 							expanded = true;
@@ -219,7 +224,7 @@ namespace DexiLibrary
 					if (ExtToIntVal(aLow[i]) > 0)
 					{
 						string l = Step(aLow, i, -1);
-						if (IsInClass(l) && IsPure(l, aHigh))
+						if (InClass(l) && IsPure(l, aHigh))
 						{
 							fh(l, aHigh);
 							expanded = true;
