@@ -71,7 +71,7 @@ namespace DexiLibrary
             /// reversed on a descending scale, and only Equal or No on an unordered one. Two
             /// missing values are equal; a missing and a present one are incomparable.
             /// </summary>
-            public PrefCompare CompareValues(DexiValue aValue1, DexiValue aValue2, DexiScale aScale, Func<DexiValue, DexiValue, PrefCompare> aMethod)
+            public PrefCompare CompareValues(DexiValue aValue1, DexiValue aValue2, DexiScale aScale, DexiCompareValuesMethod aMethod)
             {
                 if (aValue1 == null || aValue2 == null)
                     return (aValue1 == aValue2) ? PrefCompare.Equal : PrefCompare.Incomparable;
