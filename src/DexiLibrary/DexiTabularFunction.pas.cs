@@ -3,9 +3,8 @@
 namespace DexiLibrary
 {
 
-	using DexiLibrary;
 	using GarneBex;
-	using RemObjects.Elements.RTL;
+	using RemObjects.Elements.RTL; using String = System.String;
 	using System;
 	using System.Collections.Generic;
 	using System.Diagnostics;
