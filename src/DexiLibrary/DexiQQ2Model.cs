@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using RemObjects.Elements.RTL;
+using RemObjects.Elements.RTL; using Math = System.Math;
 using static RemObjects.Elements.RTL.Consts;
 using GarneBex;
 
@@ -138,10 +138,10 @@ public class DexiQQ2Model : DexiQModel
      Int32 loopTo = Funct.Count - 1;
      for (Int32 r = 0; r <= loopTo; ++r)
      {
-        if (!Funct[r].RuleDefined)
+        if (!Funct.get_RuleDefined(r))
           continue;
-        Int32 loopTo1 = Funct[r].RuleValHigh;
-        for (Int32 i = Funct[r].RuleValLow; i <= loopTo1; ++i)
+        Int32 loopTo1 = Funct.get_RuleValHigh(r);
+        for (Int32 i = Funct.get_RuleValLow(r); i <= loopTo1; ++i)
         {
           Double lQP = fQP[i][r];
           if (IsNaN(lQP))
