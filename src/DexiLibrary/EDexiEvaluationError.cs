@@ -3,12 +3,12 @@ using System;
 namespace DexiLibrary
 {
     /// <summary>
-    /// Raised when a model or function cannot be evaluated as asked.
+    /// Error raised while evaluating alternatives.
     /// </summary>
     public class EDexiEvaluationError : Exception
     {
-        public EDexiEvaluationError(String message)
-            : base(message)
+        public EDexiEvaluationError(string aMessage)
+            : base(aMessage)
         {
         }
     }
