@@ -113,6 +113,13 @@ namespace DexiLibrary
         }
 
         /// <summary>
+        /// Qualitative-quantitative (QQ2) evaluation of the alternatives aAlternatives, one result per
+        /// entry; OffAlternatives evaluates all alternatives.
+        /// </summary>
+        public List<DexiOffAlternative> EvaluateWithOffsets(int[] aAlternatives) => new DexiQQ2Evaluator(this).Evaluate(aAlternatives);
+        public List<DexiOffAlternative> OffAlternatives => EvaluateWithOffsets(GarneBex.Utils.RangeArray(AltCount, 0, 1));
+
+        /// <summary>
         /// A linked attribute takes the value of its link and a basic one keeps its own. An
         /// aggregate attribute gets its function's value of the inputs' values, each a single
         /// integer; it is undefined when an input value is not, or when there is no function.

@@ -40,7 +40,8 @@ public abstract class DexiQModel
 /// Evaluates a model's alternatives with offsets, bottom-up: basic attributes take the classes of
 /// the alternative's values with zero offsets, aggregate attributes with a tabular function
 /// evaluate the function's model (one per function, made by NewFunctModel) on their inputs'
-/// offsets. Other attributes take the alternative's values, as basic ones do.
+/// offsets, and linked attributes those of their link. Other attributes take the alternative's
+/// values, as basic ones do.
 /// </summary>
 public abstract class DexiQEvaluator
 {
@@ -125,7 +126,8 @@ public abstract class DexiQEvaluator
     for (Int32 i = 0; i < aAtt.InpCount; ++i)
       lArgs[i] = Evaluate(aAtt[i], aAlt, aOffAlt);
     DexiQModel lModel = FunctModel(aAtt);
-    Double[] result = lModel != null ? Evaluate(lModel, lArgs) : ValueOffsets(fModel[aAlt, aAtt], aAtt.Scale?.Count ?? 0);
+    Double[] result = aAtt.IsLinked ? Evaluate(aAtt.Link, aAlt, aOffAlt) :
+      lModel != null ? Evaluate(lModel, lArgs) : ValueOffsets(fModel[aAlt, aAtt], aAtt.Scale?.Count ?? 0);
     aOffAlt[aAtt] = result;
     return result;
   }  //Evaluate
