@@ -1,11 +1,44 @@
 using System;
+using DexiExample;
 using DexiLibrary;
+using GarneBex;
 using Xunit;
 
-namespace DexiLibrary.Tests
+namespace DexiLibraryTests
 {
     public class QQEvaluationTests
     {
+        private static DexiAttribute Att(DexiModel aModel, string aName)
+        {
+            return aModel.Root.CollectInputs().Find(a => a.Name == aName);
+        }
+
+        [Fact]
+        public void ExampleAlternativesGetValuesWithOffsetsOrderedByInputs()
+        {
+            var lModel = CarModel.Build();
+            // Car3 is Car1 with a better BUY.PRICE: the same PRICE (low) and CAR (exc) classes.
+            var lCar3 = ((DexiAlternative)lModel.Alternative(0)).Copy();
+            lCar3[Att(lModel, "BUY.PRICE")] = new DexiIntSingle(2);
+            lModel.AddAlternative(lCar3);
+            lModel.Evaluate();
+            var lOffAlts = lModel.OffAlternatives;
+            // PRICE low holds rules 23 < 33 > 32: levels -1/6 and +1/6; medium holds incomparable
+            // rules at 0. CAR exc is rule 33 alone, at 0 with gap 1/2, so it takes half of PRICE's offset.
+            double[][] lExpected = { new[] { 2 - 1.0 / 6, 1, 2 + 1.0 / 6 }, new[] { 3 - 1.0 / 12, 1, 3 + 1.0 / 12 } };
+            string[] lNames = { "PRICE", "CAR" };
+            for (int a = 0; a < lNames.Length; a++)
+                for (int i = 0; i < lModel.AltCount; i++)
+                {
+                    var lAtt = Att(lModel, lNames[a]);
+                    IntOffset[] lOffsets = lOffAlts[i].AsIntOffsets(lAtt);
+                    Assert.Single(lOffsets);
+                    Assert.Equal(lModel[i, lAtt].AsInteger, lOffsets[0].Int);
+                    Assert.InRange(lOffsets[0].Off, -0.4999, 0.4999);
+                    Assert.Equal(lExpected[a][i], lOffsets[0].Int + lOffsets[0].Off, 6);
+                }
+        }
+
         // An aggregate attribute on aArgs inputs of two values each, with an output scale of
         // aOutValues values and a tabular function giving min(args) (bounded by the output scale).
         private static DexiTabularFunction MinFunction(int aArgs, int aOutValues)
@@ -25,7 +58,7 @@ namespace DexiLibrary.Tests
         public void QQ2ModelEvaluatesIntegerAndRealArguments()
         {
             // Class 0 holds (0,0) < (0,1), (1,0): levels -1/6 and +1/6, gaps 1/3; (1,1) alone is class 1.
-            var lModel = new DexiQQ2Model(MinFunction(2, 2));
+            DexiQModel lModel = new DexiQQ2Model(MinFunction(2, 2));
             const double lSixth = 1.0 / 6;
             Assert.Equal(-lSixth, lModel.Evaluate(new[] { 0, 0 }, 0), 6);
             double[] lValues = lModel.Evaluate(new[] { 0, 1 });
