@@ -39,6 +39,24 @@ namespace DexiLibraryTests
                 }
         }
 
+        [Fact]
+        public void SetInputsCombineByClassAndUndefinedInputsGiveNoOffsets()
+        {
+            var lModel = CarModel.Build();
+            var lCar1 = (DexiAlternative)lModel.Alternative(0);
+            var lCar2 = (DexiAlternative)lModel.Alternative(1);
+            // BUY.PRICE low with any MAINT.PRICE: rule 31 gives medium (at 0), rules 32 and 33 give low
+            // at -1/6 and +1/6, whose mean is 0.
+            lCar1[Att(lModel, "BUY.PRICE")] = new DexiIntSingle(2);
+            lCar1[Att(lModel, "MAINT.PRICE")] = new DexiIntSet(new[] { 0, 1, 2 });
+            lCar2[Att(lModel, "SAFETY")] = new DexiUndefinedValue();
+            var lOffAlts = lModel.EvaluateWithOffsets(new[] { 0, 1 });
+            IntOffset[] lOffsets = lOffAlts[0].AsIntOffsets(Att(lModel, "PRICE"));
+            Assert.Equal(new[] { 1, 2 }, Array.ConvertAll(lOffsets, o => o.Int));
+            Assert.All(lOffsets, o => Assert.Equal(0.0, o.Off, 6));
+            Assert.Empty(lOffAlts[1].AsIntOffsets(Att(lModel, "CAR")));
+        }
+
         // An aggregate attribute on aArgs inputs of two values each, with an output scale of
         // aOutValues values and a tabular function giving min(args) (bounded by the output scale).
         private static DexiTabularFunction MinFunction(int aArgs, int aOutValues)
