@@ -75,6 +75,7 @@ namespace DexiExample
                     Console.Write("{0,-10}", lStrings.ValueOnScaleString(lModel[i, lAtt], lAtt.Scale));
                 Console.WriteLine();
             }
+            Console.WriteLine(new DexiJsonWriter().SaveModelToString(lModel));
         }
     }
 }

@@ -26,4 +26,9 @@ namespace DexiLibrary {
   /// Flags selecting attribute kinds; DexiJsonWriter relies on the values 1, 2 and 4.
   /// </summary>
   public enum DexiJsonAttributeType { Basic = 1, Aggregate = 2, Linked = 4 }
+
+  /// <summary>
+  /// Part of the document being written: model structure or alternatives' values.
+  /// </summary>
+  public enum DexiJsonDocumentElement { Model, Alternatives }
 }

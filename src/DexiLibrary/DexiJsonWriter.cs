@@ -1,7 +1,7 @@
 #pragma warning disable 108
 using System;
 using RemObjects.Elements.RTL;
-using JsonArray = RemObjects.Elements.RTL.JsonArray;
+using JsonArray = RemObjects.Elements.RTL.JsonArray; using String = System.String;
 
 namespace DexiLibrary {
 
