@@ -73,5 +73,47 @@ namespace DexiLibraryTests
             Assert.Equal(3, (int)lAltRoot["value"]);
             Assert.Equal(1, (int)lAltRoot["inputs"][0]["inputs"][0]["value"]);
         }
+
+        [Fact]
+        public void AttributeTypeFilterWritesOnlyThoseAttributesFlat()
+        {
+            var lSettings = new DexiJsonSettings { StructureFormat = DexiJsonStructureFormat.Recursive };
+            lSettings.AddType(DexiJsonAttributeType.Basic);
+            var lDoc = Save(EvaluatedCars(), lSettings);
+            Assert.Equal("flat", (string)lDoc["structureFormat"]);
+            Assert.Equal(new[] { "BUY.PRICE", "MAINT.PRICE", "SAFETY" }, Names(lDoc["model"]));
+            Assert.All(lDoc["model"].AsArray(), a => Assert.Equal("basic", (string)a["type"]));
+            Assert.Equal(new[] { "BUY.PRICE", "MAINT.PRICE", "SAFETY" }, Names(lDoc["alternatives"][0]["values"]));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void TimeInfoOnlyWhenIncluded(bool aInclude)
+        {
+            var lDoc = Save(EvaluatedCars(), new DexiJsonSettings { IncludeTimeInfo = aInclude }).AsObject();
+            Assert.Equal(aInclude, lDoc.ContainsKey("time"));
+            Assert.Equal(aInclude, lDoc.ContainsKey("created"));
+            Assert.Equal(aInclude, lDoc.ContainsKey("modified"));
+        }
+
+        [Fact]
+        public void DistributionWrittenAsDictOrList()
+        {
+            var lModel = CarModel.Build();
+            var lSafety = lModel.Root.CollectInputs().Find(a => a.Name == "SAFETY");
+            ((DexiAlternative)lModel.Alternative(1))[lSafety] = new DexiDistribution(1, new[] { 0.5, 0.5 });
+            lModel.Evaluate();
+            JsonNode Safety(DexiJsonSettings aSettings) => Save(lModel, aSettings)["alternatives"][1]["values"][4];
+
+            var lDict = Safety(new DexiJsonSettings());
+            Assert.Equal("distribution", (string)lDict["valueType"]);
+            Assert.Equal(new[] { "medium", "high" }, lDict["value"].AsObject().Select(p => p.Key));
+            Assert.Equal(0.5, (double)lDict["value"]["high"]);
+            var lOne = Safety(new DexiJsonSettings { ValueFormat = ValueStringType.One });
+            Assert.Equal(new[] { "2", "3" }, lOne["value"].AsObject().Select(p => p.Key));
+            var lList = Safety(new DexiJsonSettings { DistributionFormat = DexiJsonDistributionFormat.Distr, UseDexiStringValues = false });
+            Assert.Equal(new[] { 0.0, 0.5, 0.5 }, lList["value"].AsArray().Select(n => (double)n));
+        }
     }
 }
