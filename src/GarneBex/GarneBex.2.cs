@@ -15,7 +15,8 @@ namespace GarneBex {
     /// Appends aText to the last line, starting the first line on an empty page.
     /// </summary>
     public void Write(String aText) {
-      AssureLine(Count - 1);
+      if (Count == 0)
+        Add("");
       this[Count - 1] += aText;
     }
 

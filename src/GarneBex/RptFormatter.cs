@@ -1168,6 +1168,7 @@ namespace GarneBex
 			ffPageFreeHeight = GetFreeHeight();
 			ffPageBoxesCount = 0;
             FmtBox lHeader;
+			var lFooterElement = ffCurrentFooter; // formatting the header resets the context
 			if (ffCurrentHeader != null)
 			{
 				lHeader = MakeBox(ffCurrentHeader);
@@ -1180,9 +1181,9 @@ namespace GarneBex
 			}
 
             FmtBox lFooter;
-            if (ffCurrentFooter != null)
+            if (lFooterElement != null)
 			{
-				lFooter = MakeBox(ffCurrentFooter);
+				lFooter = MakeBox(lFooterElement);
 				FormatBox(lFooter, GetFreeWidth());
 				ffCurrentFooterBox = lFooter;
 				ffPageFreeHeight -= lFooter.Height;

@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GarneBex;
+using Xunit;
+
+namespace DexiLibrary.Tests
+{
+  public class ReportFormattingTests
+  {
+    private static List<string> Format(RptReport aReport, int aWidth, int aHeight = -1, RptMacroMapper aMapper = null)
+    {
+      var lFmt = new RptTextFormatter(aReport, null, new FmtLengths(aWidth, aHeight)) { LinerBelow = true, MacroMapper = aMapper };
+      lFmt.MakeBoxes();
+      lFmt.FormatBoxes();
+      lFmt.PaginateBoxes();
+      lFmt.Render();
+      var lFile = Path.GetTempFileName();
+      lFmt.WriteToFile(lFile);
+      var lLines = File.ReadAllLines(lFile).ToList();
+      File.Delete(lFile);
+      return lLines;
+    }
+
+    [Fact]
+    public void SectionLinesAndTableAreLaidOutInTheSavedFile()
+    {
+      var lReport = new RptReport();
+      var lSec = lReport.NewSection("Results");
+      lSec.NewLine().Wr("Evaluation results");
+      lSec.NewLine();
+      var lTable = lSec.NewTable("Table");
+      var lRow = lTable.NewRow();
+      lRow.Liner(1);
+      lRow.NewCell().Wr("Car");
+      lRow.NewCell().Wr("Value");
+      lRow.EndLiner();
+      lRow = lTable.NewRow();
+      lRow.NewCell().Wr("Car1");
+      lRow.NewCell().Wr("good");
+      lRow = lTable.NewRow();
+      lRow.NewCell().Wr("MotorbikeX");
+      lRow.NewCell().Wr("excellent");
+      lRow = lTable.NewRow();
+      lRow.NewCell().Wr("C");
+      var lCell = lRow.NewCell();
+      lCell.Wr("42");
+      lCell.HIntAlign = RptAlign.Last;
+      lSec.NewLines("first line\nsecond one");
+
+      Assert.Equal(new[] {
+        "Evaluation results",
+        "",
+        "Car        Value",
+        "____________________",
+        "Car1       good",
+        "MotorbikeX excellent",
+        "C                 42",
+        "first line",
+        "second one" }, Format(lReport, 40));
+    }
+
+    [Fact]
+    public void ParagraphWrapsAtPageWidth()
+    {
+      var lReport = new RptReport();
+      lReport.NewParagraph("one two three four five six seven");
+      Assert.Equal(new[] { "one two three", "four five six", "seven" }, Format(lReport, 14));
+    }
+
+    [Fact]
+    public void SectionsBreakPagesUnderHeaderAndFooterWithMacros()
+    {
+      // A report that fills the page is paginated section by section, so the page breaks apply.
+      var lReport = new RptReport { VExtAlign = RptAlign.Fill };
+      lReport.Header.NewLine().WrMacro("page");
+      lReport.Footer.NewLine().Wr("end");
+      for (var i = 0; i < 2; i++)
+      {
+        var lSec = lReport.NewSection("S", RptSection.BreakUncond);
+        lSec.NewLine().WrMacro("SECTION");
+        lSec.NewLine().WrMacro("unknown");
+      }
+      var lText = Format(lReport, 20, 10);
+      Assert.Equal(new[] { "1", "1", "unknown", "end", "\f2", "2", "unknown", "end" }, lText);
+
+      lText = Format(lReport, 20, 10, aKey => "<" + aKey + ">");
+      Assert.Equal("<page>", lText[0]);
+      Assert.Equal("<SECTION>", lText[1]);
+    }
+
+    [Fact]
+    public void TextPageWritesIntoRectanglesAndLines()
+    {
+      var lPage = new RptTextPage();
+      lPage.Write("ab");
+      lPage.WriteLn("c");
+      lPage.Write(new FmtRectangle(2, 2, 3, 1), "xyz123\nnext");
+      lPage.Write(new FmtRectangle(-1, 0, 3, 1), "ignored");
+      lPage.WriteLiner(new FmtRectangle(0, 2, 6, 1), '-');
+      Assert.Equal(new[] { "abc", "", "--xyz-" }, lPage);
+    }
+
+    [Fact]
+    public void BorderDeltaAndFontStyleStrings()
+    {
+      var lBorder = new ImgBorder(1, 2, 3, 4);
+      Assert.Null(lBorder.RelativeString(new ImgBorder(1, 2, 3, 4)));
+      Assert.Equal(";9;;5", new ImgBorder(1, 9, 3, 5).RelativeString(lBorder));
+      Assert.Equal("5;;3", new ImgBorder(5, 2, 3, 4).RelativeString(new ImgBorder(1, 2, 0, 4)));
+      var lFont = new FontInfo("Arial;10;ub");
+      Assert.Equal("BU", lFont.Style);
+      Assert.Equal("I", new FontInfo("x", 1, "i").Style);
+    }
+
+    [Fact]
+    public void CompositeStringJoinsItsParts()
+    {
+      var lReport = new RptReport();
+      lReport.NewLine().Wr(new CompositeString { "low", "; ", "high" });
+      Assert.Equal(new[] { "low; high" }, Format(lReport, 20));
+    }
+  }
+}
