@@ -75,6 +75,8 @@ namespace DexiLibrary.Tests
       var lReport = new RptReport { VExtAlign = RptAlign.Fill };
       lReport.Header.NewLine().WrMacro("page");
       lReport.Footer.NewLine().Wr("end");
+      lReport.Footer.NewLine().WrMacro("Date");
+      lReport.DateTime = new RemObjects.Elements.RTL.DateTime(new System.DateTime(2024, 5, 1, 13, 45, 0, System.DateTimeKind.Utc));
       for (var i = 0; i < 2; i++)
       {
         var lSec = lReport.NewSection("S", RptSection.BreakUncond);
@@ -82,7 +84,7 @@ namespace DexiLibrary.Tests
         lSec.NewLine().WrMacro("unknown");
       }
       var lText = Format(lReport, 20, 10);
-      Assert.Equal(new[] { "1", "1", "unknown", "end", "\f2", "2", "unknown", "end" }, lText);
+      Assert.Equal(new[] { "1", "1", "unknown", "end", "2024-05-01T13:45:00Z", "\f2", "2", "unknown", "end", "2024-05-01T13:45:00Z" }, lText);
 
       lText = Format(lReport, 20, 10, aKey => "<" + aKey + ">");
       Assert.Equal("<page>", lText[0]);
