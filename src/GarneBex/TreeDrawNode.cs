@@ -36,7 +36,7 @@ namespace GarneBex
 
     /// <summary>
     /// Setting Parent moves the node from its old parent's children to the end of the new
-    /// parent's, and tells the drawing that the structure changed.
+    /// parent's, and tells the old and the new drawing that the structure changed.
     /// </summary>
     public TreeDrawNode Parent
     {
@@ -46,6 +46,7 @@ namespace GarneBex
         if (fParent == value)
           return;
         fParent?.fChildren.Remove(this);
+        fParent?.TreeDrawing?.ModifiedStructure();
         fParent = value;
         fParent?.fChildren.Add(this);
         TreeDrawing?.ModifiedStructure();

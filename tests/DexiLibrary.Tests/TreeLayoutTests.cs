@@ -70,11 +70,11 @@ namespace DexiLibrary.Tests
     }
 
     [Fact]
-    public void AddedChildIsLaidOutAgain()
+    public void ChangedTreeIsLaidOutAgain()
     {
       var lNodes = MakeTree();
       var lDrawing = new TreeDrawingAlgorithm { Root = lNodes[0] };
-      Assert.True(lDrawing.Width > 0);
+      var lWidth = lDrawing.Width;
       var lNew = new TreeDrawNode(2, 1) { Parent = lNodes[5] }; // under b, one level down
       AssertLaidOut(lDrawing, lNodes[0]);
       Assert.Equal(lNodes[2].Y, lNew.Y);
@@ -84,6 +84,11 @@ namespace DexiLibrary.Tests
       Assert.Same(lNew, lNodes[7].NextChild);
       AssertLaidOut(lDrawing, lNodes[0]);
       Assert.Equal(3.0, lNew.XPos - lNodes[7].XPos, 6);
+      Assert.True(lDrawing.Width > lWidth);
+      // detaching it gives the old layout back
+      lNew.Parent = null;
+      Assert.Null(lNodes[7].NextChild);
+      Assert.Equal(lWidth, lDrawing.Width);
     }
 
     [Fact]
