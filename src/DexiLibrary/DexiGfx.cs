@@ -4,7 +4,6 @@ using System.Linq;
 using System.Diagnostics;
 
 using GarneBex;
-using DexiOutput;
     
 namespace DexiLibrary
 { 

@@ -30,7 +30,7 @@ namespace DexiLibrary
 
                 DexiTabularFunction vFunct = (DexiTabularFunction)att.Funct;
                 // Actual weights are recalculated before CanUseWeights is checked.
-                vFunct.CalcActualWeights();
+                vFunct.CalcActualWeights(true);
 
                 if (!vFunct.CanUseWeights())
                     continue;
@@ -39,10 +39,10 @@ namespace DexiLibrary
                 {
                     DexiWeightType.Simple => vFunct.ActualWeights,
                     DexiWeightType.Normalized => vFunct.NormActualWeights,
-                    DexiWeightType.InfoGain => vFunct.InformationGain(),
-                    DexiWeightType.GainRatio => vFunct.GainRatio(),
-                    DexiWeightType.GiniGain => vFunct.GiniGain(),
-                    DexiWeightType.ChiSquare => vFunct.ChiSquare(),
+                    DexiWeightType.InfoGain => vFunct.InformationGain(true),
+                    DexiWeightType.GainRatio => vFunct.GainRatio(true),
+                    DexiWeightType.GiniGain => vFunct.GiniGain(true),
+                    DexiWeightType.ChiSquare => vFunct.ChiSquare(true),
                     _ => null
                 };
                 // Results not matching the input count are skipped, leaving those inputs at -1.
@@ -106,7 +106,7 @@ namespace DexiLibrary
                 foreach (var att in fAttributes)
                 {
                     if (att?.Funct is DexiTabularFunction tf)
-                        tf.CalcActualWeights();
+                        tf.CalcActualWeights(true);
                 }
 
             // Caches start empty and fill on first request per type; they are never invalidated.

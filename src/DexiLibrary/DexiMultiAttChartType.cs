@@ -1,0 +1,7 @@
+namespace DexiLibrary
+{
+    /// <summary>
+    /// Kind of chart that shows alternatives over several attributes.
+    /// </summary>
+    public enum DexiMultiAttChartType { Radar }
+}
