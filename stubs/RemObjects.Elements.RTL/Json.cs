@@ -19,7 +19,7 @@ namespace RemObjects.Elements.RTL
     /// <summary>The node as JSON text, indented for HumanReadable and compact for Minimal.</summary>
     public string ToJsonString(JsonFormat aFormat = JsonFormat.HumanReadable)
     {
-      var lOptions = new System.Text.Json.JsonSerializerOptions { WriteIndented = aFormat == JsonFormat.HumanReadable };
+      var lOptions = new System.Text.Json.JsonSerializerOptions { WriteIndented = aFormat == JsonFormat.HumanReadable, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
       var lNode = ToSystemNode();
       return lNode == null ? "null" : lNode.ToJsonString(lOptions);
     }
