@@ -1,5 +1,6 @@
 using System;
 using DexiLibrary;
+using GarneBex;
 
 namespace DexiExample
 {
@@ -75,6 +76,18 @@ namespace DexiExample
                     Console.Write("{0,-10}", lStrings.ValueOnScaleString(lModel[i, lAtt], lAtt.Scale));
                 Console.WriteLine();
             }
+
+            // the same values as a tree evaluation report, laid out as text
+            var lReport = new DexiTreeEvaluationReport(new DexiReportParameters(lModel));
+            lReport.MakeReport();
+            var lText = new RptTextFormatter(lReport.Report);
+            lText.MakeBoxes();
+            lText.FormatBoxes();
+            lText.PaginateBoxes();
+            lText.Render();
+            Console.WriteLine();
+            foreach (var lLine in lText[0])
+                Console.WriteLine(lLine.TrimEnd());
         }
     }
 }

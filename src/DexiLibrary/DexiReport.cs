@@ -19,12 +19,13 @@ namespace DexiLibrary
         public abstract void MakeReport(bool aClear = true);
 
         /// <summary>
-        /// Clears the report when aClear is set, and makes the scale strings for the current
-        /// parameters.
+        /// Clears the report when aClear is set; takes the section break from the model settings
+        /// and makes the scale strings for the current parameters.
         /// </summary>
         protected void BeginReport(bool aClear)
         {
             if (aClear) fReport.Clear();
+            fReport.SectionBreak = Model.Settings.SectionBreak;
             fScaleStrings = new DexiScaleStrings(false, ValueStringType.Text, Parameters.FltDecimals);
         }
 

@@ -1,5 +1,5 @@
 using System;
-using RemObjects.Elements.RTL;
+using RemObjects.Elements.RTL; using String = System.String;
 
 namespace DexiLibrary
 {
