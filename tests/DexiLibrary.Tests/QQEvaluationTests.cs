@@ -57,6 +57,31 @@ namespace DexiLibraryTests
             Assert.Empty(lOffAlts[1].AsIntOffsets(Att(lModel, "CAR")));
         }
 
+        [Fact]
+        public void QQEvaluationReportWritesValuesWithOffsets()
+        {
+            var lModel = CarModel.Build();
+            lModel.Evaluate();
+            var lReport = new DexiTreeQQEvaluationReport(new DexiReportParameters(lModel));
+            lReport.MakeReport();
+            var lText = new RptTextFormatter(lReport.Report);
+            lText.MakeBoxes();
+            lText.FormatBoxes();
+            lText.PaginateBoxes();
+            lText.Render();
+            // Car1's PRICE low is rule 23 at -1/6, and CAR exc takes half of it.
+            string[] lExpected = {
+                "Qualitative-Quantitative evaluation results",
+                "",
+                "Attribute_______Car1________Car2_______",
+                "CAR             exc-0.08    acc+0.00",
+                "+-PRICE         low-0.17    medium+0.00",
+                "| +-BUY.PRICE   medium+0.00 high+0.00",
+                "| +-MAINT.PRICE low+0.00    low+0.00",
+                "+-SAFETY        high+0.00   medium+0.00" };
+            Assert.Equal(lExpected, lText[0].ConvertAll(l => l.TrimEnd()));
+        }
+
         // An aggregate attribute on aArgs inputs of two values each, with an output scale of
         // aOutValues values and a tabular function giving min(args) (bounded by the output scale).
         private static DexiTabularFunction MinFunction(int aArgs, int aOutValues)
