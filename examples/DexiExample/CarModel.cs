@@ -88,6 +88,7 @@ namespace DexiExample
             Console.WriteLine();
             foreach (var lLine in lText[0])
                 Console.WriteLine(lLine.TrimEnd());
+            Console.WriteLine(new DexiJsonWriter().SaveModelToString(lModel));
         }
     }
 }
