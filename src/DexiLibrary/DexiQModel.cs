@@ -52,7 +52,7 @@ public abstract class DexiQEvaluator
   protected abstract DexiQModel NewFunctModel(DexiTabularFunction aFunct);
 
 
-  public DexiQEvaluator(DexiModel aModel)
+  protected DexiQEvaluator(DexiModel aModel)
   {
     fModel = aModel;
   }
