@@ -1787,6 +1787,20 @@ namespace DexiLibrary
 			public System.Text.StringBuilder sb;
 		}
 
+		//! Purpose: Write aNode, indented by aLevel, with the attributes linked to it, then its inputs one level deeper.
+		private static void gn(ref StructureContext context, DexiGenNode aNode, int aLevel)
+		{
+			if (aNode == null)
+				return;
+			context.sb.Append(new string(' ', 2 * aLevel));
+			context.sb.Append(aNode.Attribute.Name);
+			for (int i = 1; i <= aNode.AttCount - 1; i++)
+				context.sb.Append(" = " + aNode.Attributes[i].Name);
+			context.sb.AppendLine();
+			foreach (DexiGenNode inpNode in aNode.Inputs)
+				gn(ref context, inpNode, aLevel + 1);
+		}
+
 		// -----------------------------------------------------------------------------
 
 		private static bool CheckTargets(ref OneContext context)
