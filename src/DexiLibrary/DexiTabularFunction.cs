@@ -105,17 +105,41 @@ namespace DexiLibrary
 		}
 
 		/// <summary>
-		/// Adds lines on the rules, consistency, monotonicity and symmetry of the function.
+		/// Adds a line for each shortcoming of the function: not fully determined, output values
+		/// that no rule maps to, inconsistent rules, descending input scales, inputs that do not
+		/// influence the value, and neighbouring input values that equally affect it.
 		/// </summary>
 		public void FunctionStatusReport(List<string> aList)
 		{
 			if (fAttribute == null)
 				return;
-			aList.Add(FunctString);
+			if (!Utils.FloatEq(Determined, 1.0))
+				aList.Add(String.Format(DexiString.SDexiFrptDetermined, Utils.FltToStr(100.0 * Determined, 2, false)));
+			List<string> noMap = new List<string>();
+			for (int i = 0; i < OutValCount; i++)
+				if (GetClassCount(i) == 0)
+					noMap.Add((fAttribute.Scale as DexiDiscreteScale).get_Names(i));
+			if (noMap.Count > 0)
+				aList.Add(String.Format(DexiString.SDexiFrptNoMap, String.Join(", ", noMap)));
 			int inc = CountInconsistentRules();
-			aList.Add((inc == 0) ? "Consistent" : String.Format("Inconsistent rules: {0}", inc));
-			aList.Add(IsActuallyMonotone() ? "Monotone" : "Not monotone");
-			aList.Add(IsSymmetric() ? "Symmetric" : "Not symmetric");
+			if (inc > 0)
+				aList.Add(String.Format(DexiString.SDexiFrptInconsistent, inc));
+			int desc = 0;
+			for (int i = 0; i < ArgCount; i++)
+				if (fAttribute[i].Scale.Order == DexiOrder.Descending)
+					desc++;
+			if (desc > 0)
+				aList.Add(String.Format(DexiString.SDexiFrptDescending, desc));
+			for (int i = 0; i < ArgCount; i++)
+				if (!ArgAffects(i))
+					aList.Add(String.Format(DexiString.SDexiFrptNotAffects, fAttribute[i].Name));
+				else
+					for (int v = 0; v < fAttribute[i].Scale.Count - 1; v++)
+						if (ArgValuePairEqual(i, v, v + 1))
+						{
+							DexiDiscreteScale scl = fAttribute[i].Scale as DexiDiscreteScale;
+							aList.Add(String.Format(DexiString.SDexiFrptPairEqual, fAttribute[i].Name, scl.get_Names(v), scl.get_Names(v + 1)));
+						}
 		}
 
 		/// <summary>

@@ -83,6 +83,20 @@ namespace DexiLibrary.Tests
         }
 
         [Fact]
+        public void StatusReportNamesTheShortcomings()
+        {
+            Assert.Empty(Table(MinSum).FunctionStatusReport());
+            var f = Table(MinSum.Replace("11:1", "11:3").Replace("12:2", "12:23").Replace("21:2", "21:3"));
+            f.Attribute[1].Scale.Order = DexiOrder.Descending;
+            Assert.Equal(new[] {
+                "Function is not fully determined: 94.44%",
+                "Function does not map to value(s): v0",
+                "Function has 2 inconsistent rule(s)",
+                "Function space uses 1 descending scales; scale reversal is advised",
+                "Attribute \"X0\": values 'v1' and 'v2' equally affect function value" }, f.FunctionStatusReport());
+        }
+
+        [Fact]
         public void SymmetricityAndItsStatus()
         {
             var f = Table(MinSum);
