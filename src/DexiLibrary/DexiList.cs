@@ -12,8 +12,7 @@ namespace DexiLibrary
         /// </summary>
         public void Include(T aItem)
         {
-            if (!Contains(aItem))
-                Add(aItem);
+            GarneBex.ListExtensions<T>.AddUnique(this, aItem);
         }
     }
 }

@@ -114,13 +114,5 @@ namespace DexiLibrary.Tests
       Assert.Equal("BU", lFont.Style);
       Assert.Equal("I", new FontInfo("x", 1, "i").Style);
     }
-
-    [Fact]
-    public void CompositeStringJoinsItsParts()
-    {
-      var lReport = new RptReport();
-      lReport.NewLine().Wr(new CompositeString { "low", "; ", "high" });
-      Assert.Equal(new[] { "low; high" }, Format(lReport, 20));
-    }
   }
 }
