@@ -1,14 +1,13 @@
 using System;
-using System.Collections.Generic;
 using GarneBex;
 
 namespace DexiLibrary
 {
     /// <summary>
-    /// Base of the named model objects (attributes, scales, functions, models). Its undo state is
-    /// the name and description; descendants extend EqualStateAs with their own state.
+    /// Base of the named model objects (attributes, scales, functions, models). EqualStateAs
+    /// compares the name and description; descendants extend it with their own state.
     /// </summary>
-    public abstract class DexiObject : IUndoable
+    public abstract class DexiObject
     {
         private string fName;
         private string fDescription;
@@ -22,33 +21,10 @@ namespace DexiLibrary
         public string Name { get { return fName; } set { fName = value; } }
         public string Description { get { return fDescription; } set { fDescription = value; } }
 
-        // IUndoable
-
-        public virtual void CollectUndoableObjects(List<IUndoable> aList)
-        {
-            if (!aList.Contains(this))
-                aList.Add(this);
-        }
-
         public virtual bool EqualStateAs(IUndoable aObj)
         {
             DexiObject lObj = aObj as DexiObject;
             return (lObj != null) && (lObj.fName == fName) && (lObj.fDescription == fDescription);
-        }
-
-        /// <summary>
-        /// The state is a shallow copy, so it holds the same references as the object.
-        /// </summary>
-        public virtual IUndoable GetUndoState()
-        {
-            return (IUndoable)MemberwiseClone();
-        }
-
-        public virtual void SetUndoState(IUndoable aState)
-        {
-            DexiObject lState = (DexiObject)aState;
-            fName = lState.fName;
-            fDescription = lState.fDescription;
         }
 
         // metaclass

@@ -4,7 +4,7 @@ using GarneBex;
 namespace DexiLibrary
 {
     /// <summary>
-    /// Base of DEXi reports. A report is not an RptReport: it owns one (Report), which MakeReport
+    /// Base of the reports. A report is not an RptReport: it owns one (Report), which MakeReport
     /// fills with sections for an RptFormatter to lay out.
     /// </summary>
     public abstract class DexiReport

@@ -14,7 +14,7 @@ namespace DexiLibrary
     }
 
     /// <summary>
-    /// Parameters of DEXi reports: the model reported on and what the reports include.
+    /// Parameters of the reports: the model reported on and what the reports include.
     /// </summary>
     public class DexiReportParameters
     {

@@ -206,9 +206,9 @@ namespace DexiLibrary
 			/// </summary>
 			internal void fh(string aLow, string aHigh)
 			{
-				bool IsPure(string lLow, string lHigh)
+				bool IsPure(string aPureLow, string aPureHigh)
 				{
-					if (!BeenThere.ContainsKey(lLow + lHigh))
+					if (!BeenThere.ContainsKey(aPureLow + aPureHigh))
 					{
 						bool ok = true;
 						for (int r = 0; ok && (r < Owner.Count); r++)
@@ -216,22 +216,22 @@ namespace DexiLibrary
 							string t = Owner.Rules[r].Text;
 							bool inside = true;
 							for (int k = 0; k < t.Length; k++)
-								if ((t[k] < lLow[k]) || (t[k] > lHigh[k]))
+								if ((t[k] < aPureLow[k]) || (t[k] > aPureHigh[k]))
 									inside = false;
 							if (inside && Owner.get_RuleDefined(r))
 								ok = InClass(t);
 						}
-						BeenThere[lLow + lHigh] = ok;
+						BeenThere[aPureLow + aPureHigh] = ok;
 					}
-					return BeenThere[lLow + lHigh];
+					return BeenThere[aPureLow + aPureHigh];
 				}
-				bool InClass(string lText)
+				bool InClass(string aText)
 				{
-					return ArgsToIndex.ContainsKey(lText) && Owner.get_RuleDefined(ArgsToIndex[lText]) && IsInClass(lText);
+					return ArgsToIndex.ContainsKey(aText) && Owner.get_RuleDefined(ArgsToIndex[aText]) && IsInClass(aText);
 				}
-				string Step(string lText, int lArg, int lDelta)
+				string Step(string aText, int aArg, int aDelta)
 				{
-					return lText.Substring(0, lArg) + IntToExtVal(ExtToIntVal(lText[lArg]) + lDelta) + lText.Substring(lArg + 1);
+					return aText.Substring(0, aArg) + IntToExtVal(ExtToIntVal(aText[aArg]) + aDelta) + aText.Substring(aArg + 1);
 				}
 				bool expanded = false;
 				for (int i = 0; i < Owner.ArgCount; i++)

@@ -15,18 +15,6 @@ namespace GarneBex
   public interface IUndoRedo<Tstate>
     where Tstate : class
   {
-    Tstate State { get; }
-    Int32 UndoCount { get; }
-    Int32 RedoCount { get; }
-    Boolean CanUndo { get; }
-    Boolean CanRedo { get; }
-    Tstate GetObjectState();
-    void SetObjectState(Tstate aState = null);
-    void Clear();
-    void Undo();
-    void Redo();
-    void AddState(Tstate aState = null);
-    void SetState(Tstate aState = null);
   }
 
   /// <summary>Objects of one UndoState classified against another's.</summary>

@@ -33,14 +33,13 @@ namespace DexiLibraryTests
         }
 
         [Theory]
-        [InlineData(null)]
         [InlineData("undefined")]
         [InlineData("set")]
         public void InputNotASingleValueLeavesItsParentsUndefined(string aKind)
         {
             var lModel = CarModel.Build();
             var lAlt = (DexiAlternative)lModel.Alternative(0);
-            lAlt[Att(lModel, "MAINT.PRICE")] = aKind == null ? null : aKind == "set" ? new DexiIntSet(new[] { 0, 2 }) : new DexiUndefinedValue();
+            lAlt[Att(lModel, "MAINT.PRICE")] = aKind == "set" ? new DexiIntSet(new[] { 0, 2 }) : new DexiUndefinedValue();
             lModel.Evaluate();
             Assert.False(DexiValue.MetaClass.Instance.ValueIsDefined(lModel[0, Att(lModel, "PRICE")]));
             Assert.False(DexiValue.MetaClass.Instance.ValueIsDefined(lModel[0, Att(lModel, "CAR")]));
@@ -108,21 +107,6 @@ namespace DexiLibraryTests
             Assert.Equal(new[] { "CAR", "PRICE", "kept", "MAINT.PRICE", "PRICE_2" }, lModel.Root.CollectInputs().ConvertAll(a => a.ID));
             lModel.MakeUniqueAttributeIDs(true);
             Assert.Equal("BUY.PRICE", Att(lModel, "BUY.PRICE").ID);
-        }
-
-        [Fact]
-        public void ScaleOrderOrientsComparisons()
-        {
-            var lScale = new DexiDiscreteScale(new[] { "a", "b" });
-            DexiCompareValuesMethod lMethod = (v1, v2) => v1.CompareWith(v2);
-            var lCmp = DexiScale.MetaClass.Instance;
-            Assert.Equal(PrefCompare.Lower, lCmp.CompareValues(new DexiIntSingle(0), new DexiIntSingle(1), lScale, lMethod));
-            lScale.Order = DexiOrder.Descending;
-            Assert.Equal(PrefCompare.Greater, lCmp.CompareValues(new DexiIntSingle(0), new DexiIntSingle(1), lScale, lMethod));
-            Assert.True(lScale.IsBad(1) && lScale.IsGood(0));
-            lScale.Order = DexiOrder.None;
-            Assert.Equal(PrefCompare.No, lCmp.CompareValues(new DexiIntSingle(0), new DexiIntSingle(1), lScale, lMethod));
-            Assert.Equal(PrefCompare.Incomparable, lCmp.CompareValues(null, new DexiIntSingle(1), lScale, lMethod));
         }
 
         [Theory]

@@ -18,8 +18,8 @@ namespace DexiLibraryTests
         {
             var lCulture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; // numbers as in the expected text
-            aReport.MakeReport();
-            CultureInfo.CurrentCulture = lCulture;
+            try { aReport.MakeReport(); }
+            finally { CultureInfo.CurrentCulture = lCulture; }
             var lFmt = new RptTextFormatter(aReport.Report);
             lFmt.MakeBoxes();
             lFmt.FormatBoxes();
