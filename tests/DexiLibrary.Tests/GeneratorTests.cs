@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using DexiExample;
 using DexiLibrary;
 using Xunit;
+using static DexiLibraryTests.TestModel;
 
 namespace DexiLibraryTests
 {
     public class GeneratorTests
     {
         // Car1 is BUY.PRICE 1, MAINT.PRICE 2, SAFETY 2 -> CAR 3 (exc); Car2 is 0 2 1 -> CAR 1 (acc).
-
-        private static DexiAttribute Att(DexiModel aModel, string aName)
-        {
-            return aModel.Root.CollectInputs().Find(a => a.Name == aName);
-        }
 
         private static DexiGenerator Generator(DexiModel aModel, int aAlt, DexiGenerator aGen = null)
         {

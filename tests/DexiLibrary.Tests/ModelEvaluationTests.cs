@@ -3,16 +3,12 @@ using DexiExample;
 using DexiLibrary;
 using GarneBex;
 using Xunit;
+using static DexiLibraryTests.TestModel;
 
 namespace DexiLibraryTests
 {
     public class ModelEvaluationTests
     {
-        private static DexiAttribute Att(DexiModel aModel, string aName)
-        {
-            return aModel.Root.CollectInputs().Find(a => a.Name == aName);
-        }
-
         private static string Value(DexiModel aModel, int aAlt, string aName)
         {
             var lAtt = Att(aModel, aName);

@@ -3,16 +3,12 @@ using DexiExample;
 using DexiLibrary;
 using GarneBex;
 using Xunit;
+using static DexiLibraryTests.TestModel;
 
 namespace DexiLibraryTests
 {
     public class QQEvaluationTests
     {
-        private static DexiAttribute Att(DexiModel aModel, string aName)
-        {
-            return aModel.Root.CollectInputs().Find(a => a.Name == aName);
-        }
-
         [Fact]
         public void ExampleAlternativesGetValuesWithOffsetsOrderedByInputs()
         {
@@ -64,11 +60,6 @@ namespace DexiLibraryTests
             lModel.Evaluate();
             var lReport = new DexiTreeQQEvaluationReport(new DexiReportParameters(lModel));
             lReport.MakeReport();
-            var lText = new RptTextFormatter(lReport.Report);
-            lText.MakeBoxes();
-            lText.FormatBoxes();
-            lText.PaginateBoxes();
-            lText.Render();
             // Car1's PRICE low is rule 23 at -1/6, and CAR exc takes half of it.
             string[] lExpected = {
                 "Qualitative-Quantitative evaluation results",
@@ -79,7 +70,7 @@ namespace DexiLibraryTests
                 "| +-BUY.PRICE   medium+0.00 high+0.00",
                 "| +-MAINT.PRICE low+0.00    low+0.00",
                 "+-SAFETY        high+0.00   medium+0.00" };
-            Assert.Equal(lExpected, lText[0].ConvertAll(l => l.TrimEnd()));
+            Assert.Equal(lExpected, SavedLines(new RptTextFormatter(lReport.Report)).ConvertAll(l => l.TrimEnd()));
         }
 
         // An aggregate attribute on aArgs inputs of two values each, with an output scale of

@@ -10,16 +10,7 @@ namespace DexiLibrary.Tests
   {
     private static List<string> Format(RptReport aReport, int aWidth, int aHeight = -1, RptMacroMapper aMapper = null)
     {
-      var lFmt = new RptTextFormatter(aReport, null, new FmtLengths(aWidth, aHeight)) { LinerBelow = true, MacroMapper = aMapper };
-      lFmt.MakeBoxes();
-      lFmt.FormatBoxes();
-      lFmt.PaginateBoxes();
-      lFmt.Render();
-      var lFile = Path.GetTempFileName();
-      lFmt.WriteToFile(lFile);
-      var lLines = File.ReadAllLines(lFile).ToList();
-      File.Delete(lFile);
-      return lLines;
+      return DexiLibraryTests.TestModel.SavedLines(new RptTextFormatter(aReport, null, new FmtLengths(aWidth, aHeight)) { LinerBelow = true, MacroMapper = aMapper });
     }
 
     [Fact]

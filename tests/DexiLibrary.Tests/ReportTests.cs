@@ -20,16 +20,7 @@ namespace DexiLibraryTests
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; // numbers as in the expected text
             try { aReport.MakeReport(); }
             finally { CultureInfo.CurrentCulture = lCulture; }
-            var lFmt = new RptTextFormatter(aReport.Report);
-            lFmt.MakeBoxes();
-            lFmt.FormatBoxes();
-            lFmt.PaginateBoxes();
-            lFmt.Render();
-            var lFile = Path.GetTempFileName();
-            lFmt.WriteToFile(lFile);
-            var lLines = File.ReadAllLines(lFile).ToList();
-            File.Delete(lFile);
-            return lLines;
+            return TestModel.SavedLines(new RptTextFormatter(aReport.Report));
         }
 
         private static DexiReportParameters Params()
@@ -41,7 +32,7 @@ namespace DexiLibraryTests
 
         private static DexiAttribute Att(DexiReportParameters aParams, string aName)
         {
-            return aParams.Model.Root.CollectInputs().Find(a => a.Name == aName);
+            return TestModel.Att(aParams.Model, aName);
         }
 
         [Fact]
