@@ -62,6 +62,18 @@ namespace DexiLibrary
 			return fIntervalEntered[aIdx];
 		}
 
+		/// <summary>
+		/// Appends an interval above the last one; aLowBound separates it from the interval below
+		/// and is not kept for the first interval, which has none.
+		/// </summary>
+		public void AddInterval(DexiValue aValue, bool aEntered, DexiBound aLowBound = null)
+		{
+			if (IntervalCount > 0)
+				fBounds.Add(aLowBound);
+			fIntervalValues.Add(aValue);
+			fIntervalEntered.Add(aEntered);
+		}
+
 		protected override int GetCount()
 		{
 			return IntervalCount;

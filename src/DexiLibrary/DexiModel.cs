@@ -121,8 +121,10 @@ namespace DexiLibrary
 
         /// <summary>
         /// A linked attribute takes the value of its link and a basic one keeps its own. An
-        /// aggregate attribute gets its function's value of the inputs' values, each a single
-        /// integer; it is undefined when an input value is not, or when there is no function.
+        /// aggregate attribute gets its function's value of the inputs' values: a discretize
+        /// function of each input's AsFloat, any other function of every combination of the
+        /// inputs' AsIntSet members, giving the set of all values reached (a single value where
+        /// only one is). It is undefined when an input value is, or when there is no function.
         /// Arguments outside the function's domain raise EDexiEvaluationError.
         /// </summary>
         private DexiValue EvaluateAttribute(DexiAlternative aAlt, DexiAttribute aAtt)
@@ -134,27 +136,61 @@ namespace DexiLibrary
                 return aAlt[aAtt];
             else
             {
-                int[] lArgs = new int[aAtt.InpCount];
+                bool lDiscretize = aAtt.Funct is DexiDiscretizeFunction;
+                int[][] lSets = new int[aAtt.InpCount][];
+                double[] lFloats = new double[aAtt.InpCount];
                 bool lDefined = true;
                 for (int i = 0; i < aAtt.InpCount; i++)
                 {
                     DexiValue lValue = EvaluateAttribute(aAlt, aAtt[i]);
-                    if (DexiValue.MetaClass.Instance.ValueIsDefined(lValue) && lValue.HasIntSingle)
-                        lArgs[i] = lValue.AsInteger;
-                    else
+                    if (!DexiValue.MetaClass.Instance.ValueIsDefined(lValue))
                         lDefined = false;
+                    else if (lDiscretize)
+                        lFloats[i] = lValue.AsFloat;
+                    else
+                        lSets[i] = lValue.AsIntSet;
                 }
                 if (!lDefined || aAtt.Funct == null)
                     result = new DexiUndefinedValue();
+                else if (lDiscretize)
+                    result = CheckedValue(aAtt.Funct.Evaluate(lFloats), aAlt, aAtt);
                 else
-                {
-                    result = aAtt.Funct.Evaluate(lArgs);
-                    if (result == null)
-                        throw new EDexiEvaluationError(String.Format(DexiString.SDexiEvaluationArguments, aAtt.Name, aAlt.Name));
-                }
+                    result = EvaluateSets(aAlt, aAtt, lSets);
             }
             aAlt[aAtt] = result;
             return result;
+        }
+
+        /// <summary>
+        /// The function's value for each combination of members of aSets, joined into one set;
+        /// a single combination keeps the function's own value, and an undefined value of any
+        /// combination makes the result undefined.
+        /// </summary>
+        private DexiValue EvaluateSets(DexiAlternative aAlt, DexiAttribute aAtt, int[][] aSets)
+        {
+            var lVectors = new GarneBex.Vectors(GarneBex.Utils.NewIntArray(aSets.Length, 0), Array.ConvertAll(aSets, s => s.Length - 1));
+            int lCount = lVectors.Count;
+            int[] lReached = new int[0];
+            DexiValue lValue;
+            do
+            {
+                int[] lArgs = new int[aSets.Length];
+                for (int i = 0; i < aSets.Length; i++)
+                    lArgs[i] = aSets[i][lVectors.Vector[i]];
+                lValue = CheckedValue(aAtt.Funct.Evaluate(lArgs), aAlt, aAtt);
+                if (lCount == 1 || !DexiValue.MetaClass.Instance.ValueIsDefined(lValue))
+                    return lValue;
+                lReached = GarneBex.Values.IntSetUnion(lReached, lValue.AsIntSet);
+            }
+            while (lVectors.Next());
+            return (lReached.Length == 1) ? new DexiIntSingle(lReached[0]) : new DexiIntSet(lReached);
+        }
+
+        private DexiValue CheckedValue(DexiValue aValue, DexiAlternative aAlt, DexiAttribute aAtt)
+        {
+            if (aValue == null)
+                throw new EDexiEvaluationError(String.Format(DexiString.SDexiEvaluationArguments, aAtt.Name, aAlt.Name));
+            return aValue;
         }
 
         // attributes

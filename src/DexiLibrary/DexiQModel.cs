@@ -41,7 +41,7 @@ public abstract class DexiQModel
 /// the alternative's values with zero offsets, aggregate attributes with a tabular function
 /// evaluate the function's model (one per function, made by NewFunctModel) on their inputs'
 /// offsets, and linked attributes those of their link. Other attributes take the alternative's
-/// values, as basic ones do.
+/// values, as basic ones do; a float value, as of a continuous attribute, has no classes.
 /// </summary>
 public abstract class DexiQEvaluator
 {
@@ -72,7 +72,7 @@ public abstract class DexiQEvaluator
   protected static Double[] ValueOffsets(DexiValue aValue, Int32 aCount)
   {
     Double[] result = Offsets.NewClassOffsets(aCount);
-    if (aValue != null && aValue.HasIntSet)
+    if (aValue != null && aValue.IsInteger && aValue.HasIntSet)
       foreach (Int32 i in aValue.AsIntSet)
         result[i] = i;
     return result;

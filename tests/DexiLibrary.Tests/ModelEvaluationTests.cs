@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text.Json.Nodes;
 using DexiExample;
 using DexiLibrary;
 using GarneBex;
@@ -28,18 +30,83 @@ namespace DexiLibraryTests
             Assert.Equal("acc", Value(lModel, 1, "CAR"));
         }
 
-        [Theory]
-        [InlineData("undefined")]
-        [InlineData("set")]
-        public void InputNotASingleValueLeavesItsParentsUndefined(string aKind)
+        [Fact]
+        public void UndefinedInputLeavesItsParentsUndefined()
         {
             var lModel = CarModel.Build();
-            var lAlt = (DexiAlternative)lModel.Alternative(0);
-            lAlt[Att(lModel, "MAINT.PRICE")] = aKind == "set" ? new DexiIntSet(new[] { 0, 2 }) : new DexiUndefinedValue();
+            ((DexiAlternative)lModel.Alternative(0))[Att(lModel, "MAINT.PRICE")] = new DexiUndefinedValue();
             lModel.Evaluate();
             Assert.False(DexiValue.MetaClass.Instance.ValueIsDefined(lModel[0, Att(lModel, "PRICE")]));
             Assert.False(DexiValue.MetaClass.Instance.ValueIsDefined(lModel[0, Att(lModel, "CAR")]));
             Assert.Equal("acc", Value(lModel, 1, "CAR"));
+        }
+
+        private static DexiAttribute Add(DexiAttribute aParent, string aName, params string[] aValues)
+        {
+            var lAtt = new DexiAttribute(aName) { Scale = new DexiDiscreteScale(aValues) };
+            aParent.AddInput(lAtt);
+            return lAtt;
+        }
+
+        private static void SetRules(DexiAttribute aAtt, string aRules)
+        {
+            aAtt.Funct = new DexiTabularFunction(aAtt);
+            ((DexiTabularFunction)aAtt.Funct).SetAsRuleString(aRules);
+        }
+
+        [Fact]
+        public void SetAndIntervalInputsGiveEveryValueTheirMembersReach()
+        {
+            var lModel = new DexiModel("Jobs", "");
+            var lJob = Add(lModel.Root, "JOB", "bad", "acc", "good");
+            var lPay = Add(lJob, "PAY", "low", "medium", "high");
+            var lWork = Add(lJob, "WORK", "poor", "fair", "great");
+            var lInputs = new[] { Add(lPay, "SALARY", "low", "medium", "high"), Add(lPay, "COMMUTE", "long", "short"),
+                Add(lWork, "INTEREST", "low", "high"), Add(lWork, "TEAM", "weak", "strong"), Add(lWork, "GROWTH", "no", "yes") };
+            SetRules(lJob, "11:1 12:1 13:1 21:1 22:2 23:2 31:1 32:2 33:3");
+            SetRules(lPay, "11:1 12:2 21:2 22:3 31:3 32:3");
+            SetRules(lWork, "111:1 112:1 121:1 122:2 211:1 212:1 221:2 222:3");
+            var lValues = new DexiValue[][] {
+                new DexiValue[] { new DexiIntInterval(1, 2), new DexiIntSingle(1), new DexiIntSingle(1), new DexiIntSingle(1), new DexiIntSingle(1) },
+                new DexiValue[] { new DexiIntSingle(2), new DexiIntSingle(1), new DexiIntSingle(1), new DexiIntSet(new[] { 0, 1 }), new DexiIntSingle(1) } };
+            foreach (var lAltValues in lValues)
+            {
+                var lAlt = new DexiAlternative("Job", "");
+                for (int i = 0; i < lInputs.Length; i++)
+                    lAlt[lInputs[i]] = lAltValues[i];
+                lModel.AddAlternative(lAlt);
+            }
+            lModel.Evaluate();
+            Assert.Equal(("high", "great", "good"), (Value(lModel, 0, "PAY"), Value(lModel, 0, "WORK"), Value(lModel, 0, "JOB")));
+            Assert.IsType<DexiIntSingle>(lModel[0, lPay]);
+            Assert.Equal(("high", "poor;great", "bad;good"), (Value(lModel, 1, "PAY"), Value(lModel, 1, "WORK"), Value(lModel, 1, "JOB")));
+        }
+
+        [Fact]
+        public void ContinuousInputIsDiscretizedByIntervals()
+        {
+            var lModel = new DexiModel("Levels", "");
+            var lLevel = new DexiAttribute("LEVEL") { Scale = new DexiDiscreteScale(new[] { "low", "mid", "high" }) };
+            var lAmount = new DexiAttribute("AMOUNT") { Scale = new DexiContinuousScale() };
+            lModel.Root.AddInput(lLevel);
+            lLevel.AddInput(lAmount);
+            var lFunct = new DexiDiscretizeFunction(lLevel);
+            lFunct.AddInterval(new DexiIntSingle(0), true);
+            lFunct.AddInterval(new DexiIntSingle(1), true, new DexiBound(10, DexiBoundAssociation.Down));
+            lFunct.AddInterval(new DexiIntSingle(2), false, new DexiBound(20, DexiBoundAssociation.Up));
+            lLevel.Funct = lFunct;
+            foreach (var lAmountValue in new[] { 12.5, 10.0, 20.0 })
+            {
+                var lAlt = new DexiAlternative(lAmountValue.ToString(), "");
+                lAlt[lAmount] = new DexiFltSingle(lAmountValue);
+                lModel.AddAlternative(lAlt);
+            }
+            lModel.Evaluate();
+            Assert.Equal(new[] { "mid", "low", "high" }, new[] { 0, 1, 2 }.Select(a => Value(lModel, a, "LEVEL")));
+            var lDiscretize = JsonNode.Parse(new DexiJsonWriter().SaveModelToString(lModel))["model"][0]["function"]["discretize"];
+            Assert.Equal("[{\"value\":\"10\",\"associate\":\"down\"},{\"value\":\"20\",\"associate\":\"up\"}]", lDiscretize["bounds"].ToJsonString());
+            Assert.Equal(new[] { "0", "1", "2" }, lDiscretize["intervals"].AsArray().Select(i => (string)i["value"]));
+            Assert.False((bool)lDiscretize["intervals"][2]["entered"]);
         }
 
         [Fact]
