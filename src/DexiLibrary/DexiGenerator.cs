@@ -1202,7 +1202,7 @@ namespace DexiLibrary
 				lTargetDistV = Int32.MaxValue;
 
 			//! Clear the list if better assignment has been found.
-			if ((lTargetDistV < _self.CurrentDistanceInDir) || ((lTargetDistV == _self.CurrentDistanceInDir) && (lTargetDistO > _self.CurrentDistanceOpDir)))
+			if ((lTargetDistV < _self.CurrentDistanceInDir) || ((lTargetDistV == _self.CurrentDistanceInDir) && (lTargetDistO < _self.CurrentDistanceOpDir)))
 			{
 				aFound.Clear();
 				_self.CurrentDistanceInDir = lTargetDistV;

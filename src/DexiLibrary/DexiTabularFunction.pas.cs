@@ -1306,7 +1306,7 @@ namespace DexiLibrary
 			{
 				iTmpVar2 = (Count - 1);
 				for (j = (i + 1); j <= iTmpVar2; j++)
-					if (CompareRuleValues(j, i) != GarneBex.PrefCompare.Equal)
+					if (OtherArgsEqual(aArg, i, j) && (CompareRuleValues(j, i) != GarneBex.PrefCompare.Equal))
 						return true;
 			}
 			return result;
@@ -1322,10 +1322,20 @@ namespace DexiLibrary
 			{
 				iTmpVar2 = (Count - 1);
 				for (j = (i + 1); j <= iTmpVar2; j++)
-					if ((this[aArg, i] == aVal1) && (this[aArg, j] == aVal2) && (CompareRuleValues(j, i) != GarneBex.PrefCompare.Equal))
+					if ((this[aArg, i] == aVal1) && (this[aArg, j] == aVal2) && OtherArgsEqual(aArg, i, j) && (CompareRuleValues(j, i) != GarneBex.PrefCompare.Equal))
 						return false;
 			}
 			return result;
+		}
+		/// <summary>
+		/// Whether the two rules agree on every argument but aArg.
+		/// </summary>
+		private bool OtherArgsEqual(int aArg, int aRule1, int aRule2)
+		{
+			for (int i = 0; i < ArgCount; i++)
+				if ((i != aArg) && (this[i, aRule1] != this[i, aRule2]))
+					return false;
+			return true;
 		}
 
 		/// <summary>

@@ -50,7 +50,7 @@ namespace DexiLibrary
                     continue;
 
                 // Scaled so weights under one parent sum to 1, e.g. 2 and 6 become 0.25 and 0.75.
-                Values.NormSum(ref vN, 1.0);
+                vN = Values.NormSum(vN, 1.0);
 
                 var indices = InpIndices(att);
                 var vL = indices == null ? 0 : indices.Length - 1;

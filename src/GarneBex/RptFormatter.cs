@@ -1332,9 +1332,9 @@ namespace GarneBex
 					ffCurrentPage.Add(aBox);
 					lBoxCount = aBox.BoxCount;
 					// BoxCount includes the box itself, which BeginBox has already counted in
-					// ffProcessedBoxes, hence the minus one. Page content and progress then both
-					// cover the whole subtree.
-					ffPageBoxesCount = ffPageBoxesCount + lBoxCount - 1;
+					// ffProcessedBoxes only, hence the minus one there. Page content and progress
+					// then both cover the whole subtree.
+					ffPageBoxesCount = ffPageBoxesCount + lBoxCount;
 					ffProcessedBoxes = ffProcessedBoxes + lBoxCount - 1;
 					ffPageFreeHeight -= aBox.Height;
 				}

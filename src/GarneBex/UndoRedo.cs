@@ -57,12 +57,13 @@ namespace GarneBex
 
         protected virtual void SetActive(bool aActive)
         {
-            // Toggling Active always discards history, so states recorded before a switch can
-            // never be replayed.
+            // Toggling Active always discards history and the current state, so states recorded
+            // before a switch can never be replayed.
             if (aActive == fActive)
                 return;
             fActive = aActive;
             Clear();
+            fState = null;
         }
 
         protected bool GetCanUndo()

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DexiExample;
 using DexiLibrary;
 using GarneBex;
@@ -179,6 +180,10 @@ namespace DexiLibraryTests
             Assert.Equal(0.5, lTree.LocalWeight(Att(lModel, "MAINT.PRICE"), aType), 6);
             Assert.Equal(aPrice, lTree.GlobalWeight(lPrice, aType), 6);
             Assert.Equal(aPrice * 0.5, lTree.Weight(lBuy, aType, false), 6);
+            // The function keeps its own weights, which sum to 100.
+            var lFunct = (DexiTabularFunction)lCar.Funct;
+            Assert.Equal(100.0, lFunct.ActualWeights.Sum(), 6);
+            Assert.Equal(100.0, lFunct.NormActualWeights.Sum(), 6);
         }
 
         [Fact]

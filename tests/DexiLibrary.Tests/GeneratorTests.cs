@@ -58,6 +58,9 @@ namespace DexiLibraryTests
             var lDegraded = new[] { "0 2 2 > 2", "1 1 2 > 2", "1 2 1 > 2" };
             Assert.Equal(lDegraded, Outcomes(lModel, lGen.Degrade()));
             Assert.Equal(lDegraded, Outcomes(lModel, lGen.DegradeOne()));
+            // Free to move either way, the steps that move least the other way still win.
+            lGen.Unidirectional = false;
+            Assert.Equal(lDegraded, Outcomes(lModel, lGen.Degrade()));
             // Car1 is already at the top: no targets, no search.
             Assert.Null(lGen.Improve());
         }

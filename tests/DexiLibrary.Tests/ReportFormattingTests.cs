@@ -60,6 +60,15 @@ namespace DexiLibrary.Tests
     }
 
     [Fact]
+    public void LinesFillEachPageBeforeTheNext()
+    {
+      var lReport = new RptReport();
+      for (var i = 1; i <= 7; i++)
+        lReport.Wr("line " + i);
+      Assert.Equal(new[] { "line 1", "line 2", "line 3", "\fline 4", "line 5", "line 6", "\fline 7" }, Format(lReport, 20, 3));
+    }
+
+    [Fact]
     public void SectionsBreakPagesUnderHeaderAndFooterWithMacros()
     {
       // A report that fills the page is paginated section by section, so the page breaks apply.

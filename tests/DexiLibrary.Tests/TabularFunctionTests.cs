@@ -94,6 +94,11 @@ namespace DexiLibrary.Tests
                 "Function has 2 inconsistent rule(s)",
                 "Function space uses 1 descending scales; scale reversal is advised",
                 "Attribute \"X0\": values 'v1' and 'v2' equally affect function value" }, f.FunctionStatusReport());
+            // only rules that differ in the argument alone tell whether it affects the value
+            f = Table(FirstArg);
+            Assert.Equal(new[] { "Attribute X1 does not influence function value" }, f.FunctionStatusReport());
+            Assert.True(f.ArgValuePairEqual(1, 0, 1));
+            Assert.False(f.ArgValuePairEqual(0, 0, 1));
         }
 
         [Fact]

@@ -71,6 +71,10 @@ namespace DexiLibrary.Tests
       lEditor.AddState();
       Assert.Equal((0, 0), (lEditor.UndoCount, lEditor.RedoCount));
       Assert.False(lEditor.CanUndo);
+      // nor does a state from before the switch come back once it is on again
+      lEditor.Active = true;
+      lEditor.AddState();
+      Assert.False(lEditor.CanUndo);
     }
 
     [Fact]
