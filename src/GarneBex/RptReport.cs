@@ -16,10 +16,12 @@ namespace GarneBex
 
     /// <summary>
     /// Header and footer start as empty vertical groups, the date is the time of creation, and
-    /// sections are not moved to a new page unless SectionBreak says so.
+    /// sections are not moved to a new page unless SectionBreak says so. The report fills the page
+    /// vertically, so the formatter paginates it by its parts even when it is shorter than a page.
     /// </summary>
     public RptReport() : base(null)
     {
+      VExtAlign = RptAlign.Fill;
       fHeader = new RptVerticalGroup();
       fFooter = new RptVerticalGroup();
       fDateTime = RemObjects.Elements.RTL.DateTime.UtcNow;

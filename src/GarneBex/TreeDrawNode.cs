@@ -26,11 +26,11 @@ namespace GarneBex
     }
 
     /// <summary>
-    /// A node without a drawing of its own belongs to its root's.
+    /// A node with a parent belongs to its parent's drawing, so to its root's.
     /// </summary>
     public TreeDrawingAlgorithm TreeDrawing
     {
-      get { return fTreeDrawing ?? fParent?.TreeDrawing; }
+      get { return (fParent != null) ? fParent.TreeDrawing : fTreeDrawing; }
       set { fTreeDrawing = value; }
     }
 

@@ -65,13 +65,11 @@ namespace RemObjects.Elements.RTL
 
     public void Add(JsonNode aValue) { fItems.Add(aValue); }
 
-    /// <summary>Adds the strings as one nested array.</summary>
+    /// <summary>Adds each of the strings to this array.</summary>
     public void Add(string[] aValues)
     {
-      var lArray = new JsonArray();
       foreach (var lValue in aValues)
-        lArray.Add(new JsonStringValue(lValue));
-      Add(lArray);
+        Add(new JsonStringValue(lValue));
     }
 
     internal override System.Text.Json.Nodes.JsonNode ToSystemNode()

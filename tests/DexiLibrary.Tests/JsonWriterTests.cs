@@ -86,6 +86,13 @@ namespace DexiLibraryTests
             Assert.Equal(new[] { "BUY.PRICE", "MAINT.PRICE", "SAFETY" }, Names(lDoc["alternatives"][0]["values"]));
         }
 
+        [Fact]
+        public void ModelInputsWrittenAsIDs()
+        {
+            var lDoc = Save(EvaluatedCars(), new DexiJsonSettings { ModelInputs = DexiJsonInputs.IDs });
+            Assert.Equal("[\"PRICE\",\"SAFETY\"]", lDoc["model"][0]["inputs"].ToJsonString());
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]

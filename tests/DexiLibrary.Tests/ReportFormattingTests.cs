@@ -71,8 +71,9 @@ namespace DexiLibrary.Tests
     [Fact]
     public void SectionsBreakPagesUnderHeaderAndFooterWithMacros()
     {
-      // A report that fills the page is paginated section by section, so the page breaks apply.
-      var lReport = new RptReport { VExtAlign = RptAlign.Fill };
+      // A report fills the page and is paginated section by section, so the page breaks apply
+      // although it is shorter than a page.
+      var lReport = new RptReport();
       lReport.Header.NewLine().WrMacro("page");
       lReport.Footer.NewLine().Wr("end");
       lReport.Footer.NewLine().WrMacro("Date");

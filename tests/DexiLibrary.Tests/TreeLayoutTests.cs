@@ -92,6 +92,19 @@ namespace DexiLibrary.Tests
     }
 
     [Fact]
+    public void FormerRootMovedUnderAnotherTreeJoinsItsDrawing()
+    {
+      var lNodes = MakeTree();
+      var lDrawing = new TreeDrawingAlgorithm { Root = lNodes[0] };
+      var lWidth = lDrawing.Width;
+      var lMoved = new TreeDrawNode(2, 1);
+      Assert.True(new TreeDrawingAlgorithm { Root = lMoved }.Width > 0);
+      lMoved.Parent = lNodes[6];
+      Assert.True(lDrawing.Width > lWidth);
+      Assert.Equal(3.0, lMoved.XPos - lNodes[7].XPos, 6);
+    }
+
+    [Fact]
     public void AlignedTerminalsShareTheDeepestLevel()
     {
       var lNodes = MakeTree();
