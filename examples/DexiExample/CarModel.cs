@@ -33,7 +33,7 @@ namespace DexiExample
             return lModel;
         }
 
-        private static DexiAttribute Add(DexiAttribute aParent, string aName, params string[] aValues)
+        public static DexiAttribute Add(DexiAttribute aParent, string aName, params string[] aValues)
         {
             var lAtt = new DexiAttribute(aName);
             lAtt.Scale = new DexiDiscreteScale(aValues);
@@ -41,7 +41,7 @@ namespace DexiExample
             return lAtt;
         }
 
-        private static void SetRules(DexiAttribute aAtt, string aRules)
+        public static void SetRules(DexiAttribute aAtt, string aRules)
         {
             var lFunct = new DexiTabularFunction(aAtt);
             lFunct.SetAsRuleString(aRules);

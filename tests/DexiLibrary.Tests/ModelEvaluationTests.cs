@@ -6,6 +6,7 @@ using DexiLibrary;
 using GarneBex;
 using Xunit;
 using static DexiLibraryTests.TestModel;
+using static DexiExample.CarModel;
 
 namespace DexiLibraryTests
 {
@@ -39,19 +40,6 @@ namespace DexiLibraryTests
             Assert.False(DexiValue.MetaClass.Instance.ValueIsDefined(lModel[0, Att(lModel, "PRICE")]));
             Assert.False(DexiValue.MetaClass.Instance.ValueIsDefined(lModel[0, Att(lModel, "CAR")]));
             Assert.Equal("acc", Value(lModel, 1, "CAR"));
-        }
-
-        private static DexiAttribute Add(DexiAttribute aParent, string aName, params string[] aValues)
-        {
-            var lAtt = new DexiAttribute(aName) { Scale = new DexiDiscreteScale(aValues) };
-            aParent.AddInput(lAtt);
-            return lAtt;
-        }
-
-        private static void SetRules(DexiAttribute aAtt, string aRules)
-        {
-            aAtt.Funct = new DexiTabularFunction(aAtt);
-            ((DexiTabularFunction)aAtt.Funct).SetAsRuleString(aRules);
         }
 
         [Fact]
