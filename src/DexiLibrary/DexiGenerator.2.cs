@@ -15,8 +15,8 @@ namespace DexiLibrary
         private GarneBex.Timer fTimer;
 
         /// <summary>
-        /// The three limit flags are set but never cleared, so once one trips, every later
-        /// EmitCheck on this checker returns Terminate as well.
+        /// The three limit flags are cleared by Start, so once one trips, every later EmitCheck of
+        /// the same search returns Terminate as well.
         /// </summary>
         private bool fMaxEmit;
         private bool fMaxSolutions;
@@ -83,6 +83,9 @@ namespace DexiLibrary
 
         public void Start()
         {
+            fMaxEmit = false;
+            fMaxSolutions = false;
+            fMaxTime = false;
             fTimer.Start();
         }
 
@@ -180,6 +183,7 @@ namespace DexiLibrary
             set
             {
                 fChecker = value;
+                this.OnEmitCheck = fChecker.EmitCheck;
             }
         }
 

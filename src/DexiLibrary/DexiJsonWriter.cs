@@ -217,8 +217,8 @@ public class DexiJsonWriter  : JsonWriter  {
       }
     else 
       {
-        // This increments the caller's array in place, so the alternative's own set is shifted by
-        // one as well.
+        // This increments aValue in place; the caller hands in the copy that AsIntSet returns, so
+        // the alternative's own set is left as it is.
         if (Settings.ValueFormat == ValueStringType.One) 
           for (var i = 0; i < (aValue != null ? aValue.Length : 0); i++)
             aValue[i]++;

@@ -286,9 +286,8 @@ public class DexiQQ2Model : DexiQModel
    public virtual Double Evaluate(Int32[] aArgs, Double[] aOffs, Int32 aClass)
    {
      Int32 r = Funct.IndexOfRule(aArgs);
-     // An unknown rule yields 0 through GetValueOrDefault, not NaN, whereas the array overload
-     // returns null.
-     return (r < 0 ? new Nullable<Double>() : new Nullable<Double>(FunctionValue(r, aOffs, aClass))).GetValueOrDefault();
+     // An unknown rule yields NaN, like an undefined class, whereas the array overload returns null.
+     return (r < 0 ? new Nullable<Double>() : new Nullable<Double>(FunctionValue(r, aOffs, aClass))).GetValueOrDefault(NaN);
    }
 
 

@@ -1951,7 +1951,7 @@ namespace DexiLibrary
 		/// <summary>
 		/// Chi-square between each argument and the class. A rule with an interval value adds one
 		/// count to every class it covers, while the expected counts still divide by the number of
-		/// rules.
+		/// rules. Cells with no expected count are left out.
 		/// </summary>
 		public double[] ChiSquare(bool aAll)
 		{
@@ -2006,7 +2006,8 @@ namespace DexiLibrary
 					{
 						iExpected = (double)(iRowSums[j] * iColSums[k]) / iCount;
 						iDelta = iFreqs[j][k] - iExpected;
-						iChi = (iChi + iDelta * iDelta / iExpected);
+						if (iExpected > 0)
+							iChi = (iChi + iDelta * iDelta / iExpected);
 					}
 				}
 				result[i] = iChi;

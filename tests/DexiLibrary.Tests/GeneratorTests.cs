@@ -127,10 +127,13 @@ namespace DexiLibraryTests
             lGen.Improve();
             Assert.True(lGen.Terminated && lGen.Checker.MaxEmit && !lGen.Checker.MaxSolutions);
             Assert.Equal(2, lGen.EmitCount);
-
-            lGen.Checker = new DexiGeneratorChecker(lGen);
-            lGen.OnEmitCheck = lGen.Checker.EmitCheck;
+            // The same checker starts the next search with no limit reached.
             lGen.MaxEmit = -1;
+            Assert.Equal(lAll, lGen.Improve().AltCount);
+            Assert.False(lGen.Terminated || lGen.Checker.MaxEmit);
+
+            // A checker set on the generator is the one asked at each emit.
+            lGen.Checker = new DexiGeneratorChecker(lGen);
             lGen.MaxSolutions = 1;
             // Both ways, any rule is admissible; the rules nearest the current values are tried first,
             // so the one solution is a nearest one.
@@ -139,7 +142,6 @@ namespace DexiLibraryTests
             Assert.True(lGen.Checker.MaxSolutions && !lGen.Checker.MaxEmit && lGen.EmitCount < lEmits);
 
             lGen.Checker = new DexiGeneratorChecker(lGen);
-            lGen.OnEmitCheck = lGen.Checker.EmitCheck;
             lGen.MaxSolutions = -1;
             lGen.MaxTime = 1;
             lGen.OnEmit = (a, f) => { System.Threading.Thread.Sleep(5); lGen.DoEmit(a, f); };

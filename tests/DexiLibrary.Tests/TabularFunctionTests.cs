@@ -153,6 +153,8 @@ namespace DexiLibrary.Tests
             Assert.Equal(new[] { 1.0, 0.0 }, f.GainRatio(true).Select(g => System.Math.Round(g, 6)));
             Assert.Equal(2.0 / 3, f.GiniGain(true)[0], 6);
             Assert.Equal(new[] { 18.0, 0.0 }, f.ChiSquare(true).Select(g => System.Math.Round(g, 6)));
+            // An output value that no rule gives adds nothing.
+            Assert.Equal(new[] { 18.0, 0.0 }, Table(FirstArg, 4).ChiSquare(true).Select(g => System.Math.Round(g, 6)));
         }
 
         [Fact]
