@@ -406,8 +406,11 @@ namespace GarneBex
         {
             double sl = 0.0;
             var sum = 0.0;
+            // G holds its upper Cholesky factor U by now; trace(G) = trace(U^T U) is the sum of
+            // the squares of U's entries.
             for (int i = 0; i <= a.n - 1; i++)
-              sl = sl + a.G[i][i];
+              for (int k = 0; k <= i; k++)
+                sl = sl + a.G[k][i]*a.G[k][i];
             sum = 0;
             a.rnorm = 1;
             for (int i = 0; i <= a.n - 1; i++)

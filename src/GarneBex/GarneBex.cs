@@ -210,8 +210,8 @@ namespace GarneBex {
           lText.AddRange(lTextPage as List<String>);
         // A form feed is put in front of the first line of a page only when earlier lines were
         // already collected. The first written page never gets one, and neither does a page whose
-        // earlier pages were all empty.
-        if (lFirstLine > 0)
+        // earlier pages were all empty, nor an empty page.
+        if ((lFirstLine > 0) && (lFirstLine < lText.Count))
           lText[lFirstLine] = "\x0C" + lText[lFirstLine];
       }
       File.WriteLines(aFileName, lText);
@@ -663,7 +663,7 @@ namespace GarneBex {
       var lMaxPoint = fMaxPoint;
 
       if (lMinPoint == lMaxPoint) {
-        var lDelta = fExtra * lMinPoint;
+        var lDelta = fExtra * Math.Abs(lMinPoint);
         lMinPoint -= lDelta;
         lMaxPoint += lDelta;
       }

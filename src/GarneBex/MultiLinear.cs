@@ -117,11 +117,11 @@ namespace GarneBex {
     /// <param name="aGrid">An array with grid points for each of the arguments in aArgs</param>
     /// <param name="aArg">Index for which argument the derivative needs to be calculated</param>
     public static double MultilinearDerivative(double[] aArgs, double[] aValues, double[][] aGrid, int aArg) {
-      // A central difference with a fixed step of 1e-12 in absolute units. Because the interpolant
-      // is piecewise linear, this yields the slope of the cell that contains the point. At a grid
-      // point the two sides fall in different cells, so the result is their average slope.
-      // Rounding error grows when the argument is large relative to the step.
-      var lStepSize = 1e-12;
+      // A central difference with a step of 1e-12 times the argument's magnitude (at least 1), so
+      // the shifted arguments stay apart after rounding. Because the interpolant is piecewise
+      // linear, this yields the slope of the cell that contains the point. At a grid point the two
+      // sides fall in different cells, so the result is their average slope.
+      var lStepSize = 1e-12 * Math.Max(1.0, Math.Abs(aArgs[aArg]));
       // The copy keeps aArgs itself unchanged while one argument is shifted.
       var aArgsCopy = Utils.CopyFltArray(aArgs, 0, -1);
       aArgsCopy[aArg] = aArgs[aArg] - lStepSize;
@@ -163,11 +163,12 @@ namespace GarneBex {
         // The shifted argument stays at aArgs[i] + step after each pass. Later arguments are
         // therefore evaluated with earlier ones offset by one step, which has no effect unless a
         // grid cell boundary lies within that step.
-        aArgsCopy[i] = aArgs[i] - lStepSize;
+        var lStep = lStepSize * Math.Max(1.0, Math.Abs(aArgs[i]));
+        aArgsCopy[i] = aArgs[i] - lStep;
         var lLeft = MultilinearInterpolation(aArgsCopy, aValues, aGrid);
-        aArgsCopy[i] = aArgs[i] + lStepSize;
+        aArgsCopy[i] = aArgs[i] + lStep;
         var lRight = MultilinearInterpolation(aArgsCopy, aValues, aGrid);
-        lResult[i] = (lRight - lLeft) / (2 * lStepSize);
+        lResult[i] = (lRight - lLeft) / (2 * lStep);
       }
       return lResult;
     }

@@ -36,9 +36,9 @@ namespace GarneBex {
     }
 
     /// <summary>
-    /// A zero dimension
+    /// A new zero dimension on each read, so changing one default changes no other
     /// </summary>
-    public static readonly RptDimension Zero = new RptDimension(0, RptUnit.Pixel);
+    public static RptDimension Zero { get { return new RptDimension(0, RptUnit.Pixel); } }
     /// <summary>
     /// Distance in units
     /// </summary>

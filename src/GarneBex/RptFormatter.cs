@@ -308,10 +308,10 @@ namespace GarneBex
 			ffCurrentTable = null;
 			var lBoxes = ffBoxStack.ToArray();
 			int I;
-			// ToArray lists the stack from the top down. The last match here is therefore the
-			// outermost enclosing section or table, not the innermost one.
+			// ToArray lists the stack from the top down, so it is read from the bottom up and the
+			// last match is the innermost enclosing section or table.
 			int L_1 = (lBoxes != null ? lBoxes.Length : 0) - 1;
-			for (I = 0; I <= L_1; I++)
+			for (I = L_1; I >= 0; I--)
 			{
 				var lElement = lBoxes[I].Element;
 				if (lElement is RptReport)
@@ -872,10 +872,11 @@ namespace GarneBex
 								if (lCellBox.Element is RptCell)
 								{
 									var lRptCell = lCellBox.Element as RptCell;
-									// A cell takes the width of its last column only. A spanning
-									// cell's Left still comes from summing the earlier cells in
-									// the same row.
-									lCellBox.Width = lColW[lRptCell.ToColumn];
+									// A cell takes the widths of all the columns it spans; its
+									// Left comes from summing the earlier cells in the same row.
+									lCellBox.Width = 0;
+									for (var LC = lRptCell.FromColumn; LC <= lRptCell.ToColumn; LC++)
+										lCellBox.Width += lColW[LC];
 								}
 								lCellBox.Left = lTmp1;
 								lTmp1 += lCellBox.Width;

@@ -2,6 +2,7 @@ namespace GarneBex
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
 
     public partial class SetOfChar
     {
@@ -10,9 +11,9 @@ namespace GarneBex
         /// </summary>
         private string fChars;
 
-        public static bool EqualSets(SetOfInt aSet1, SetOfInt aSet2)
+        public static bool EqualSets(SetOfChar aSet1, SetOfChar aSet2)
         {
-            return ((object)aSet1 == (object)aSet2) || (Utils.BothNonNil(aSet1, aSet2) && aSet1.EqualsTo(aSet2));
+            return ((object)aSet1 == (object)aSet2) || (Utils.BothNonNil(aSet1, aSet2) && aSet1.fChars.All(aSet2.Contains) && aSet2.fChars.All(aSet1.Contains));
         }
 
         public static SetOfChar CopySet(SetOfChar aSet)

@@ -636,16 +636,17 @@ public class TreeDrawingAlgorithm {
   }//TreeDrawingAlgorithm.Create
   
   /// <summary>
-  /// Does nothing without a root or without a structural change; otherwise it rebuilds levels and
-  /// links and then forces a new placement.
+  /// Does nothing without a structural change; otherwise it rebuilds levels and links (none
+  /// without a root) and then forces a new placement.
   /// </summary>
   public void AssureLinks() {
     TreeDrawNode FirstTerm = null, LastTerm = null;
-    if ((fRoot == null) || (!fModifiedStructure)) {
+    if (!fModifiedStructure) {
       return;
     }
     MakeLevels();
-    MakeLinks(fRoot, 0, ref FirstTerm, ref LastTerm);
+    if (fRoot != null)
+      MakeLinks(fRoot, 0, ref FirstTerm, ref LastTerm);
     // The terminal chain replaces the deepest level, since with aligned terminals every leaf is
     // drawn on the last level.
     if ((fAlignTerminals) && (fLevelFirst.Count() > 0)) {
@@ -831,6 +832,8 @@ public class TreeDrawingAlgorithm {
       return fVirtualRoot;
     }
     set {
+      if (fVirtualRoot != value)
+        Modified();
       fVirtualRoot = value;
     }
   }

@@ -133,6 +133,9 @@ public class TreeDrawingAlgorithmQP : TreeDrawingAlgorithm {
   }//Center
   
   protected virtual void PlaceQP() {
+    if (Root == null) {
+      return;
+    }
     QPState State = default(QPState);
     State.Owner = this;
     State.n = -1;

@@ -70,7 +70,7 @@ namespace GarneBex
                     result.Added.Add(l);
                 else if ((object)s == (object)ss)
                     result.Equal.Add(l);
-                else if (l.EqualStateAs(ss))
+                else if (s.EqualStateAs(ss))
                     result.Equal.Add(l);
                 else
                     result.Different.Add(l);

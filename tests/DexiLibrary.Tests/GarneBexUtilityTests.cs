@@ -25,6 +25,8 @@ namespace DexiLibrary.Tests
       lChars.Include(new SetOfChar("d"));
       Assert.Equal("bcd", lChars.Chars);
       Assert.False(lChars.Contains('a'));
+      Assert.True(SetOfChar.EqualSets(lChars, new SetOfChar("dcbb")));
+      Assert.False(SetOfChar.EqualSets(lChars, new SetOfChar("bc")));
     }
 
     [Fact]
@@ -43,6 +45,10 @@ namespace DexiLibrary.Tests
       Assert.Equal(12.5, MultiLinear.MultilinearInterpolation(new[] { 1.5, 4.0 }, lValues, lGrid), 9);
       // Beyond the grid the last cell extrapolates.
       Assert.Equal(3 * 3 + 5 + 3 * 10, MultiLinear.MultilinearInterpolation(new[] { 3.0, 10.0 }, lValues, lGrid), 9);
+      // The slope of f(x) = 3x holds at large arguments too.
+      double[][] lWide = { new double[] { 0, 1e6 } };
+      Assert.Equal(3.0, MultiLinear.MultilinearDerivative(new[] { 1e5 }, new double[] { 0, 3e6 }, lWide, 0), 2);
+      Assert.Equal(3.0, MultiLinear.MultilinearDerivatives(new[] { 1e5 }, new double[] { 0, 3e6 }, lWide)[0], 2);
     }
 
     [Fact]
@@ -156,6 +162,8 @@ namespace DexiLibrary.Tests
       Assert.Equal((0.0, 100.0, 10.0), (lScale.NiceMin, lScale.NiceMax, lScale.TickSpacing));
       lScale.SetMinMaxPoints(50, 50);   // widened by Extra to 45..55
       Assert.Equal((45.0, 55.0, 1.0), (lScale.NiceMin, lScale.NiceMax, lScale.TickSpacing));
+      lScale.SetMinMaxPoints(-50, -50); // widened to -55..-45
+      Assert.Equal((-55.0, -45.0, 1.0), (lScale.NiceMin, lScale.NiceMax, lScale.TickSpacing));
       lScale.SetMinMaxPoints(0, 0);     // nothing to widen: -1..1
       Assert.Equal(-1.0, lScale.NiceMin, 9);
       Assert.Equal(1.0, lScale.NiceMax, 9);

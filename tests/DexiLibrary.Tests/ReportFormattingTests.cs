@@ -38,6 +38,16 @@ namespace DexiLibrary.Tests
       lCell.Wr("42");
       lCell.HIntAlign = RptAlign.Last;
       lSec.NewLines("first line\nsecond one");
+      // A cell over two columns is as wide as both, so the next one stays in its column.
+      lTable = lSec.NewTable("Spans");
+      lTable.CellGap = "";
+      lRow = lTable.NewRow();
+      lRow.NewCell().Wr("1");
+      lRow.NewCell().Wr("second");
+      lRow.NewCell().Wr("3");
+      lRow = lTable.NewRow();
+      lRow.NewMultiCell(2).Wr("1-2");
+      lRow.NewCell().Wr("3");
 
       Assert.Equal(new[] {
         "Evaluation results",
@@ -48,7 +58,9 @@ namespace DexiLibrary.Tests
         "MotorbikeX excellent",
         "C                 42",
         "first line",
-        "second one" }, Format(lReport, 40));
+        "second one",
+        "1second3",
+        "1-2    3" }, Format(lReport, 40));
     }
 
     [Fact]
@@ -66,6 +78,10 @@ namespace DexiLibrary.Tests
       for (var i = 1; i <= 7; i++)
         lReport.Wr("line " + i);
       Assert.Equal(new[] { "line 1", "line 2", "line 3", "\fline 4", "line 5", "line 6", "\fline 7" }, Format(lReport, 20, 3));
+      // A page left with no lines adds none.
+      lReport.NewSection("S", RptSection.BreakUncond).NewLine();
+      lReport.NewSection("T", RptSection.BreakUncond).Wr("last");
+      Assert.Equal("\flast", Format(lReport, 20, 3).Last());
     }
 
     [Fact]
@@ -102,6 +118,18 @@ namespace DexiLibrary.Tests
       lPage.Write(new FmtRectangle(-1, 0, 3, 1), "ignored");
       lPage.WriteLiner(new FmtRectangle(0, 2, 6, 1), '-');
       Assert.Equal(new[] { "abc", "", "--xyz-" }, lPage);
+    }
+
+    [Fact]
+    public void ADefaultDimensionBelongsToItsElement()
+    {
+      var lReport = new RptReport();
+      var lFirst = lReport.NewLine();
+      var lSecond = lReport.NewLine();
+      lFirst.HDimension = new RptDimension(5);
+      lSecond.HDimension = new RptDimension(5);
+      lFirst.VDimension.Distance = 3;
+      Assert.Equal(0, lSecond.VDimension.Distance);
     }
 
     [Fact]
