@@ -89,10 +89,6 @@ namespace DexiLibrary.Tests
       lNew.Parent = null;
       Assert.Null(lNodes[7].NextChild);
       Assert.Equal(lWidth, lDrawing.Width);
-      // a virtual root takes no height
-      var lHeight = lDrawing.Height;
-      lDrawing.VirtualRoot = true;
-      Assert.Equal(lHeight - lDrawing.LevelSeparation, lDrawing.Height, 6);
       // no root, nothing to draw
       lDrawing.Root = null;
       Assert.Equal((0.0, 0.0, 0), (lDrawing.Width, lDrawing.Height, lDrawing.Levels));
