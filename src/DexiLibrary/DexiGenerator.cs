@@ -1072,7 +1072,7 @@ namespace DexiLibrary
 			DexiGenerator _self = this;
 			DexiGenerator.StructureContext context = default(DexiGenerator.StructureContext);
 			context.sb = new System.Text.StringBuilder();
-			gn(ref context, _self.Root, 0);
+			WriteStructure(ref context, _self.Root, 0);
 			Result = context.sb.ToString();
 
 			return Result;
@@ -1788,7 +1788,7 @@ namespace DexiLibrary
 		}
 
 		//! Purpose: Write aNode, indented by aLevel, with the attributes linked to it, then its inputs one level deeper.
-		private static void gn(ref StructureContext context, DexiGenNode aNode, int aLevel)
+		private static void WriteStructure(ref StructureContext context, DexiGenNode aNode, int aLevel)
 		{
 			if (aNode == null)
 				return;
@@ -1798,7 +1798,7 @@ namespace DexiLibrary
 				context.sb.Append(" = " + aNode.Attributes[i].Name);
 			context.sb.AppendLine();
 			foreach (DexiGenNode inpNode in aNode.Inputs)
-				gn(ref context, inpNode, aLevel + 1);
+				WriteStructure(ref context, inpNode, aLevel + 1);
 		}
 
 		// -----------------------------------------------------------------------------

@@ -147,7 +147,7 @@ namespace DexiLibrary
 		/// and is empty for one that is not; columns 1..ArgCount hold the arguments as the scale
 		/// strings write them. Lines whose arguments name no rule, such as headers, are skipped.
 		/// </summary>
-		private static bool ej(ref LoadState m, List<string> aLineParts, out int aRule, out bool aEntered)
+		private static bool ParseLoadLine(ref LoadState m, List<string> aLineParts, out int aRule, out bool aEntered)
 		{
 			DexiTabularFunction f = m.Owner;
 			aRule = -1;
@@ -172,7 +172,7 @@ namespace DexiLibrary
 		/// for 0..aMax. It fails on a token of the wrong shape; the caller checks the arguments and
 		/// the bounds.
 		/// </summary>
-		private static bool ek(ref RuleStringState m, string aRule, int aMax)
+		private static bool ParseRuleToken(ref RuleStringState m, string aRule, int aMax)
 		{
 			int n = m.Owner.ArgCount;
 			if ((aRule == null) || (aRule.Length < n + 2) || (aRule.Length > n + 3))
@@ -200,11 +200,11 @@ namespace DexiLibrary
 		private sealed partial class ComplexRuleCover
 		{
 			/// <summary>
-			/// The rule-text form of ExpandRule: widens the box aLow..aHigh one step at a time into
+			/// The rule-text form of DexiTabularFunction.ExpandRule: widens the box aLow..aHigh one step at a time into
 			/// rules of class aVal while every defined rule inside stays in the class, and adds each
 			/// box that cannot be widened to aRules as aLow + aHigh.
 			/// </summary>
-			internal void fh(string aLow, string aHigh)
+			internal void ExpandRule(string aLow, string aHigh)
 			{
 				bool IsPure(string aPureLow, string aPureHigh)
 				{
@@ -240,7 +240,7 @@ namespace DexiLibrary
 						string h = Step(aHigh, i, 1);
 						if (InClass(h) && IsPure(aLow, h))
 						{
-							fh(aLow, h);
+							ExpandRule(aLow, h);
 							expanded = true;
 						}
 					}
@@ -250,7 +250,7 @@ namespace DexiLibrary
 						string l = Step(aLow, i, -1);
 						if (InClass(l) && IsPure(l, aHigh))
 						{
-							fh(l, aHigh);
+							ExpandRule(l, aHigh);
 							expanded = true;
 						}
 					}

@@ -2147,7 +2147,7 @@ namespace DexiLibrary
 				var lineParts = SplitLoadLine(ref m, i);
 				int vRule;
 				bool vEntered;
-				if (ej(ref m, lineParts, out vRule, out vEntered))
+				if (ParseLoadLine(ref m, lineParts, out vRule, out vEntered))
 				{
 					var iParser = m.ss.TryParseScaleValue(lineParts[ArgCount + 1], Attribute.Scale);
 					if (iParser?.Value == null && !String.IsNullOrEmpty(iParser.Error))
@@ -2183,7 +2183,7 @@ namespace DexiLibrary
 			iMax = (Attribute.Scale as DexiDiscreteScale).Count - 1;
 			iTmpVar1 = (rules.Count - 1);
 			for (i = 0; i <= iTmpVar1; i++)
-			if (!ek(ref m, rules[i], iMax))
+			if (!ParseRuleToken(ref m, rules[i], iMax))
 				result++;
 			else
 			{
@@ -2414,7 +2414,7 @@ namespace DexiLibrary
 			m.CollectToCover();
 			while (m.ToCover.Count > 0)
 			{
-				m.fh(m.ToCover[0], m.ToCover[0]);
+				m.ExpandRule(m.ToCover[0], m.ToCover[0]);
 				m.RemoveCovered();
 			}
 		}
