@@ -24,7 +24,6 @@ namespace DexiLibrary
 		//! Date: 16. September 2009; 20. September 2009.
 		public DexiGenerator(DexiAttribute aGoal, DexiList<DexiAttribute> aPrune = null)
 		{
-			DexiGenerator _self = this;
 			ValidateAttribute(aGoal);
 
 			fGoal = aGoal;
@@ -34,13 +33,13 @@ namespace DexiLibrary
 			fMaxSteps = 0;
 
 			// create and setup the hierarchy
-			_self.SetupGenerator();
+			SetupGenerator();
 		}
 
 		//! Properties got and set
-		public DexiList<DexiAttribute> Attributes { get { DexiGenerator _self = this; return _self.GetAttributes(); } }
-		public DexiList<DexiAttribute> Linked { get { DexiGenerator _self = this; return _self.GetLinked(); } }
-		public DexiList<DexiAttribute> Terminals { get { DexiGenerator _self = this; return _self.GetTerminals(); } }
+		public DexiList<DexiAttribute> Attributes { get { return GetAttributes(); } }
+		public DexiList<DexiAttribute> Linked { get { return GetLinked(); } }
+		public DexiList<DexiAttribute> Terminals { get { return GetTerminals(); } }
 
 		//! Method(s).
 
@@ -55,14 +54,12 @@ namespace DexiLibrary
 
 			//! Local variable(s).
 			DexiAttribute att;
-			DexiGenNode node;
 
 			Result = new DexiList<DexiAttribute>();
 			if (fNodes != null)
 			{
-				foreach (DexiGenNode node_ggc in fNodes)
+				foreach (DexiGenNode node in fNodes)
 				{
-					node = node_ggc;
 					att = node.Attribute;
 					Result.Add(att);
 				}
@@ -82,15 +79,13 @@ namespace DexiLibrary
 
 			//! Local variable(s).
 			DexiAttribute att;
-			DexiGenNode node;
 			int inputIndex;
 
 			Result = new DexiList<DexiAttribute>();
 			if (fNodes != null)
 			{
-				foreach (DexiGenNode node_ggc in fNodes)
+				foreach (DexiGenNode node in fNodes)
 				{
-					node = node_ggc;
 					// Index 0 of a node's Attributes is left out; indexes from 1 up are the links
 					// added by ResolveLinks.
 					for (inputIndex = 1; inputIndex <= node.AttCount - 1; inputIndex++)
@@ -115,14 +110,12 @@ namespace DexiLibrary
 
 			//! Local variable(s).
 			DexiAttribute att;
-			DexiGenNode node;
 
 			Result = new DexiList<DexiAttribute>();
 			if (fNodes != null)
 			{
-				foreach (DexiGenNode node_ggc in fNodes)
+				foreach (DexiGenNode node in fNodes)
 				{
-					node = node_ggc;
 					if (node.IsTerminal)
 					{
 						att = node.Attribute;
@@ -163,7 +156,6 @@ namespace DexiLibrary
 		//! Date: 16. September 2009  21. October 2009.
 		private void MakeHierarchy()
 		{
-			DexiGenerator _self = this;
 			DexiGenerator.HierarchyContext context;
 
 			//! Start by generating the goal node. This will cause all other nodes
@@ -183,7 +175,7 @@ namespace DexiLibrary
 			//! Now setup the hierarchy between the nodes. Note that all the nodes corresponding
 			//! to attributes and linked attributes have now already been generated, hence
 			//! the links can be indentified using the fAttToNode dictionary.
-			ConnectInputs(ref context, _self.Root);
+			ConnectInputs(ref context, Root);
 		}
 
 		//! Purpose: Check the hierarchy for inappropriate scales and functions.
@@ -198,13 +190,11 @@ namespace DexiLibrary
 			List<DexiGenNode> lNumericNodes = new List<DexiGenNode>();
 			List<DexiGenNode> lUndefinedNodes = new List<DexiGenNode>();
 			DexiAttribute att;
-			DexiGenNode node;
 
 			if (fNodes != null)
 			{
-				foreach (DexiGenNode node_ggc in fNodes)
+				foreach (DexiGenNode node in fNodes)
 				{
-					node = node_ggc;
 					att = node.Attribute;
 					if ((att.Scale == null) || att.Scale.IsContinuous)
 						lNumericNodes.Add(node);
@@ -229,7 +219,6 @@ namespace DexiLibrary
 		//! Date: 1. November 2009.
 		private void MakeSequence()
 		{
-			DexiGenerator _self = this;
 			DexiGenerator.SequenceContext context;
 			int i;
 
@@ -237,9 +226,9 @@ namespace DexiLibrary
 			context = default(DexiGenerator.SequenceContext);
 			context.lSequence = new System.Collections.Generic.List<DexiGenNode>();
 			//! Process nodes alongside dependencies	
-			SequenceDependents(ref context, _self.Root);
+			SequenceDependents(ref context, Root);
 			//! Now process the non-dependent nodes (flat rules) that still need to be included
-			SequenceTerminals(ref context, _self.Root);
+			SequenceTerminals(ref context, Root);
 
 			//! Now check if sequence is consistent with node count.
 			if (fNodes.Count != context.lSequence.Count)
@@ -250,7 +239,7 @@ namespace DexiLibrary
 
 			//! Also create fNodeToIndex and copy the information there.
 			fNodeToIndex = new System.Collections.Generic.Dictionary<DexiGenNode, int>();
-			for (i = 0; i <= _self.NodeCount - 1; i++)
+			for (i = 0; i <= NodeCount - 1; i++)
 			{
 				DexiGenNode n = fNodes[i];
 				fNodeToIndex[n] = i;
@@ -267,8 +256,6 @@ namespace DexiLibrary
 		//! Date: 18. September 2009; 20. September 2009; 5. November 2009; 6. November 2009.
 		private void SetupGenerator()
 		{
-			DexiGenerator _self = this;
-
 			//! Create empty node list.
 			//! Initially created unsorted, sorting is later performed
 			//! (via a depth-first traversal) to facilitate processing.
@@ -278,11 +265,11 @@ namespace DexiLibrary
 			//! Generate and check the hierarchy. This process generates fNodes,
 			//! which has nodes ordered according to process of generation which
 			//! coresponds to a breadth-first traversal of the tree.
-			_self.MakeHierarchy();
-			_self.CheckHierarchy();
+			MakeHierarchy();
+			CheckHierarchy();
 
 			//! Sort the inputs for function evaluation and create the final list of nodes.
-			_self.MakeSequence();
+			MakeSequence();
 		}
 
 		//! Purpose: Setup the alternative for finding or one-variation.
@@ -297,16 +284,14 @@ namespace DexiLibrary
 		//! Date: 18. September 2009; 20. September 2009; 5. March 2010.
 		private void SetupAlternative(bool aSort)
 		{
-			DexiGenNode node;
 			DexiValue v;
 			int[] vals;
 			int i;
 
 			if (fNodes != null)
 			{
-				foreach (DexiGenNode node_ggc in fNodes)
+				foreach (DexiGenNode node in fNodes)
 				{
-					node = node_ggc;
 					v = fAlternative[node.Attribute];
 					// An undefined value is treated as an empty set, and the line below turns that
 					// into the full scale, so every node always has a non-empty CurrentValues.
@@ -319,9 +304,8 @@ namespace DexiLibrary
 			if (aSort)
 				if (fNodes != null)
 				{
-					foreach (DexiGenNode node_ggc in fNodes)
+					foreach (DexiGenNode node in fNodes)
 					{
-						node = node_ggc;
 						// Only aggregate nodes with a tabular function have rules to sort;
 						// CheckHierarchy rejects any other aggregate.
 						if ((node.InpCount > 0) && (node.Attribute.Funct is DexiTabularFunction))
@@ -350,8 +334,6 @@ namespace DexiLibrary
 		//! Date: 20. September 2009; 16. December 2009.
 		private void SetupAdmissible()
 		{
-			DexiGenerator _self = this;
-			DexiGenNode node;
 			DexiAttribute att;
 			DexiValue v;
 			bool constant;
@@ -359,9 +341,8 @@ namespace DexiLibrary
 
 			if (fNodes != null)
 			{
-				foreach (DexiGenNode node_ggc in fNodes)
+				foreach (DexiGenNode node in fNodes)
 				{
-					node = node_ggc;
 					if (node.IsRoot)
 					{
 						// The root's admissible set is the target set, so only those goal values
@@ -389,19 +370,19 @@ namespace DexiLibrary
 								//! constant: fix admissible values to single CurrentValue
 								node.Admissible = vals;
 							}
-							else if ((att.Scale.Order == DexiOrder.None) && !_self.ChangeUnordered)
+							else if ((att.Scale.Order == DexiOrder.None) && !ChangeUnordered)
 							{
 								//! unordered and not ChangeUnordered: fix admissible values to single CurrentValue
 								node.Admissible = vals;
 							}
-							else if (_self.MaxSteps > 0)
+							else if (MaxSteps > 0)
 							{
-								if (_self.Unidirectional)
-									node.Admissible = ExtendEval(att, vals, _self.MaxSteps, fDirection);
+								if (Unidirectional)
+									node.Admissible = ExtendEval(att, vals, MaxSteps, fDirection);
 								else
-									node.Admissible = ExtendEval(att, vals, _self.MaxSteps);
+									node.Admissible = ExtendEval(att, vals, MaxSteps);
 							}
-							else if (_self.Unidirectional)
+							else if (Unidirectional)
 							{
 								if (fDirection == DexiGenDirection.Improve)
 									node.Admissible = AllBetterValues(att, vals);
@@ -426,10 +407,8 @@ namespace DexiLibrary
 		//! Date: 20. September 2009.
 		private void SetupFinding()
 		{
-			DexiGenerator _self = this;
-
-			_self.SetupAlternative(true);
-			_self.SetupAdmissible();
+			SetupAlternative(true);
+			SetupAdmissible();
 
 			// Starts the best distance at its maximum so the first emitted assignment always
 			// replaces it.
@@ -449,13 +428,11 @@ namespace DexiLibrary
 		//! Date: 18. September 2009; 22. November 2009.
 		private void SetupOne()
 		{
-			DexiGenerator _self = this;
-
 			//! Setup alternative without presorting function rules.
-			_self.SetupAlternative(false);
+			SetupAlternative(false);
 
 			//! Setup fAdmissible values.
-			_self.SetupAdmissible();
+			SetupAdmissible();
 		}
 
 		//! Purpose: Creates a new alternative from the terminal values of fAlternative.
@@ -470,7 +447,6 @@ namespace DexiLibrary
 			DexiAlternative Result = default(DexiAlternative);
 
 			//! Local variable(s).
-			DexiGenNode node;
 			DexiValue v;
 
 			//! Create new alternative and assign all attributes.
@@ -478,9 +454,8 @@ namespace DexiLibrary
 			// Only terminals are copied; EvaluateAlternative computes the aggregate values again.
 			if (fNodes != null)
 			{
-				foreach (DexiGenNode node_ggc in fNodes)
+				foreach (DexiGenNode node in fNodes)
 				{
-					node = node_ggc;
 					if (node.IsTerminal)
 					{
 						v = fAlternative[node.Attribute];
@@ -512,9 +487,7 @@ namespace DexiLibrary
 		//! Date: 18. September 2009.
 		private void ValidateGenerator()
 		{
-			DexiGenerator _self = this;
-
-			_self.ValidateAlternative();
+			ValidateAlternative();
 			if (!DexiValue.MetaClass.Instance.ValueIsDefined(fAlternative[fGoal]))
 				throw new EDexiGeneratorError("The current alternative has undefined value(s) of the goal attribute");
 		}
@@ -526,7 +499,6 @@ namespace DexiLibrary
 		//! Date: 18. September 2009; 20. September 2009.
 		private List<int[]> Find()
 		{
-			DexiGenerator _self = this;
 			DexiGenerator.FindContext context;
 			int targetIndex;
 			int t;
@@ -539,11 +511,11 @@ namespace DexiLibrary
 			// The context holds the generator because the recursive helpers are static.
 			context.Generator = this;
 			fEmitCount = 0L;
-			if (_self.NodeCount <= 0)
+			if (NodeCount <= 0)
 				return null;
 			context.lFound = new System.Collections.Generic.List<int[]>();
 			// -1 marks a node without an assigned value; the searches skip negative entries.
-			lAssignment = GarneBex.Utils.NewIntArray(_self.NodeCount, -1);
+			lAssignment = GarneBex.Utils.NewIntArray(NodeCount, -1);
 			if (fTargets != null)
 				for (targetIndex = 0; targetIndex <= fTargets.Length - 1; targetIndex++)
 				{
@@ -575,26 +547,23 @@ namespace DexiLibrary
 		//! Date: 18. September 2009; 22. November 2009.
 		private DexiAlternatives One(int aSteps)
 		{
-			DexiGenerator _self = this;
 			DexiGenerator.OneContext context;
-			DexiGenNode node;
 
 			context = default(DexiGenerator.OneContext);
 			context.Generator = this;
 			context.aSteps = aSteps;
 			fEmitCount = 0L;
-			if (_self.NodeCount <= 0)
+			if (NodeCount <= 0)
 				return null;
 			context.lFound = new DexiAlternatives();
-			context.lAlternative = _self.NewAlternative();
+			context.lAlternative = NewAlternative();
 
 			CheckTargets(ref context);
 
 			if (fNodes != null)
 			{
-				foreach (DexiGenNode node_ggc in fNodes)
+				foreach (DexiGenNode node in fNodes)
 				{
-					node = node_ggc;
 					if (node.IsTerminal)
 						VaryNode(ref context, node);
 				}
@@ -617,16 +586,14 @@ namespace DexiLibrary
 			DexiAlternative lAlternative;
 			int lAssignmentCount;
 			int lAssignmentLength;
-			int[] lAssignment;
 			int i;
 
 			Result = new DexiAlternatives();
 			if (aList != null)
 			{
 				lAssignmentCount = 0;
-				foreach (int[] i_gch in aList)
+				foreach (int[] lAssignment in aList)
 				{
-					lAssignment = i_gch;
 					lAssignmentLength = (lAssignment != null) ? lAssignment.Length : 0;
 					// Every assignment must cover all nodes in fNodes order; a size mismatch means
 					// fNodes changed after the search.
@@ -656,8 +623,7 @@ namespace DexiLibrary
 		{
 			get
 			{
-				DexiGenerator _self = this;
-				return _self.NodeCount != 0 ? fNodes[0] : null;
+				return NodeCount != 0 ? fNodes[0] : null;
 			}
 		}
 
@@ -1016,22 +982,20 @@ namespace DexiLibrary
 
 		public DexiList<DexiAttribute> Constants { get { return fConstants; } set { fConstants = value; } }
 		public int MaxSteps { get { return fMaxSteps; } set { fMaxSteps = value; } }
-		public DexiAlternative Alternative { get { return fAlternative; } set { DexiGenerator _self = this; _self.SetAlternative(value); } }
+		public DexiAlternative Alternative { get { return fAlternative; } set { SetAlternative(value); } }
 		public void ClearAdmissible()
 		{
 			fAdmissible = null;
 		}
 		public void SetAdmissible(DexiAlternative aValues)
 		{
-			DexiGenNode node;
 			DexiValue v;
 
 			fAdmissible = new System.Collections.Generic.Dictionary<DexiAttribute, int[]>();
 			if (fNodes != null)
 			{
-				foreach (DexiGenNode node_ggc in fNodes)
+				foreach (DexiGenNode node in fNodes)
 				{
-					node = node_ggc;
 					v = aValues[node.Attribute];
 					// Undefined values leave the attribute out, so automatic admissible rules
 					// still apply to it.
@@ -1069,10 +1033,9 @@ namespace DexiLibrary
 		{
 			string Result = default(string);
 
-			DexiGenerator _self = this;
 			DexiGenerator.StructureContext context = default(DexiGenerator.StructureContext);
 			context.sb = new System.Text.StringBuilder();
-			WriteStructure(ref context, _self.Root, 0);
+			WriteStructure(ref context, Root, 0);
 			Result = context.sb.ToString();
 
 			return Result;
@@ -1085,11 +1048,10 @@ namespace DexiLibrary
 		//! Side-effects: Modifies aAlternative.
 		public void EvaluateAlternative(DexiAlternative aAlternative)
 		{
-			DexiGenerator _self = this;
 			DexiGenerator.EvaluateContext context = default(DexiGenerator.EvaluateContext);
 			context.aAlternative = aAlternative;
 			context.Generator = this;
-			EvaluateNode(ref context, _self.Root);
+			EvaluateNode(ref context, Root);
 		}
 
 		//! Purpose: Generates output.
@@ -1099,7 +1061,6 @@ namespace DexiLibrary
 		//! Date: 20. September 2009; 18. December 2009.
 		public void DoEmit(int[] aAssignment, List<int[]> aFound)
 		{
-			DexiGenerator _self = this;
 			int lTargetDistV;
 			int lTargetDistO;
 			int lEvaluatedCount;
@@ -1123,7 +1084,7 @@ namespace DexiLibrary
 			allTerminal = true;
 			// Walks fNodes from the end; MakeSequence puts terminals after the dependent nodes, so
 			// the scan stops at the first non-terminal.
-			for (currentNodeIndex = _self.NodeCount - 1; currentNodeIndex >= 0; currentNodeIndex--)
+			for (currentNodeIndex = NodeCount - 1; currentNodeIndex >= 0; currentNodeIndex--)
 			{
 				node = fNodes[currentNodeIndex];
 				//! Only the terminal nodes at the end of the sequence are taken into account.
@@ -1202,15 +1163,15 @@ namespace DexiLibrary
 				lTargetDistV = Int32.MaxValue;
 
 			//! Clear the list if better assignment has been found.
-			if ((lTargetDistV < _self.CurrentDistanceInDir) || ((lTargetDistV == _self.CurrentDistanceInDir) && (lTargetDistO < _self.CurrentDistanceOpDir)))
+			if ((lTargetDistV < CurrentDistanceInDir) || ((lTargetDistV == CurrentDistanceInDir) && (lTargetDistO < CurrentDistanceOpDir)))
 			{
 				aFound.Clear();
-				_self.CurrentDistanceInDir = lTargetDistV;
-				_self.CurrentDistanceOpDir = lTargetDistO;
+				CurrentDistanceInDir = lTargetDistV;
+				CurrentDistanceOpDir = lTargetDistO;
 			}
 
 			//! Store assignment in found if it is the best found so far.
-			if ((lTargetDistV == _self.CurrentDistanceInDir) && (lTargetDistO == _self.CurrentDistanceOpDir))
+			if ((lTargetDistV == CurrentDistanceInDir) && (lTargetDistO == CurrentDistanceOpDir))
 			{
 				// Copies the assignment because the search keeps changing the array after
 				// emitting.
@@ -1244,7 +1205,6 @@ namespace DexiLibrary
 		public virtual DexiAlternatives FindTargets(int[] aTargets, DexiGenDirection aDirection)
 		{
 			DexiAlternatives Result = default(DexiAlternatives);
-			DexiGenerator _self = this;
 			// Null or empty targets give null, not an empty list.
 			if ((aTargets == null) || (aTargets.Length == 0))
 				return null;
@@ -1252,16 +1212,16 @@ namespace DexiLibrary
 			//! local variable(s)
 			List<int[]> lFound;
 
-			_self.ValidateAlternative();
+			ValidateAlternative();
 
 			fTargets = aTargets;
 			fDirection = aDirection;
 
 			// Setup must run after fTargets and fDirection are set, because SetupAdmissible copies
 			// fTargets into the root and uses fDirection.
-			_self.SetupFinding();
-			lFound = _self.Find();
-			Result = _self.AssignmentsToAlternatives(lFound);
+			SetupFinding();
+			lFound = Find();
+			Result = AssignmentsToAlternatives(lFound);
 
 			return Result;
 		}
@@ -1271,15 +1231,12 @@ namespace DexiLibrary
 			DexiAlternatives Result = default(DexiAlternatives);
 
 			//! Local Variable(s).
-			DexiGenerator _self = this;
-			int[] tpT3_aTargets;
 			//! Exceptions
-			_self.ValidateGenerator();
+			ValidateGenerator();
 
 			// BetterTargets returns null for an unordered goal or when the goal is already at the
 			// best value, and FindTargets then returns null.
-			tpT3_aTargets = BetterTargets(fGoal, fAlternative[fGoal].AsIntSet, aLevels);
-			Result = FindTargets(tpT3_aTargets, DexiGenDirection.Improve);
+			Result = FindTargets(BetterTargets(fGoal, fAlternative[fGoal].AsIntSet, aLevels), DexiGenDirection.Improve);
 
 			return Result;
 		}
@@ -1289,13 +1246,10 @@ namespace DexiLibrary
 			DexiAlternatives Result = default(DexiAlternatives);
 
 			//! Local Variable(s).
-			DexiGenerator _self = this;
-			int[] tpT3_aTargets;
 			//! Exceptions
-			_self.ValidateGenerator();
+			ValidateGenerator();
 
-			tpT3_aTargets = WorseTargets(fGoal, fAlternative[fGoal].AsIntSet, aLevels);
-			Result = FindTargets(tpT3_aTargets, DexiGenDirection.Degrade);
+			Result = FindTargets(WorseTargets(fGoal, fAlternative[fGoal].AsIntSet, aLevels), DexiGenDirection.Degrade);
 
 			return Result;
 		}
@@ -1311,17 +1265,16 @@ namespace DexiLibrary
 		{
 			DexiAlternatives Result = default(DexiAlternatives);
 
-			DexiGenerator _self = this;
 			if ((aTargets == null) || (aTargets.Length == 0))
 				return null;
 
-			_self.ValidateAlternative();
+			ValidateAlternative();
 
 			fTargets = aTargets;
 			fDirection = aDirection;
 
-			_self.SetupOne();
-			Result = _self.One(aSteps);
+			SetupOne();
+			Result = One(aSteps);
 
 			return Result;
 		}
@@ -1330,13 +1283,9 @@ namespace DexiLibrary
 		{
 			DexiAlternatives Result = default(DexiAlternatives);
 
-			DexiGenerator _self = this;
-			int[] tpT3_aTargets;
+			ValidateGenerator();
 
-			_self.ValidateGenerator();
-
-			tpT3_aTargets = BetterTargets(fGoal, fAlternative[fGoal].AsIntSet, aLevels);
-			Result = FindOne(tpT3_aTargets, DexiGenDirection.Improve, aSteps);
+			Result = FindOne(BetterTargets(fGoal, fAlternative[fGoal].AsIntSet, aLevels), DexiGenDirection.Improve, aSteps);
 
 			return Result;
 		}
@@ -1344,13 +1293,9 @@ namespace DexiLibrary
 		{
 			DexiAlternatives Result = default(DexiAlternatives);
 
-			DexiGenerator _self = this;
-			int[] tpT3_aTargets;
+			ValidateGenerator();
 
-			_self.ValidateGenerator();
-
-			tpT3_aTargets = WorseTargets(fGoal, fAlternative[fGoal].AsIntSet, aLevels);
-			Result = FindOne(tpT3_aTargets, DexiGenDirection.Degrade, aSteps);
+			Result = FindOne(WorseTargets(fGoal, fAlternative[fGoal].AsIntSet, aLevels), DexiGenDirection.Degrade, aSteps);
 
 			return Result;
 		}
@@ -1915,7 +1860,7 @@ namespace DexiLibrary
 		{
 			int[] Result = default(int[]);
 
-			int[][] input_Vals = null;
+			int[][] inputValues = null;
 			int i;
 			int j;
 			int ruleCount;
@@ -1934,7 +1879,7 @@ namespace DexiLibrary
 			DexiAttribute aInpAtt;
 			DexiValue aInpValue;
 			//! 1) First determine absolute values of each inputs
-			input_Vals = new int[aNode.InpCount][];
+			inputValues = new int[aNode.InpCount][];
 			for (i = 0; i <= aNode.InpCount - 1; i++)
 			{
 				aInpAtt = aNode.Inputs[i].Attribute;
@@ -1945,7 +1890,7 @@ namespace DexiLibrary
 				if (!DexiValue.MetaClass.Instance.ValueIsDefined(aInpValue))
 					return Result;
 
-				input_Vals[i] = aInpValue.AsIntSet;
+				inputValues[i] = aInpValue.AsIntSet;
 			}
 
 			//! 2) Produce Result empty assignment
@@ -1968,7 +1913,7 @@ namespace DexiLibrary
 						{
 							// An input matches when its set of values contains the rule value; a
 							// set-valued input can therefore produce several outputs.
-							if (!Linq.Enumerable.Contains(input_Vals[j], aRule[j]))
+							if (!Linq.Enumerable.Contains(inputValues[j], aRule[j]))
 							{
 								Doable = false;
 								break;
