@@ -523,8 +523,7 @@ namespace GarneBex {
 
       // Goes through the virtual Text setter, which subclasses may override. In RptText it just
       // stores the value.
-      var _self = this;
-      _self.Text = aText;
+      Text = aText;
     }
   }
 
@@ -590,12 +589,11 @@ namespace GarneBex {
     /// <param name="aFormat">Text attributes used to write text, if nil then default is used</param>
     public RptFormattedText(string aText = null, RptFormatSettings aFormat = null) : base(aText) {
 
-      var _self = this;
       RptFormatSettings lFormat;
       // Each element without a format gets its own new default settings. A passed-in format is
       // stored by reference and shared with the caller.
       if (aFormat == null) lFormat = new RptFormatSettings(null, 1) ?? throw new NullReferenceException("new RptFormatSettings()"); else lFormat = aFormat;
-      _self.fFormat = lFormat;
+      fFormat = lFormat;
     }
     /// <summary>
     /// Access to the text attributes to write the text with
@@ -616,11 +614,10 @@ namespace GarneBex {
     /// <param name="aFormat">Text attributes used to write text, if nil then default is used</param>
     public RptBeginFormat(RptFormatSettings aFormat = null) :base() {
 
-      var _self = this;
       RptFormatSettings lFormat;
       // Each begin marker without a format gets its own new default settings.
       if (aFormat == null) lFormat = new RptFormatSettings(null, 1) ?? throw new NullReferenceException("new RptFormatSettings()"); else lFormat = aFormat;
-      _self.fFormat = lFormat;
+      fFormat = lFormat;
       // The matching end is attached later by the RptEndFormat constructor.
       fEnd = null;
     }
@@ -666,10 +663,9 @@ namespace GarneBex {
     /// <param name="aLines">Minimum number of lines</param> 
     public RptBeginLiner(int aLines = 1) :base() {
 
-        var _self = this;
         fLines = aLines;
         // Both the begin and end liner default to vertical internal alignment Last.
-        _self.VIntAlign = RptAlign.Last;
+        VIntAlign = RptAlign.Last;
         fEnd = null;
     }
     /// <summary>
@@ -816,9 +812,8 @@ namespace GarneBex {
     /// <param name="aDirection">Direction</param>
     public RptGroup(RptDirection aDirection, IEnumerable<RptElement> aElements = null): base(null) {
       // Clear allocates the element list, so it must run before any elements are added.
-      var _self = this;
       fDirection = aDirection;
-      _self.Clear();
+      Clear();
       if(aElements != null) {
           if (aElements != null)
               fElements.AddRange(aElements);
@@ -851,9 +846,8 @@ namespace GarneBex {
     /// <param name="aText">Text to write</param>
     /// <returns>Reference to text element</returns>
     public RptText Wr(string aText) {
-      var _self = this;
       var lText = new RptText(aText);
-      _self.Add(lText);
+      Add(lText);
       return lText;
     }
     /// <summary>
@@ -864,11 +858,10 @@ namespace GarneBex {
     /// <param name="aText">Alternative text for images that cannot be printed</param>
     /// <returns>Reference to image element</returns>
     public RptImage Wr(IRptImage aImage, bool aAutoScale = false, string aText = null) {
-      var _self = this;
       System.Diagnostics.Debug.Assert(!(aImage == null), "(aImage <> nil)");
       var lImage = new RptImage(aImage, aText);
       lImage.AutoScale = aAutoScale;
-      _self.Add(lImage);
+      Add(lImage);
       return lImage;
     }
     /// <summary>
@@ -878,9 +871,8 @@ namespace GarneBex {
     /// <param name="aFormat">Format of text</param>
     /// <returns>Reference to formatted text element</returns>
     public RptFormattedText Wr(string aText, RptFormatSettings aFormat) {
-      var _self = this;
       var lFormattedText = new RptFormattedText(aText, aFormat);
-      _self.Add(lFormattedText);
+      Add(lFormattedText);
       return lFormattedText;
     }
     /// <summary>
@@ -889,9 +881,8 @@ namespace GarneBex {
     /// <param name="aComposite">Composite string to write</param>
     /// <returns>Reference to composite element</returns>
     public RptComposite Wr(CompositeString aComposite) {
-      var _self = this;
       var lComposite = new RptComposite(aComposite);
-      _self.Add(lComposite);
+      Add(lComposite);
       return lComposite;
     }
     /// <summary>
@@ -900,9 +891,8 @@ namespace GarneBex {
     /// <param name="aText">Text who's case value is evaluated when printing</param>
     /// <returns>Reference to macro element</returns>
     public RptMacro WrMacro(string aText) {
-      var _self = this;
       var lMacro = new RptMacro(aText);
-      _self.Add(lMacro);
+      Add(lMacro);
       return lMacro;
     }
     /// <summary>
@@ -913,9 +903,8 @@ namespace GarneBex {
     /// <param name="aIsParent">True if tree element has children, false if it is a leaf</param>
     /// <returns>Reference to tree element</returns>
     public RptTree Tree(string aText, RptTreeParent aParent = null, bool aIsParent = true) {
-      var _self = this;
       var lTree = new RptTree(aText, aParent, aIsParent);
-      _self.Add(lTree);
+      Add(lTree);
       return lTree;
     }
     /// <summary>
@@ -924,12 +913,11 @@ namespace GarneBex {
     /// <param name="aFormat">Object with text attributes</param>
     /// <returns>Reference to begin format element</returns>
     public RptBeginFormat Format(RptFormatSettings aFormat) {
-      var _self = this;
       // Formats cannot nest: each Format call must be closed by EndFormat before another starts.
       // Only Debug builds check this.
       System.Diagnostics.Debug.Assert(fLastFormat == null, "(fLastFormat = nil)");
       var lFormat = new RptBeginFormat(aFormat);
-      _self.Add(lFormat);
+      Add(lFormat);
       fLastFormat = lFormat;
       return lFormat;
     }
@@ -938,12 +926,11 @@ namespace GarneBex {
     /// </summary>
     /// <returns>Reference to end format element</returns>
     public RptEndFormat EndFormat() {
-      var _self = this;
       // Release builds skip this check, so the RptEndFormat constructor throws
       // ArgumentNullException if no format is open.
       System.Diagnostics.Debug.Assert(!(fLastFormat == null), "(fLastFormat <> nil)");
       var lFormat = new RptEndFormat(fLastFormat);
-      _self.Add(lFormat);
+      Add(lFormat);
       fLastFormat = null;
       return lFormat;
     }
@@ -953,11 +940,10 @@ namespace GarneBex {
     /// <param name="aLines">Number of lines</param>
     /// <returns>Reference to begin liner element</returns>
     public RptBeginLiner Liner(int aLines = 1) {
-      var _self = this;
       // Liners cannot nest, following the same rule as Format and EndFormat.
       System.Diagnostics.Debug.Assert(fLastLiner == null, "(fLastLiner = nil)");
       var lLiner = new RptBeginLiner(aLines);
-      _self.Add(lLiner);
+      Add(lLiner);
       fLastLiner = lLiner;
       return lLiner;
     }
@@ -966,12 +952,11 @@ namespace GarneBex {
     /// </summary>
     /// <returns>Reference to end liner element</returns>
     public RptEndLiner EndLiner() {
-      var _self = this;
       // Release builds skip this check, so the RptEndLiner constructor throws
       // ArgumentNullException if no liner is open.
       System.Diagnostics.Debug.Assert(!(fLastLiner == null), "(fLastLiner <> nil)");
       var lLiner = new RptEndLiner(fLastLiner);
-      _self.Add(lLiner);
+      Add(lLiner);
       fLastLiner = null;
       return lLiner;
     }
@@ -981,9 +966,8 @@ namespace GarneBex {
     /// <param name="aStrength">Strength (>0) or weakness (<0) of fill</param>
     /// <returns>Reference to fill element</returns>
     public RptFill HFill(int aStrength = 1) {
-      var _self = this;
       var lFill= new RptFill(RptDirection.Horizontal, aStrength);
-      _self.Add(lFill);
+      Add(lFill);
       return lFill;
     }
     /// <summary>
@@ -992,9 +976,8 @@ namespace GarneBex {
     /// <param name="aStrength">Strength (>0) or weakness (<0) of fill</param>
     /// <returns>Reference to fill element</returns>
     public RptFill VFill(int aStrength = 1) {
-      var _self = this;
       var lFill= new RptFill(RptDirection.Vertical, aStrength);
-      _self.Add(lFill);
+      Add(lFill);
       return lFill;
     }
     /// <summary>
@@ -1003,9 +986,8 @@ namespace GarneBex {
     /// <param name="aHeight">Height factor of the new line</param>
     /// <returns>Reference to horizontal group element</returns>
     public RptLine NewLine(double aHeight = 1) {
-      var _self = this;
       var lLine = new RptLine(aHeight);
-      _self.Add(lLine);
+      Add(lLine);
       return lLine;
     }
     /// <summary>
@@ -1013,11 +995,10 @@ namespace GarneBex {
     /// </summary>
     /// <returns>Reference to horizontal group element</returns>
     public RptLine HalfLine() {
-      var _self = this;
       // Reads the static HalfHeight when called, so changing HalfHeight affects every later half
       // line in all groups.
       var lLine = new RptLine(fHalfHeight);
-      _self.Add(lLine);
+      Add(lLine);
       return lLine;
     }
     /// <summary>
@@ -1026,11 +1007,10 @@ namespace GarneBex {
     /// <param name="aText">Initial text of lines</param>
     /// <returns>Reference to lines element</returns>
     public RptLines NewLines(string aText = null) {
-      var _self = this;
       var lLines = new RptLines(null); {
         lLines.Text = aText;
       }
-      _self.Add(lLines);
+      Add(lLines);
       return lLines;
     }
     /// <summary>
@@ -1039,11 +1019,10 @@ namespace GarneBex {
     /// <param name="aText">Initial text of paragraph</param>
     /// <returns>Reference to paragraph element</returns>
     public RptParagraph NewParagraph(string aText = null) {
-      var _self = this;
       var lParagraph = new RptParagraph(null); {
         lParagraph.Text = aText;
       }
-      _self.Add(lParagraph);
+      Add(lParagraph);
       return lParagraph;
     }
     /// <summary>
@@ -1052,12 +1031,11 @@ namespace GarneBex {
     /// <param name="aTitle">Initial title of section</param>
     /// <returns>Reference to section element</returns>
     public RptSection NewSection(string aTitle, int aPageBreak = 0) {
-      var _self = this;
       // Numbers start at 1 and count per group. They restart after Clear, so they are only unique
       // within one group.
       fLastSectionNumber += 1;
       var lSection = new RptSection(aTitle, aPageBreak, fLastSectionNumber);
-      _self.Add(lSection);
+      Add(lSection);
       return lSection;
     }
     /// <summary>
@@ -1066,11 +1044,10 @@ namespace GarneBex {
     /// <param name="aTitle">Initial title of table</param>
     /// <returns>Reference to table element</returns>
     public RptTable NewTable(string aTitle, int aPageBreak = 0) {
-      var _self = this;
       fLastTableNumber += 1;
       // Tables are counted separately from sections, and each new table starts with no columns.
       var lTable = new RptTable(aTitle, 0, aPageBreak, fLastTableNumber);
-      _self.Add(lTable);
+      Add(lTable);
       return lTable;
     }
     #endregion
@@ -1165,8 +1142,7 @@ namespace GarneBex {
     /// <param name="aNumber">Unique ID of section</param>
     public RptSection(string aTitle = null, int aPageBreak = 0, int aNumber = 0) :base(null) {
 
-      var _self = this;
-      _self.Title = aTitle;
+      Title = aTitle;
       fPageBreak = aPageBreak;
       fNumber = aNumber;
     }
@@ -1218,10 +1194,9 @@ namespace GarneBex {
     /// <param name="aNumber">Unique ID of table</param>
     public RptTable(string aTitle = null, int aColCount = 0, int aPageBreak = 0, int aNumber = 0) :base(aTitle, aPageBreak, aNumber) {
 
-      var _self = this;
       // The gap is set before ColCount so it is ready before any row uses it.
       fCellGap = " ";
-      _self.ColCount = aColCount;
+      ColCount = aColCount;
     }
 #region Public methods
     /// <summary>
@@ -1239,11 +1214,10 @@ namespace GarneBex {
     /// </summary>
     /// <returns>Reference to row element</returns>
     public RptRow NewRow() {
-      var _self = this;
       // The row keeps a reference to this table, which it uses for the cell gap and to grow
       // ColCount.
       var lRow = new RptRow(this);
-      _self.Add(lRow);
+      Add(lRow);
       return lRow;
     }
     #endregion
@@ -1344,8 +1318,7 @@ namespace GarneBex {
     /// </summary>
     /// <returns>Reference to cell element</returns>
     public RptCell NewCell() {
-      var _self = this;
-      return _self.NewMultiCell(1);
+      return NewMultiCell(1);
     }
     /// <summary>
     /// Add new cell spanning over a number of consecutive columns
@@ -1353,19 +1326,18 @@ namespace GarneBex {
     /// <param name="aColumns">Number of columns to span</param>
     /// <returns>Reference to cell element</returns>
     public RptCell NewMultiCell(int aColumns) {
-      var _self = this;
       System.Diagnostics.Debug.Assert((aColumns >= 1), "(aColumns >= 1)");
       // A gap text goes before every cell except one at column 0. After skipped columns the gap
       // comes before the first real cell too.
       if(fNextColumn > 0)
-        _self.Wr(fTable.CellGap);
+        Wr(fTable.CellGap);
       var lCell = new RptCell(fTable, fNextColumn, aColumns);
       fNextColumn += aColumns;
       // Columns grow automatically to fit the widest row, and new columns get default numeric
       // names. A row never shrinks the column count.
       if(fTable.ColCount < fNextColumn)
         fTable.ColCount = fNextColumn;
-      _self.Add(lCell);
+      Add(lCell);
       return lCell;
     }
     #endregion
