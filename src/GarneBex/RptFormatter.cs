@@ -99,15 +99,15 @@ namespace GarneBex
 			ListBox_Iter(aBox, aLevel);
 			return lList;
 
-			void ListBox_Iter(FmtBox I_aBox, int I_aLevel)
+			void ListBox_Iter(FmtBox aBox, int aLevel)
 			{
-				BeginBox(I_aBox);
+				BeginBox(aBox);
 				try
 				{
-					var lElement = I_aBox.Element;
-					FmtRectangle lRectangle = I_aBox.Rectangle;
+					var lElement = aBox.Element;
+					FmtRectangle lRectangle = aBox.Rectangle;
 					// Each nesting level adds one ". " to the line's indent.
-					string lIndentStr = Utils.ChString(I_aLevel, ". ");
+					string lIndentStr = Utils.ChString(aLevel, ". ");
 					string lClassName = lElement == null ? "NIL" : lElement.GetType().Name;
 					string lTxt = string.Format(
 
@@ -116,14 +116,13 @@ namespace GarneBex
 
 					lList.Add(lTxt);
 
-					int LI_1;
-					int LS_1 = I_aBox.Count - 1;
-					for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
-						ListBox_Iter(I_aBox[LI_1], I_aLevel + 1);
+					int i;
+					for (i = 0; i < aBox.Count; i++)
+						ListBox_Iter(aBox[i], aLevel + 1);
 				}
 				finally
 				{
-					EndBox(I_aBox);
+					EndBox(aBox);
 				}
 			}
 		}
@@ -228,8 +227,7 @@ namespace GarneBex
 					lTmp = aDimension.Distance;
 					break;
 			}
-			var lTmpRes = Utils.RoundUp(lTmp);
-			return Math.Max(0, lTmpRes);
+			return Math.Max(0, Utils.RoundUp(lTmp));
 		}
 
 
@@ -310,8 +308,7 @@ namespace GarneBex
 			int I;
 			// ToArray lists the stack from the top down, so it is read from the bottom up and the
 			// last match is the innermost enclosing section or table.
-			int L_1 = (lBoxes != null ? lBoxes.Length : 0) - 1;
-			for (I = L_1; I >= 0; I--)
+			for (I = (lBoxes != null ? lBoxes.Length : 0) - 1; I >= 0; I--)
 			{
 				var lElement = lBoxes[I].Element;
 				if (lElement is RptReport)
@@ -416,14 +413,13 @@ namespace GarneBex
 			else
             {
 				aBox.IntLengths.Clear();
-				int LI_1;
-				int LS_1 = aBox.Count - 1;
-				for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
+				int i;
+				for (i = 0; i < aBox.Count; i++)
                 {
 					// A group adds up its children's outer lengths along the primary direction and
 					// takes the largest inner length across.
-					aBox.IntLengths[aBox.PrimaryDirection] = aBox.IntLengths[aBox.PrimaryDirection] + aBox[LI_1].ExtLengths[aBox.PrimaryDirection];
-					aBox.IntLengths[aBox.SecondaryDirection] = Math.Max(aBox.IntLengths[aBox.SecondaryDirection], aBox[LI_1].IntLengths[aBox.SecondaryDirection]);
+					aBox.IntLengths[aBox.PrimaryDirection] = aBox.IntLengths[aBox.PrimaryDirection] + aBox[i].ExtLengths[aBox.PrimaryDirection];
+					aBox.IntLengths[aBox.SecondaryDirection] = Math.Max(aBox.IntLengths[aBox.SecondaryDirection], aBox[i].IntLengths[aBox.SecondaryDirection]);
 				}
 			}
 		}
@@ -487,12 +483,10 @@ namespace GarneBex
 				int lTop = lBox.Top;
 				int lRight = lBox.Right;
 				int lBottom = lBox.Bottom;
-				int LI_1;
-				int LS_1 = aBox.Count - 1;
-				var LV_1 = 1;
-				for (LI_1 = 1; LI_1 <= LS_1; LI_1++)
+				int i;
+				for (i = 1; i < aBox.Count; i++)
                 {
-					lBox = aBox[LI_1];
+					lBox = aBox[i];
 					lLeft = Math.Min(lLeft, lBox.Left);
 					lTop = Math.Min(lTop, lBox.Top);
 					lRight = Math.Max(lRight, lBox.Right);
@@ -500,8 +494,8 @@ namespace GarneBex
 				}
 				// The bounds are inclusive, so one is added. For example, children spanning from 0
 				// to 9 give a length of 10.
-				aBox.IntLengths.Horizontal = lRight - lLeft + LV_1;
-				aBox.IntLengths.Vertical = lBottom - lTop + LV_1;
+				aBox.IntLengths.Horizontal = lRight - lLeft + 1;
+				aBox.IntLengths.Vertical = lBottom - lTop + 1;
 			}
 		}
 
@@ -535,50 +529,48 @@ namespace GarneBex
 		protected void MakeParagraphBox(RptParagraph aRpt, FmtBox aBox)
 		{
 			MakeParagraphBox_Text(aRpt.Text);
-			int LI_1;
-			int LS_1 = aRpt.Count - 1;
-			for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
+			int i;
+			for (i = 0; i < aRpt.Count; i++)
             {
-				if (aRpt[LI_1] is RptFormattedText)
+				if (aRpt[i] is RptFormattedText)
 				{
-					var lBeginFormatBox = new RptBeginFormat((aRpt[LI_1] as RptFormattedText).Format);
+					var lBeginFormatBox = new RptBeginFormat((aRpt[i] as RptFormattedText).Format);
 					MakeParagraphBox_Common(lBeginFormatBox);
-					MakeParagraphBox_Text(aRpt[LI_1].Text);
+					MakeParagraphBox_Text(aRpt[i].Text);
 					var lEndFormatBox = new RptEndFormat(lBeginFormatBox);
 					MakeParagraphBox_Common(lEndFormatBox);
 				}
-				else if (aRpt[LI_1] is RptText && aRpt[LI_1] as RptMacro == null)
-					MakeParagraphBox_Text(aRpt[LI_1].Text);
+				else if (aRpt[i] is RptText && aRpt[i] as RptMacro == null)
+					MakeParagraphBox_Text(aRpt[i].Text);
 				else
-					MakeParagraphBox_Common(aRpt[LI_1]);
+					MakeParagraphBox_Common(aRpt[i]);
 			}
 
 			return;
 
-			void MakeParagraphBox_Common(RptElement I_aRpt)
+			void MakeParagraphBox_Common(RptElement aRpt)
 			{
-                var lBox = MakeBox(I_aRpt);
+                var lBox = MakeBox(aRpt);
                 aBox.Add(lBox);
 			}
 
 
-			void MakeParagraphBox_Text(string I_aText)
+			void MakeParagraphBox_Text(string aText)
 			{
-				var lStrings = Utils.BreakToWords(I_aText);
+				var lStrings = Utils.BreakToWords(aText);
 				if (lStrings == null)
 					return;
 
-				int LI_2;
-				int LS_2 = lStrings.Count - 1;
-				for (LI_2 = 0; LI_2 <= LS_2; LI_2++)
+				int j;
+				for (j = 0; j < lStrings.Count; j++)
                 {
 					// A word break is placed only between words, never before the first word.
-					if (LI_2 > 0)
+					if (j > 0)
                     {
 						var lRptWordBreak = new RptWordBreak(aRpt.IntAlign.Horizontal == RptAlign.Fill);
 						MakeParagraphBox_Common(lRptWordBreak);
 					}
-					var lRptText = new RptText(lStrings[LI_2]);
+					var lRptText = new RptText(lStrings[j]);
 					MakeParagraphBox_Common(lRptText);
 				}
 			}
@@ -598,11 +590,10 @@ namespace GarneBex
 			else if (aRpt is RptGroup)
 			{
 				RptGroup lGroup = aRpt as RptGroup;
-				int LI_1;
-				int LS_1 = lGroup.Count - 1;
-				for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
+				int i;
+				for (i = 0; i < lGroup.Count; i++)
 				{
-					var lBox = MakeBox(lGroup[LI_1]);
+					var lBox = MakeBox(lGroup[i]);
 					result.Add(lBox);
 				}
 			}
@@ -614,10 +605,9 @@ namespace GarneBex
 		/// <param name="aBox">The subject box.</param>
 		protected virtual void UnplaceBox(FmtBox aBox)
 		{
-			int LI_1;
-			int LS_1 = aBox.Count - 1;
-			for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
-				aBox[LI_1].Offset.Clear();
+			int i;
+			for (i = 0; i < aBox.Count; i++)
+				aBox[i].Offset.Clear();
 		}
 
 
@@ -638,13 +628,12 @@ namespace GarneBex
 		protected List<FmtBox> UnFormatParagraph(FmtBox aBox, int aWidth = -1)
 		{
 			var lBoxPool = new List<FmtBox>();
-			int LI_1;
-			int LS_1 = aBox.Count - 1;
-			for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
+			int i;
+			for (i = 0; i < aBox.Count; i++)
 			{
-				if (aBox[LI_1]?.Element is RptParagraphLine)
+				if (aBox[i]?.Element is RptParagraphLine)
 				{
-					var lPLinesSimple = aBox[LI_1].Boxes;
+					var lPLinesSimple = aBox[i].Boxes;
 
 					if (lPLinesSimple != null)
 						lBoxPool.AddRange(lPLinesSimple);
@@ -652,14 +641,11 @@ namespace GarneBex
 					// Each former line becomes a word break in the pool, so words from separate
 					// lines stay spaced when the paragraph is reflowed again. It is a fill break
 					// when the paragraph is justified.
-					var lWBA = new RptWordBreak(aBox.IntAlign.Horizontal == RptAlign.Fill);
-					var lBB = MakeBox(lWBA);
-					lBoxPool.Add(lBB);
+					lBoxPool.Add(MakeBox(new RptWordBreak(aBox.IntAlign.Horizontal == RptAlign.Fill)));
 				}
 				else
 				{
-					var lTmpBox = aBox[LI_1];
-					lBoxPool.Add(lTmpBox);
+					lBoxPool.Add(aBox[i]);
 				}
 			}
 
@@ -687,21 +673,20 @@ namespace GarneBex
 			lBoxes.Clear();
 
 			PostFormatParagraph_Init();
-			int LI_1;
-			int LS_1 = lBoxPool.Count - 1;
-			for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
+			int i;
+			for (i = 0; i < lBoxPool.Count; i++)
 			{
 				
 				// When the next box would exceed the width, the current line is closed and a new
 				// one started. A line always takes at least one box, even if that box alone is
 				// wider than the width.
-				if (PostFormatParagraph_PageEnd(lBoxPool[LI_1].Width))
+				if (PostFormatParagraph_PageEnd(lBoxPool[i].Width))
 				{
 					PostFormatParagraph_HWordBreakFind();
                     PostFormatParagraph_Init();
                 }
                 
-                PostFormatParagraph_LBoxAdd(lBoxPool[LI_1]);
+                PostFormatParagraph_LBoxAdd(lBoxPool[i]);
 			}
 
 			// The last line is aligned to the start, and its fill breaks are cleared. A justified
@@ -717,9 +702,8 @@ namespace GarneBex
 			// The last line still needs its leading and trailing word breaks removed, since the
 			// loop trims only lines that were closed.
 			PostFormatParagraph_HWordBreakFind();
-            LS_1 = aBox.Count - 1;
-			for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
-				FormatBox(aBox[LI_1], aWidth);
+			for (i = 0; i < aBox.Count; i++)
+				FormatBox(aBox[i], aWidth);
 
 
 			void PostFormatParagraph_Init()
@@ -734,10 +718,10 @@ namespace GarneBex
 			}
 
 
-			bool PostFormatParagraph_PageEnd(int I_aBoxWidth)
+			bool PostFormatParagraph_PageEnd(int aBoxWidth)
 			{
 				// A negative width means no limit, and then the paragraph stays on one line.
-				return (aWidth >= 0 && HBoxCount > 0 && ((HBoxWidth + I_aBoxWidth) > aWidth));
+				return (aWidth >= 0 && HBoxCount > 0 && ((HBoxWidth + aBoxWidth) > aWidth));
 			}
 
 
@@ -762,17 +746,16 @@ namespace GarneBex
 					if (lBoxLast?.Element is RptWordBreak)
 					{
 						lHBoxes = HBox.Boxes;
-						int LB = HBox.Count - 1;
-						lHBoxes.RemoveAt(LB);
+						lHBoxes.RemoveAt(HBox.Count - 1);
 					}
 				}
 			}
 
 
-			void PostFormatParagraph_LBoxAdd(FmtBox I_LBoxAdd)
+			void PostFormatParagraph_LBoxAdd(FmtBox aSubBox)
 			{
-				HBox.Add(I_LBoxAdd);
-				HBoxWidth += I_LBoxAdd.Width;
+				HBox.Add(aSubBox);
+				HBoxWidth += aSubBox.Width;
 				HBoxCount = HBoxCount + 1;
 			}
 		}
@@ -806,9 +789,7 @@ namespace GarneBex
 									// are the widest single cell in each column.
 									if (lRptCell.FromColumn == lRptCell.ToColumn)
                                     {
-										int lTmp1 = lColW[lRptCell.FromColumn];
-										int lTmp2 = lCellBox.Width;
-										lColW[lRptCell.FromColumn] = Math.Max(lTmp1, lTmp2);
+										lColW[lRptCell.FromColumn] = Math.Max(lColW[lRptCell.FromColumn], lCellBox.Width);
 									}
 									else
 										lHasCSpans = true;
@@ -839,13 +820,10 @@ namespace GarneBex
 										if (lRptCell.FromColumn < lRptCell.ToColumn)
 										{
 											int lTmp1 = 0;
-											int lTmp2 = lRptCell.ToColumn - 1;
-											int LI_1;
-											for (LI_1 = lRptCell.FromColumn; LI_1 <= lTmp2; LI_1++)
-												lTmp1 += lColW[LI_1];
-											lTmp2 = lColW[lRptCell.ToColumn];
-											int lTmp3 = lCellBox.Width - lTmp1;
-											lColW[lRptCell.ToColumn] = Math.Max(lTmp2, lTmp3);
+											int lCol;
+											for (lCol = lRptCell.FromColumn; lCol < lRptCell.ToColumn; lCol++)
+												lTmp1 += lColW[lCol];
+											lColW[lRptCell.ToColumn] = Math.Max(lColW[lRptCell.ToColumn], lCellBox.Width - lTmp1);
 										}
 									}
 
@@ -853,9 +831,8 @@ namespace GarneBex
 			}
 
 			int lTableWidth = 0;
-			int lTmp = lColW.Length - 1;
 			int I;
-			for (I = 0; I <= lTmp; I++)
+			for (I = 0; I < lColW.Length; I++)
 				lTableWidth += lColW[I];
 
 
@@ -907,16 +884,12 @@ namespace GarneBex
 		{
 			var lFillBoxes = new List<FmtBox>();
 			RptDirection lDir = aBox.PrimaryDirection;
-			int LI_1;
-			int LS_1 = aBox.Count - 1;
-			for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
+			int i;
+			for (i = 0; i < aBox.Count; i++)
             {
-				FmtBox lFillBox;
-
-				if (aBox[LI_1].ExtAlign[lDir] == RptAlign.Fill)
+				if (aBox[i].ExtAlign[lDir] == RptAlign.Fill)
                 {
-					lFillBox = aBox[LI_1];
-					lFillBoxes.Add(lFillBox);
+					lFillBoxes.Add(aBox[i]);
 				}
 			}
 
@@ -930,14 +903,13 @@ namespace GarneBex
 				lExtToInt %= lFillBoxes.Count;
 				if (lCount > 0 || lExtToInt > 0)
 				{
-					int LI_2;
-					int LS_2 = lFillBoxes.Count - 1;
-					for (LI_2 = 0; LI_2 <= LS_2; LI_2++)
+					int j;
+					for (j = 0; j < lFillBoxes.Count; j++)
 					{
 						// With Alternate style, the direction flips on every box that has fill
 						// children. The odd remainder units therefore do not always land on the
 						// same side.
-						int lFillIdx = FillIndex(LI_2, lFillBoxes.Count);
+						int lFillIdx = FillIndex(j, lFillBoxes.Count);
 						var lBox = lFillBoxes[lFillIdx];
 						
 						lBox.ExtLengths[lDir] = lBox.ExtLengths[lDir] + lCount;
@@ -975,35 +947,34 @@ namespace GarneBex
 		protected void JustifyBox(FmtBox aBox)
 		{
 			RptDirection lDir = aBox.SecondaryDirection;
-			int LI_1;
-			int LS_1 = aBox.Count - 1;
-			for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
+			int i;
+			for (i = 0; i < aBox.Count; i++)
             {
-				switch (aBox[LI_1].ExtAlign[lDir])
+				switch (aBox[i].ExtAlign[lDir])
 				{
 					case RptAlign.Fill:
 						{
-							aBox[LI_1].Offset[lDir] = 0;
+							aBox[i].Offset[lDir] = 0;
 							// Fill across the secondary direction stretches the child to the
 							// parent's full cross length.
-							aBox[LI_1].ExtLengths[lDir] = aBox.ExtLengths[lDir];
+							aBox[i].ExtLengths[lDir] = aBox.ExtLengths[lDir];
 						}
 						break;
 					case RptAlign.First:
 						{
-							aBox[LI_1].Offset[lDir] = 0;
+							aBox[i].Offset[lDir] = 0;
 						}
 						break;
 					case RptAlign.Middle:
 						{
 							// Centering divides with integer division, so an odd difference leaves
 							// the extra unit after the child.
-							aBox[LI_1].Offset[lDir] = (aBox.ExtLengths[lDir] - aBox[LI_1].ExtLengths[lDir]) / 2;
+							aBox[i].Offset[lDir] = (aBox.ExtLengths[lDir] - aBox[i].ExtLengths[lDir]) / 2;
 						}
 						break;
 					case RptAlign.Last:
 						{
-							aBox[LI_1].Offset[lDir] = (aBox.ExtLengths[lDir] - aBox[LI_1].ExtLengths[lDir]);
+							aBox[i].Offset[lDir] = (aBox.ExtLengths[lDir] - aBox[i].ExtLengths[lDir]);
 						}
 						break;
 				}
@@ -1021,17 +992,16 @@ namespace GarneBex
 			FmtLengths lFromPlace = aBox.IntOffset.Copy();
 			RptDirection lDirPrimary = aBox.PrimaryDirection;
 			RptDirection lDirSecondary = aBox.SecondaryDirection;
-			int LI_1;
-			int LS_1 = aBox.Count - 1;
-			for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
+			int i;
+			for (i = 0; i < aBox.Count; i++)
             {
 				//NOTE: Component placing taken into account is relative.
-				aBox[LI_1].Offset[lDirPrimary] = lFromPlace[lDirPrimary];
+				aBox[i].Offset[lDirPrimary] = lFromPlace[lDirPrimary];
 				// Children are stacked one after another along the primary direction, starting
 				// from the inner offset. The cross offset is added to whatever Justify has set.
-				lFromPlace[lDirPrimary] = lFromPlace[lDirPrimary] + aBox[LI_1].ExtLengths[lDirPrimary];
+				lFromPlace[lDirPrimary] = lFromPlace[lDirPrimary] + aBox[i].ExtLengths[lDirPrimary];
 
-				aBox[LI_1].Offset[lDirSecondary] = aBox[LI_1].Offset[lDirSecondary] + lFromPlace[lDirSecondary];
+				aBox[i].Offset[lDirSecondary] = aBox[i].Offset[lDirSecondary] + lFromPlace[lDirSecondary];
 			}
 		}
 
@@ -1067,12 +1037,11 @@ namespace GarneBex
 				UnplaceBox(aBox);
 
                 PreFormatBox(aBox, aWidth);
-                int LI_1;
-                int LS_1 = aBox.Count - 1;
+                int i;
                 // Children are formatted first, bottom-up. Post-formatting and measuring depend on
                 // the children's final sizes.
-                for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
-                    FormatBox(aBox[LI_1], aWidth);
+                for (i = 0; i < aBox.Count; i++)
+                    FormatBox(aBox[i], aWidth);
                 // For paragraphs, this regroups the words into line boxes and formats those lines.
                 // It must come before measuring, because the children change.
                 PostFormatBox(aBox, aWidth);
@@ -1125,10 +1094,9 @@ namespace GarneBex
 		protected void PlaceTo(FmtBox aBox, FmtLengths aAbsOffset)
 		{
 			aBox.Offset = aAbsOffset.Copy();
-			int LI_1;
-			int LS_1 = aBox.Count - 1;
-			for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
-				PlaceTo(aBox[LI_1], FmtLengths.AddLengths(aAbsOffset, aBox[LI_1].Offset));
+			int i;
+			for (i = 0; i < aBox.Count; i++)
+				PlaceTo(aBox[i], FmtLengths.AddLengths(aAbsOffset, aBox[i].Offset));
 		}
 
 
@@ -1283,10 +1251,9 @@ namespace GarneBex
 				// and children 30 and 40 high, the page needs 70 free, or the box starts on a new
 				// page.
 				int lHeight = 0;
-				int LI_1;
-				int LS_1 = aBox.PageBreak - 1;
-				for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
-					lHeight += aBox[LI_1].Height;
+				int i;
+				for (i = 0; i < aBox.PageBreak; i++)
+					lHeight += aBox[i].Height;
 				if(!IsFree(lHeight))
 					NewPage();
 			}
@@ -1320,10 +1287,9 @@ namespace GarneBex
 				// paginated on its own, and each child may start a new page.
 				if (!lCanPaginate && lBreak)
 				{
-					int LI_1;
-					int LS_1 = aBox.Count - 1;
-					for (LI_1 = 0; LI_1 <= LS_1; LI_1++)
-						PaginateBox(aBox[LI_1]);
+					int i;
+					for (i = 0; i < aBox.Count; i++)
+						PaginateBox(aBox[i]);
 					// This counts the split group itself, so NewPage sees the page as non-empty
 					// after its children were placed.
 					ffPageBoxesCount++;
