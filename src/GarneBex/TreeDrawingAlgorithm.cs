@@ -246,7 +246,7 @@ public class TreeDrawingAlgorithm {
     fLevelFirst = new TreeDrawNode[fLevels];
     fLevelLast = new TreeDrawNode[fLevels];
     for (
-      Int32 i = 0, stop__1 = (fLevels - 1); i <= stop__1; i++
+      Int32 i = 0; i < fLevels; i++
     ) {
       fLevelFirst[i] = null;
       fLevelLast[i] = null;
@@ -410,7 +410,7 @@ public class TreeDrawingAlgorithm {
       // Sums XMod up the same number of ancestors on both sides so the two positions are compared
       // in a common frame.
       for (
-        Int32 i = 1, stop = Offset; i <= stop; i++
+        Int32 i = 1; i <= Offset; i++
       ) {
         FirstAncestor = FirstAncestor.Parent;
         CurrAncestor = CurrAncestor.Parent;
@@ -729,7 +729,7 @@ public class TreeDrawingAlgorithm {
     PlaceWLK(fRoot);
     fLeft = 0;
     Align(fRoot, 0);
-    if (fLeft < (double)0) {
+    if (fLeft < 0) {
       Shift(fRoot, -fLeft);
       fWidth -= fLeft;
     }
@@ -760,7 +760,7 @@ public class TreeDrawingAlgorithm {
     Double Y = Above;
       PlaceLev(Y, 0);
     for (
-      Int32 i = 1, stop__1 = (fLevelFirst == null ? 0 : fLevelFirst.Count()) - 1; i <= stop__1; i++
+      Int32 i = 1; i < (fLevelFirst == null ? 0 : fLevelFirst.Count()); i++
     ) {
       Double PreviousBelow = Below;
       LevelSize(i, out Above, out Below);
@@ -811,10 +811,8 @@ public class TreeDrawingAlgorithm {
     for (TreeDrawNode Node = fLevelFirst[aLev]; Node != null; 
         Node = Node.RightNode
     ) {
-      Double Temp = Node.Above;
-      aAbove = Math.Max(aAbove, Temp);
-      Temp = Node.Below;
-      aBelow = Math.Max(aBelow, Temp);
+      aAbove = Math.Max(aAbove, Node.Above);
+      aBelow = Math.Max(aBelow, Node.Below);
     }
   }//LevelSize
   

@@ -105,10 +105,8 @@ public class TreeDrawingAlgorithmQP : TreeDrawingAlgorithm {
   ) {
     Double X;
     X = aNode.Idx >= 0 ? aState.x[aNode.Idx] : 0;
-    Double TestVal = X - aNode.Before;
-    LBound = Math.Min(LBound, TestVal);
-    TestVal = X + aNode.After;
-    RBound = Math.Max(RBound, TestVal);
+    LBound = Math.Min(LBound, X - aNode.Before);
+    RBound = Math.Max(RBound, X + aNode.After);
     for (
       TreeDrawNode Child = aNode.FirstChild; Child != null; 
         Child = Child.NextChild
