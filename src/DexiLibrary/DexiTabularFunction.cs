@@ -79,10 +79,8 @@ namespace DexiLibrary
 		protected int GetEntCount()
 		{
 			int a;
-			int iTmpVar1;
 			a = 0;
-			iTmpVar1 = (Count - 1);
-			for (int i = 0; i <= iTmpVar1; i++)
+			for (int i = 0; i < Count; i++)
 				if (get_RuleEntered(i))
 					a++;
 			return a;
@@ -92,10 +90,8 @@ namespace DexiLibrary
 		protected int GetDefCount()
 		{
 			int a;
-			int iTmpVar1;
 			a = 0;
-			iTmpVar1 = (Count - 1);
-			for (int i = 0; i <= iTmpVar1; i++)
+			for (int i = 0; i < Count; i++)
 				if (get_RuleDefined(i))
 					a++;
 			return a;
@@ -105,10 +101,8 @@ namespace DexiLibrary
 		protected int GetEntDefCount()
 		{
 			int a;
-			int iTmpVar1;
 			a = 0;
-			iTmpVar1 = (Count - 1);
-			for (int i = 0; i <= iTmpVar1; i++)
+			for (int i = 0; i < Count; i++)
 				if (get_RuleEnteredDefined(i))
 					a++;
 			return a;
@@ -116,10 +110,8 @@ namespace DexiLibrary
 		protected override int GetClassCount(int aClass)
 		{
 			int a;
-			int iTmpVar1;
 			a = 0;
-			iTmpVar1 = (Count - 1);
-			for (int i = 0; i <= iTmpVar1; i++)
+			for (int i = 0; i < Count; i++)
 				if ((fRules[i].IsDefined) && ((get_RuleValLow(i) <= aClass) && (aClass <= get_RuleValHigh(i))))
 					a++;
 			return a;
@@ -291,26 +283,20 @@ namespace DexiLibrary
 		protected override double GetDetermined()
 		{
 			int a;
-			int iTmpVar1;
 			int i;
-			int iTmpVar2;
 			double aValue;
-			double iTmpVar3;
 			double result = 0.0;
 			if (Count <= 0)
 				return result;
 			a = (OutValCount - 1);
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			{
 				if (get_RuleDefined(i))
 				{
-					iTmpVar2 = (get_RuleValHigh(i) - get_RuleValLow(i));
-					iTmpVar3 = System.Math.Abs(iTmpVar2);
+					aValue = System.Math.Abs(get_RuleValHigh(i) - get_RuleValLow(i));
 				}
 				else
-					iTmpVar3 = 0.0;
-				aValue = iTmpVar3;
+					aValue = 0.0;
 				result = (result + (1 - (aValue / a)));
 			}
 			result = (result / Count);
@@ -336,9 +322,7 @@ namespace DexiLibrary
 		{
 			int result = 0;
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = 0;
-			for (i = (a1.ArgCount - 1); i >= iTmpVar1; i--)
+			for (i = (a1.ArgCount - 1); i >= 0; i--)
 			if (a1[i] > a2[i])
 				return 1;
 			else if (a1[i] < a2[i])
@@ -350,9 +334,7 @@ namespace DexiLibrary
 		{
 			int result = 0;
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (a1.ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < a1.ArgCount; i++)
 			if (a1[i] > a2[i])
 				return 1;
 			else if (a1[i] < a2[i])
@@ -374,9 +356,7 @@ namespace DexiLibrary
 				return result;
 			rule = fRules[aRule].Text;
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (aProj.Length - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < aProj.Length; i++)
 				if ((aProj[i] >= '0') && (aProj[i] != rule[i]))
 					return result;
 			result = true;
@@ -389,12 +369,10 @@ namespace DexiLibrary
 		protected bool RuleMatch(int aRule, int[] aMatch)
 		{
 			bool result = false;
-			if ((aMatch == null ? 0 : (aMatch as Array).Length) != ArgCount)
+			if ((aMatch == null ? 0 : aMatch.Length) != ArgCount)
 				return result;
-			int iTmpVar1;
 			int i;
-			iTmpVar1 = ((aMatch == null ? 0 : (aMatch as Array).Length) - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (aMatch == null ? 0 : aMatch.Length); i++)
 			if ((aMatch[i] >= 0) && (this[i, aRule] != aMatch[i]))
 				return result;
 			result = true;
@@ -410,10 +388,8 @@ namespace DexiLibrary
 			bool result = ((this[lArg1, lRule1] == this[lArg2, lRule2]) && (this[lArg2, lRule1] == this[lArg1, lRule2]));
 			if (!result)
 				return result;
-			int iTmpVar1;
 			int i;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 				if ((i != lArg1) && (i != lArg2) && (this[i, lRule1] != this[i, lRule2]))
 					return false;
 			return result;
@@ -472,13 +448,10 @@ namespace DexiLibrary
 		public override bool UsesDexiLibraryFeatures()
 		{
 			bool result = false;
-			int iTmpVar1;
-			iTmpVar1 = (ArgCount - 1);
-			for (int i = 0; i <= iTmpVar1; i++)
+			for (int i = 0; i < ArgCount; i++)
 			if ((Attribute?[i]?.Scale?.Count ?? 0) < 2)
 				return true;
-			iTmpVar1 = (Count - 1);
-			for (int i = 0; i <= iTmpVar1; i++)
+			for (int i = 0; i < Count; i++)
 			{
 				DexiValue irec = get_RuleValue(i);
 				if ((!DexiValue.MetaClass.Instance.ValueIsDefined(irec)) || (!irec.HasIntInterval))
@@ -523,9 +496,7 @@ namespace DexiLibrary
 		public void ClearValues()
 		{
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 				ClearValue(i);
 		}
 
@@ -536,9 +507,7 @@ namespace DexiLibrary
 		public void ClearNonEnteredValues()
 		{
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 				if (!get_RuleEntered(i))
 					ClearValue(i);
 		}
@@ -609,10 +578,8 @@ namespace DexiLibrary
 			bool result;
 			if ((fAttribute?.Scale != null) && ((OutValCount >= 2) && fAttribute.Scale.IsOrdered && ((fAttribute.InpCount >= 2) && (fAttribute.SpaceSize > 0))))
 			{
-				int iTmpVar1;
 				result = true;
-				iTmpVar1 = (ArgCount - 1);
-				for (int i = 0; i <= iTmpVar1; i++)
+				for (int i = 0; i < ArgCount; i++)
 				{
 					DexiAttribute alAttr = fAttribute[i];
 					if (alAttr?.Scale != null)
@@ -648,28 +615,22 @@ namespace DexiLibrary
 				return;
 			}
 			int i;
-			int iTmpVar1;
 			int iLow;
-			int iTmpVar2;
 			int j;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if (!get_RuleEntered(i) && get_RuleDefined(i))
 			{
 				iLow = 0;
 				int iHigh = OutValCount - 1;
-				iTmpVar2 = (Count - 1);
-				for (j = 0; j <= iTmpVar2; j++)
+				for (j = 0; j < Count; j++)
 				if (get_RuleEnteredDefined(j))
 					switch (CompareRules(j, i))
 					{
 						case GarneBex.PrefCompare.Lower:
-							int iTmpVar3 = get_RuleValLow(j);
-							iLow = System.Math.Max(iLow, iTmpVar3);
+							iLow = System.Math.Max(iLow, get_RuleValLow(j));
 							break;
 						case GarneBex.PrefCompare.Greater:
-							int iTmpVar4 = get_RuleValHigh(j);
-							iHigh = System.Math.Min(iHigh, iTmpVar4);
+							iHigh = System.Math.Min(iHigh, get_RuleValHigh(j));
 							break;
 					}
 				// If entered rules give contradictory bounds, the rule is left unchanged rather
@@ -681,11 +642,9 @@ namespace DexiLibrary
 		public void UpdateWeightedRounded()
 		{
 			int i;
-			int iTmpVar1;
 			if (!fUseWeights)
 				return;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if (!get_RuleEnteredDefined(i))
 				set_RuleVal(i, WeightedRounded(i));
 		}
@@ -697,15 +656,13 @@ namespace DexiLibrary
 		public void UpdateWeightedRounded(bool aExistingBounds)
 		{
 			int i;
-			int iTmpVar1;
 			int iUpper;
 			int iMax;
 			int iMin;
 			int iLower;
 			if (!fUseWeights)
 				return;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if (!get_RuleEnteredDefined(i))
 			{
 				if (aExistingBounds)
@@ -796,12 +753,10 @@ namespace DexiLibrary
 		{
 			GarneBex.PrefCompare result = GarneBex.PrefCompare.Equal;
 			int i;
-			int iTmpVar1;
 			DexiOrder iOrder;
 			int val1;
 			int val2;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 			{
 				iOrder = Attribute[i].Scale.Order;
 				val1 = this[i, aRule1];
@@ -851,13 +806,11 @@ namespace DexiLibrary
 			DexiScale scale;
 			DexiOrder iOrder;
 			int i;
-			int iTmpVar1;
 			scale = Attribute?[aArg]?.Scale;
 			if (scale == null)
 				return result;
 			iOrder = scale.Order;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 			if ((i != aArg) && (this[i, aRule1] != this[i, aRule2]))
 				return result;
 			result = (this[aArg, aRule1] != this[aArg, aRule2]) ? ((iOrder != DexiOrder.None) ? ((this[aArg, aRule1] <= this[aArg, aRule2]) ? GarneBex.PrefCompare.Lower : GarneBex.PrefCompare.Greater) : GarneBex.PrefCompare.No) : GarneBex.PrefCompare.Equal;
@@ -903,11 +856,9 @@ namespace DexiLibrary
 		{
 			bool result = true;
 			int i;
-			int iTmpVar1;
 			if (Attribute.Scale.Order == DexiOrder.None)
 				return result;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if ((get_RuleEnteredDefined(i) == true) && (!RuleIsConsistentWith(aRule, i)))
 				return false;
 			return result;
@@ -916,11 +867,9 @@ namespace DexiLibrary
 		{
 			bool result = true;
 			int i;
-			int iTmpVar1;
 			if (Attribute.Scale.Order == DexiOrder.None)
 				return result;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if ((get_RuleEnteredDefined(i) == true) && (!RuleIsConsistent(i)))
 				return false;
 			return result;
@@ -942,17 +891,14 @@ namespace DexiLibrary
 		{
 			bool[] iMarks = new bool[Count];
 			int i;
-			int iTmpVar1;
 			int j;
 			int result;
 			if (Attribute.Scale.Order == DexiOrder.None)
 				return new int[0];
-			iTmpVar1 = (iMarks == null ? 0 : (iMarks as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (iMarks == null ? 0 : iMarks.Length); i++)
 				iMarks[i] = false;
 			result = 0;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if ((get_RuleEnteredDefined(i)) && ((aRule != i) && (!RuleIsConsistentWith(aRule, i))))
 			{
 				result++;
@@ -962,8 +908,7 @@ namespace DexiLibrary
 				return new int[0];
 			int[] iInc = Utils.NewIntArray(result, 0);
 			j = 0;
-			iTmpVar1 = (iMarks == null ? 0 : (iMarks as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (iMarks == null ? 0 : iMarks.Length); i++)
 				if (iMarks[i])
 				{
 					iInc[j] = i;
@@ -974,12 +919,10 @@ namespace DexiLibrary
 		public int CountInconsistentRules()
 		{
 			int i;
-			int iTmpVar1;
 			int result = 0;
 			if (Attribute.Scale.Order == DexiOrder.None)
 				return result;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if ((get_RuleEnteredDefined(i)) && (!RuleIsConsistent(i)))
 				result++;
 			return result;
@@ -993,36 +936,28 @@ namespace DexiLibrary
 			bool result = false;
 			ActualOrderState m = new ActualOrderState { Owner = this };
 			int i, j;
-			int iTmpVar1;
-			int iTmpVar2;
-			GarneBex.PrefCompare iTmpVar3;
 
 			m.ActOrder = new ActualScaleOrder[ArgCount];
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 			{
 				m.ActOrder[i] = ArgActualOrder(i);
 				if (m.ActOrder[i] == ActualScaleOrder.None)
 					return result;
 			}
 			result = true;
-			iTmpVar1 = (Count - 2);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count - 1; i++)
 			if (get_RuleEnteredDefined(i))
 			{
-				iTmpVar2 = (Count - 1);
-				for (j = (i + 1); j <= iTmpVar2; j++)
+				for (j = (i + 1); j < Count; j++)
 				if (get_RuleEnteredDefined(j))
 				{
-					iTmpVar3 = CompareRulesByActualOrder(ref m, j, i);
-					switch (iTmpVar3)
+					switch (CompareRulesByActualOrder(ref m, j, i))
 					{
 						case GarneBex.PrefCompare.No:
 						case GarneBex.PrefCompare.Equal:
 							break;
 						case GarneBex.PrefCompare.Lower:
-							iTmpVar3 = CompareRuleValues(j, i);
-							switch (iTmpVar3)
+							switch (CompareRuleValues(j, i))
 							{
 								case GarneBex.PrefCompare.Equal:
 								case GarneBex.PrefCompare.Lower:
@@ -1033,8 +968,7 @@ namespace DexiLibrary
 							};
 							break;
 						case GarneBex.PrefCompare.Greater:
-							iTmpVar3 = CompareRuleValues(j, i);
-							switch (iTmpVar3)
+							switch (CompareRuleValues(j, i))
 							{
 								case GarneBex.PrefCompare.Equal:
 								case GarneBex.PrefCompare.Greater:
@@ -1057,12 +991,10 @@ namespace DexiLibrary
 		{
 			GarneBex.PrefCompare result = GarneBex.PrefCompare.Equal;
 			int i;
-			int iTmpVar1;
 			ActualScaleOrder aOrder;
 			int v1;
 			int v2;
-			iTmpVar1 = (m.Owner.ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < m.Owner.ArgCount; i++)
 			{
 				aOrder = m.ActOrder[i];
 				v1 = m.Owner[i, aRule1];
@@ -1100,13 +1032,9 @@ namespace DexiLibrary
 			if (aArg1 == aArg2)
 				return result;
 			int i, j;
-			int iTmpVar1;
-			int iTmpVar2;
-			iTmpVar1 = (Count - 2);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count - 1; i++)
 			{
-				iTmpVar2 = (Count - 1);
-				for (j = (i + 1); j <= iTmpVar2; j++)
+				for (j = (i + 1); j < Count; j++)
 				if ((SymComparable(aArg1, aArg2, i, j)) && (CompareRuleValues(i, j) != GarneBex.PrefCompare.Equal))
 					return false;
 			}
@@ -1116,9 +1044,7 @@ namespace DexiLibrary
 		{
 			bool result = true;
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 			if ((aArg != i) && (!ArgIsSymmetricWith(aArg, i)))
 				return false;
 			return result;
@@ -1132,12 +1058,10 @@ namespace DexiLibrary
 		{
 			int aValue;
 			int i;
-			int iTmpVar1;
 			if (ArgCount <= 1)
 				return 1;
 			aValue = 0;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 			if ((aArg != i) && (ArgIsSymmetricWith(aArg, i)))
 				aValue++;
 			return (double)aValue / (ArgCount - 1);
@@ -1146,9 +1070,7 @@ namespace DexiLibrary
 		{
 			bool result = true;
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 				if (!ArgIsSymmetric(i))
 					return false;
 			return result;
@@ -1157,15 +1079,11 @@ namespace DexiLibrary
 		{
 			List<GarneBex.IntPair> result = new List<GarneBex.IntPair>();
 			int i, j;
-			int iTmpVar1;
-			int iTmpVar2;
 			if (aArg1 == aArg2)
 				return result;
-			iTmpVar1 = (Count - 2);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count - 1; i++)
 			{
-				iTmpVar2 = (Count - 1);
-				for (j = (i + 1); j <= iTmpVar2; j++)
+				for (j = (i + 1); j < Count; j++)
 				if ((SymComparable(aArg1, aArg2, i, j)) && (CompareRuleValues(i, j) != GarneBex.PrefCompare.Equal))
 				{
 					GarneBex.IntPair jRec = new GarneBex.IntPair(i, j);
@@ -1183,16 +1101,12 @@ namespace DexiLibrary
 		{
 			List<GarneBex.IntPair> result = new List<GarneBex.IntPair>();
 			int i, j;
-			int iTmpVar1;
-			int iTmpVar2;
 			if (aArg1 == aArg2)
 				return result;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if (get_RuleEnteredDefined(i))
 			{
-				iTmpVar2 = (Count - 1);
-				for (j = 0; j <= iTmpVar2; j++)
+				for (j = 0; j < Count; j++)
 				if (((i != j) && (!get_RuleEntered(j)) && (get_RuleDefined(j))) && (SymComparable(aArg1, aArg2, i, j)))
 				{
 					int iI1 = get_RuleValLow(i);
@@ -1248,14 +1162,10 @@ namespace DexiLibrary
 		{
 			ActualScaleOrder result = ActualScaleOrder.Constant;
 			int i, j;
-			int iTmpVar1;
-			int iTmpVar2;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if (get_RuleEnteredDefined(i))
 			{
-				iTmpVar2 = (Count - 1);
-				for (j = 0; j <= iTmpVar2; j++)
+				for (j = 0; j < Count; j++)
 				if ((i != j) && (get_RuleEnteredDefined(j)) && (CompareArgValues(aArg, j, i) == GarneBex.PrefCompare.Greater))
 					switch (CompareRuleValues(j, i))
 					{
@@ -1299,13 +1209,9 @@ namespace DexiLibrary
 		{
 			bool result = false;
 			int i, j;
-			int iTmpVar1;
-			int iTmpVar2;
-			iTmpVar1 = (Count - 2);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count - 1; i++)
 			{
-				iTmpVar2 = (Count - 1);
-				for (j = (i + 1); j <= iTmpVar2; j++)
+				for (j = (i + 1); j < Count; j++)
 					if (OtherArgsEqual(aArg, i, j) && (CompareRuleValues(j, i) != GarneBex.PrefCompare.Equal))
 						return true;
 			}
@@ -1315,13 +1221,9 @@ namespace DexiLibrary
 		{
 			bool result = true;
 			int i, j;
-			int iTmpVar1;
-			int iTmpVar2;
-			iTmpVar1 = (Count - 2);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count - 1; i++)
 			{
-				iTmpVar2 = (Count - 1);
-				for (j = (i + 1); j <= iTmpVar2; j++)
+				for (j = (i + 1); j < Count; j++)
 					if ((this[aArg, i] == aVal1) && (this[aArg, j] == aVal2) && OtherArgsEqual(aArg, i, j) && (CompareRuleValues(j, i) != GarneBex.PrefCompare.Equal))
 						return false;
 			}
@@ -1371,10 +1273,8 @@ namespace DexiLibrary
 			double[] Y;
 			double[] SolX;
 			int i;
-			int iTmpVar1;
 			L = new double[ArgCount + 1][];
-			iTmpVar1 = (L == null ? 0 : (L as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (L == null ? 0 : L.Length); i++)
 				L[i] = Utils.NewFltArray(ArgCount + 1, 0.0);
 			Y = Utils.NewFltArray(ArgCount + 1, 0.0);
 			SolX = Utils.NewFltArray(ArgCount + 1, 0.0);
@@ -1385,13 +1285,11 @@ namespace DexiLibrary
 				fActualWeights = Utils.NewFltArray(ArgCount, 0.0);
 				fNormActualWeights = Utils.NewFltArray(ArgCount, 0.0);
 				fWeightFactors = Utils.NewFltArray(ArgCount + 1, 0.0);
-				int iTmpVar2 = (SolX == null ? 0 : (SolX as Array).Length) - 1;
-				for (i = 0; i <= iTmpVar2; i++)
+				for (i = 0; i < (SolX == null ? 0 : SolX.Length); i++)
 					WeightFactors[i] = SolX[i];
 				// The last solution element is the intercept, so it is left out of the
 				// per-argument weights.
-				iTmpVar1 = (SolX == null ? 0 : (SolX as Array).Length) - 1 - 1;
-				for (i = 0; i <= iTmpVar1; i++)
+				for (i = 0; i < (SolX == null ? 0 : SolX.Length) - 1; i++)
 				{
 					ActualWeights[i] = System.Math.Abs(SolX[i]);
 					try
@@ -1410,20 +1308,16 @@ namespace DexiLibrary
 				Values.NormSum(ref fNormActualWeights, 100.0);
 				return;
 			}
-			iTmpVar1 = (ActualWeights == null ? 0 : (ActualWeights as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (ActualWeights == null ? 0 : ActualWeights.Length); i++)
 				ActualWeights[i] = 0.0;
-			iTmpVar1 = (NormActualWeights == null ? 0 : (NormActualWeights as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (NormActualWeights == null ? 0 : NormActualWeights.Length); i++)
 				NormActualWeights[i] = 0.0;
 		}
 		private static void ForwardSubstitution(ref WeightCalcState m, ref double[][] L, ref double[] y, ref double[] b)
 		{
 			int i, j;
-			int iTmpVar1;
 			double sum;
-			iTmpVar1 = System.Math.Min((y == null ? 0 : (y as Array).Length) - 1, (b == null ? 0 : (b as Array).Length) - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i <= System.Math.Min((y == null ? 0 : y.Length) - 1, (b == null ? 0 : b.Length) - 1); i++)
 			{
 				sum = 0.0;
 				for (j = 0; j <= i - 1; j++)
@@ -1438,7 +1332,7 @@ namespace DexiLibrary
 			int i, j;
 			int iTmpVar1;
 			double sum;
-			iTmpVar1 = System.Math.Min((x == null ? 0 : (x as Array).Length) - 1, (y == null ? 0 : (y as Array).Length) - 1);
+			iTmpVar1 = System.Math.Min((x == null ? 0 : x.Length) - 1, (y == null ? 0 : y.Length) - 1);
 			for (i = iTmpVar1; i >= 0; i--)
 			{
 				sum = 0.0;
@@ -1459,7 +1353,7 @@ namespace DexiLibrary
 			double[] y;
 			int i, j, k;
 			double sum;
-			n = System.Math.Min((x == null ? 0 : (x as Array).Length) - 1, (b == null ? 0 : (b as Array).Length) - 1);
+			n = System.Math.Min((x == null ? 0 : x.Length) - 1, (b == null ? 0 : b.Length) - 1);
 			U = new double[n + 1][];
 			for (i = 0; i <= n; i++)
 				U[i] = Utils.NewFltArray(n + 1, 0.0);
@@ -1497,25 +1391,20 @@ namespace DexiLibrary
 		private static void FillNormalMatrix(ref WeightCalcState m, ref double[][] M)
 		{
 			int i, j, r;
-			int iTmpVar1;
-			int iTmpVar2;
 			double sum;
-			iTmpVar1 = (m.Owner.ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
-				for (j = i; j <= iTmpVar1; j++)
+			for (i = 0; i < m.Owner.ArgCount; i++)
+				for (j = i; j < m.Owner.ArgCount; j++)
 				{
 					sum = 0.0;
-					iTmpVar2 = (m.Owner.Count - 1);
-					for (r = 0; r <= iTmpVar2; r++)
+					for (r = 0; r < m.Owner.Count; r++)
 						if (m.Owner.get_RuleDefined(r) && (m.aAll ? true : m.Owner.get_RuleEntered(r)))
 							sum = sum + m.Owner[i, r] * m.Owner[j, r];
 					M[i][j] = sum;
 				}
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < m.Owner.ArgCount; i++)
 			{
 				sum = 0.0;
-				iTmpVar2 = (m.Owner.Count - 1);
-				for (r = 0; r <= iTmpVar2; r++)
+				for (r = 0; r < m.Owner.Count; r++)
 					if (m.Owner.get_RuleDefined(r) && (m.aAll ? true : m.Owner.get_RuleEntered(r)))
 						sum = sum + m.Owner[i, r];
 				M[i][m.Owner.ArgCount] = sum;
@@ -1531,25 +1420,20 @@ namespace DexiLibrary
 		private static void FillRightSide(ref WeightCalcState m, ref double[] x)
 		{
 			int i, r;
-			int iTmpVar1;
-			int iTmpVar2;
 			double sum;
-			iTmpVar1 = (x == null ? 0 : (x as Array).Length) - 1 - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (x == null ? 0 : x.Length) - 1; i++)
 			{
 				sum = 0.0;
-				iTmpVar2 = (m.Owner.Count - 1);
-				for (r = 0; r <= iTmpVar2; r++)
+				for (r = 0; r < m.Owner.Count; r++)
 					if ((m.aAll ? true : m.Owner.get_RuleEntered(r)) && m.Owner.get_RuleDefined(r))
 						sum = sum + m.Owner.get_RuleValue(r).AsFloat * m.Owner[i, r];
 				x[i] = sum;
 			}
 			sum = 0.0;
-			iTmpVar2 = (m.Owner.Count - 1);
-			for (r = 0; r <= iTmpVar2; r++)
+			for (r = 0; r < m.Owner.Count; r++)
 				if ((m.aAll ? true : m.Owner.get_RuleEntered(r)) && m.Owner.get_RuleDefined(r))
 					sum = sum + m.Owner.get_RuleValue(r).AsFloat;
-			x[(x == null ? 0 : (x as Array).Length) - 1] = sum;
+			x[(x == null ? 0 : x.Length) - 1] = sum;
 		}
 		/// <summary>
 		/// Fits value ≈ K·x + N by simple linear regression. Here x = Σ RequiredWeights[j]·arg[j]
@@ -1565,8 +1449,6 @@ namespace DexiLibrary
 			double SumY;
 			double SumXY;
 			int i;
-			int iTmpVar1;
-			bool iTmpVar2;
 			int j;
 			double Nt;
 			double Yt;
@@ -1574,7 +1456,7 @@ namespace DexiLibrary
 			{
 				// RequiredWeights must have one entry per argument. If it does not, it is rebuilt
 				// as equal weights summing to 100.
-				if ((RequiredWeights == null ? 0 : (RequiredWeights as Array).Length) != ArgCount)
+				if ((RequiredWeights == null ? 0 : RequiredWeights.Length) != ArgCount)
 				{
 					fRequiredWeights = Utils.NewFltArray(ArgCount, 1.0);
 					Values.NormSum(ref fRequiredWeights, 100.0);
@@ -1590,15 +1472,12 @@ namespace DexiLibrary
 				SumX2 = 0.0;
 				SumY = 0.0;
 				SumXY = 0.0;
-				iTmpVar1 = (Count - 1);
-				for (i = 0; i <= iTmpVar1; i++)
+				for (i = 0; i < Count; i++)
 				{
-					iTmpVar2 = aAll ? true : get_RuleEntered(i);
-					if (iTmpVar2 && (get_RuleDefined(i)))
+					if ((aAll ? true : get_RuleEntered(i)) && (get_RuleDefined(i)))
 					{
 						Nt = 0.0;
-						int iTmpVar3 = (ArgCount - 1);
-						for (j = 0; j <= iTmpVar3; j++)
+						for (j = 0; j < ArgCount; j++)
 							Nt = (Nt + RequiredWeights[j] * this[j, i]);
 						// An interval value is represented by its midpoint. For example, [1,3]
 						// contributes 2.0.
@@ -1628,9 +1507,7 @@ namespace DexiLibrary
 		{
 			double result = 0.0;
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 				result = (result + RequiredWeights[i] * this[i, aRule]);
 			result = fFunctK * result + fFunctN;
 			return result;
@@ -1641,31 +1518,16 @@ namespace DexiLibrary
 		/// </summary>
 		public int WeightedRounded(int aRule)
 		{
-			long iVTmp;
 			long result;
 			if (Rounding == 0)
 			{
-				iVTmp = RemObjects.Elements.RTL.Math.Round(WeightedRequired(aRule));
-				long iTmpVar1;
-				long iTmpVar2;
-				long iTmpVar3;
-				iTmpVar3 = System.Math.Max(0, iVTmp);
-				iTmpVar1 = OutValCount - 1;
-				iTmpVar2 = System.Math.Min(iTmpVar3, iTmpVar1);
-				result = iTmpVar2;
+				result = System.Math.Min(System.Math.Max(0, RemObjects.Elements.RTL.Math.Round(WeightedRequired(aRule))), OutValCount - 1);
 			}
 			else
 			{
 				// A nonzero Rounding adds a tiny bias of its own sign, so an exact .5 prediction
 				// moves to the side of that sign before rounding.
-				iVTmp = RemObjects.Elements.RTL.Math.Round(WeightedRequired(aRule) + Rounding * 1e-12);
-				long iTmpVar4;
-				long iTmpVar5;
-				long iTmpVar6;
-				iTmpVar6 = System.Math.Max(0, iVTmp);
-				iTmpVar4 = OutValCount - 1;
-				iTmpVar5 = System.Math.Min(iTmpVar6, iTmpVar4);
-				result = iTmpVar5;
+				result = System.Math.Min(System.Math.Max(0, RemObjects.Elements.RTL.Math.Round(WeightedRequired(aRule) + Rounding * 1e-12)), OutValCount - 1);
 			}
 			return (int)result;
 		}
@@ -1677,9 +1539,7 @@ namespace DexiLibrary
 		{
 			double result = 0.0;
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 				result = (result + WeightFactors[i] * this[i, aRule]);
 			result = (result + WeightFactors[ArgCount]);
 			return result;
@@ -1693,13 +1553,9 @@ namespace DexiLibrary
 			LinearityState m = new LinearityState { aStrict = aStrict };
 			int result = 0;
 			int i;
-			int iTmpVar1;
-			bool iTmpVar2;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			{
-				iTmpVar2 = aAll ? true : get_RuleEntered(i);
-				if ((iTmpVar2) && (get_RuleDefined(i)))
+				if ((aAll ? true : get_RuleEntered(i)) && (get_RuleDefined(i)))
 				{
 					double f = WeightedActual(i);
 					if (WithinHalf(ref m, f, get_RuleValue(i).AsFloat))
@@ -1722,15 +1578,11 @@ namespace DexiLibrary
 			double result = 0.0;
 			int aValue;
 			int i;
-			int iTmpVar1;
-			bool iTmpVar2;
 			double Nt;
 			aValue = 0;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			{
-				iTmpVar2 = aAll ? true : get_RuleEntered(i);
-				if ((iTmpVar2) && (get_RuleDefined(i)))
+				if ((aAll ? true : get_RuleEntered(i)) && (get_RuleDefined(i)))
 				{
 					aValue++;
 					Nt = (WeightedActual(i) - get_RuleValue(i).AsFloat);
@@ -1768,27 +1620,20 @@ namespace DexiLibrary
 			int aValue;
 			double[] result = Utils.NewFltArray(OutValCount, 0.0);
 			int i;
-			int iTmpVar1;
-			bool iTmpVar2;
 			int j;
-			int iTmpVar3;
 			aValue = 0;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			{
-				iTmpVar2 = aAll ? true : get_RuleEntered(i);
-				if ((iTmpVar2) && (get_RuleDefined(i)))
+				if ((aAll ? true : get_RuleEntered(i)) && (get_RuleDefined(i)))
 				{
 					aValue++;
-					iTmpVar3 = (OutValCount - 1);
-					for (j = 0; j <= iTmpVar3; j++)
+					for (j = 0; j < OutValCount; j++)
 						result[j] = result[j] + RuleClassProb(i, j);
 				}
 			}
 			if (aValue > 0)
 			{
-				int iTmpVar5 = (result == null ? 0 : (result as Array).Length) - 1;
-				for (j = 0; j <= iTmpVar5; j++)
+				for (j = 0; j < (result == null ? 0 : result.Length); j++)
 					result[j] = result[j] / aValue;
 			}
 			return result;
@@ -1798,23 +1643,19 @@ namespace DexiLibrary
 			int aValue;
 			double[] result = Utils.NewFltArray(OutValCount, 0.0);
 			int i;
-			int iTmpVar1;
-			int iTmpVar2;
+			int k;
 			aValue = 0;
-			int iTmpVar3 = (aRules == null ? 0 : (aRules as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar3; i++)
+			for (i = 0; i < (aRules == null ? 0 : aRules.Length); i++)
 			{
 				int j = aRules[i];
 				aValue++;
-				iTmpVar1 = (OutValCount - 1);
-				for (iTmpVar2 = 0; iTmpVar2 <= iTmpVar1; iTmpVar2++)
-					result[iTmpVar2] = result[iTmpVar2] + RuleClassProb(j, iTmpVar2);
+				for (k = 0; k < OutValCount; k++)
+					result[k] = result[k] + RuleClassProb(j, k);
 			}
 			if (aValue > 0)
 			{
 				int j;
-				int iTmpVar4 = (result == null ? 0 : (result as Array).Length) - 1;
-				for (j = 0; j <= iTmpVar4; j++)
+				for (j = 0; j < (result == null ? 0 : result.Length); j++)
 					result[j] = result[j] / aValue;
 			}
 			return result;
@@ -1824,25 +1665,20 @@ namespace DexiLibrary
 			int aValue;
 			double[] result = Utils.NewFltArray(OutValCount, 0.0);
 			int i;
-			int iTmpVar1;
 			int j;
-			int iTmpVar3;
 			aValue = 0;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			{
 				if (((aAll ? true : get_RuleEntered(i)) && get_RuleDefined(i)) && (fRules[i][aArg] == aVal))
 				{
 					aValue++;
-					iTmpVar3 = (OutValCount - 1);
-					for (j = 0; j <= iTmpVar3; j++)
+					for (j = 0; j < OutValCount; j++)
 						result[j] = result[j] + RuleClassProb(i, j);
 				}
 			}
 			if (aValue > 0)
 			{
-				int iTmpVar5 = (result == null ? 0 : (result as Array).Length) - 1;
-				for (j = 0; j <= iTmpVar5; j++)
+				for (j = 0; j < (result == null ? 0 : result.Length); j++)
 					result[j] = result[j] / aValue;
 			}
 			return result;
@@ -1851,13 +1687,9 @@ namespace DexiLibrary
 		{
 			int result = 0;
 			int i;
-			int iTmpVar1;
-			bool iTmpVar2;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			{
-				iTmpVar2 = aAll ? true : get_RuleEntered(i);
-				if ((iTmpVar2) && (get_RuleDefined(i)))
+				if ((aAll ? true : get_RuleEntered(i)) && (get_RuleDefined(i)))
 					result++;
 			}
 			return result;
@@ -1866,9 +1698,7 @@ namespace DexiLibrary
 		{
 			int result = 0;
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if (((aAll ? true : get_RuleEntered(i)) && get_RuleDefined(i)) && (fRules[i][aArg] == aVal))
 				result++;
 			return result;
@@ -1877,13 +1707,9 @@ namespace DexiLibrary
 		{
 			int[] result = Utils.NewIntArray(fAttribute[aArg].Scale.Count, 0);
 			int i;
-			int iTmpVar1;
-			bool iTmpVar2;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			{
-				iTmpVar2 = aAll ? true : get_RuleEntered(i);
-				if ((iTmpVar2) && (get_RuleDefined(i)))
+				if ((aAll ? true : get_RuleEntered(i)) && (get_RuleDefined(i)))
 					result[fRules[i][aArg]]++;
 			}
 			return result;
@@ -1942,9 +1768,7 @@ namespace DexiLibrary
 		{
 			double[] result = InformationGain(aAll);
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 				result[i] = result[i] / SplitInformation(aAll, i);
 			return result;
 		}
@@ -1958,14 +1782,11 @@ namespace DexiLibrary
 			double[] result = Utils.NewFltArray(ArgCount, 0.0);
 			int iCount;
 			int i;
-			int iTmpVar1;
 			int iFrmSize;
 			int[][] iFreqs;
 			int j;
-			int iTmpVar2;
 			int[] iColSums;
 			int[] iRowSums;
-			int iTmpVar3;
 			int k;
 			double iChi;
 			double iExpected;
@@ -1973,24 +1794,20 @@ namespace DexiLibrary
 			iCount = CountWhere(aAll);
 			if (iCount <= 0)
 				return result;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 			{
 				iFrmSize = Attribute[i].Scale.Count;
 				iFreqs = new int[iFrmSize][];
-				iTmpVar2 = (iFreqs == null ? 0 : (iFreqs as Array).Length) - 1;
-				for (j = 0; j <= iTmpVar2; j++)
+				for (j = 0; j < (iFreqs == null ? 0 : iFreqs.Length); j++)
 					iFreqs[j] = Utils.NewIntArray(OutValCount, 0);
 				iColSums = Utils.NewIntArray(OutValCount, 0);
 				iRowSums = Utils.NewIntArray(iFrmSize, 0);
-				iTmpVar2 = (Count - 1);
-				for (j = 0; j <= iTmpVar2; j++)
+				for (j = 0; j < Count; j++)
 				{
 					if (((aAll ? true : get_RuleEntered(j)) && get_RuleDefined(j)))
 					{
 						iRowSums[fRules[j][i]]++;
-						iTmpVar3 = get_RuleValHigh(j);
-						for (k = get_RuleValLow(j); k <= iTmpVar3; k++)
+						for (k = get_RuleValLow(j); k <= get_RuleValHigh(j); k++)
 						{
 							iColSums[k] = iColSums[k] + 1;
 							iFreqs[fRules[j][i]][k]++;
@@ -1998,11 +1815,9 @@ namespace DexiLibrary
 					}
 				}
 				iChi = 0.0;
-				iTmpVar2 = (iFrmSize - 1);
-				for (j = 0; j <= iTmpVar2; j++)
+				for (j = 0; j < iFrmSize; j++)
 				{
-					iTmpVar3 = (OutValCount - 1);
-					for (k = 0; k <= iTmpVar3; k++)
+					for (k = 0; k < OutValCount; k++)
 					{
 						iExpected = (double)(iRowSums[j] * iColSums[k]) / iCount;
 						iDelta = iFreqs[j][k] - iExpected;
@@ -2021,10 +1836,8 @@ namespace DexiLibrary
 		public void ReverseAttr(int aIdx)
 		{
 			int r;
-			int iTmpVar1;
 			int val;
-			iTmpVar1 = (Count - 1);
-			for (r = 0; r <= iTmpVar1; r++)
+			for (r = 0; r < Count; r++)
 			{
 				val = this[aIdx, r];
 				SetArgVal(aIdx, r, Attribute[aIdx].Scale.Count - 1 - val);
@@ -2035,10 +1848,8 @@ namespace DexiLibrary
 		public void InsertFunctionValue(int aVal)
 		{
 			int r;
-			int iTmpVar1;
 			DexiIntValue recVal;
-			iTmpVar1 = (Count - 1);
-			for (r = 0; r <= iTmpVar1; r++)
+			for (r = 0; r < Count; r++)
 				if ((get_RuleDefined(r)) && (get_RuleValue(r).IsInteger))
 				{
 					recVal = (DexiIntValue)(fRules[r].Value);
@@ -2054,10 +1865,8 @@ namespace DexiLibrary
 		public void DeleteFunctionValue(int aVal)
 		{
 			int r;
-			int iTmpVar1;
 			DexiIntValue recVal;
-			iTmpVar1 = (Count - 1);
-			for (r = 0; r <= iTmpVar1; r++)
+			for (r = 0; r < Count; r++)
 			if ((get_RuleDefined(r)) && (get_RuleValue(r).IsInteger))
 			{
 				recVal = (DexiIntValue)(fRules[r].Value);
@@ -2078,9 +1887,7 @@ namespace DexiLibrary
 		public void DuplicateFunctionValue(int aVal)
 		{
 			int r;
-			int iTmpVar1;
-			iTmpVar1 = (Count - 1);
-			for (r = 0; r <= iTmpVar1; r++)
+			for (r = 0; r < Count; r++)
 			if (get_RuleDefined(r))
 			if ((get_RuleValue(r).IsInteger) && (get_RuleValue(r).AsInteger == aVal))
 				set_RuleValue(r, new DexiIntInterval(aVal, aVal + 1));
@@ -2092,10 +1899,8 @@ namespace DexiLibrary
 		public override void ReverseClass()
 		{
 			int r;
-			int iTmpVar1;
 			DexiIntValue recVal;
-			iTmpVar1 = (Count - 1);
-			for (r = 0; r <= iTmpVar1; r++)
+			for (r = 0; r < Count; r++)
 				if ((get_RuleDefined(r)) && (get_RuleValue(r).IsInteger))
 				{
 					recVal = (DexiIntValue)(fRules[r].Value);
@@ -2107,18 +1912,14 @@ namespace DexiLibrary
 		public void SetAllEntered(bool aEntered = true)
 		{
 			int r;
-			int iTmpVar1;
-			iTmpVar1 = (Count - 1);
-			for (r = 0; r <= iTmpVar1; r++)
+			for (r = 0; r < Count; r++)
 				set_RuleEntered(r, aEntered);
 			ReviseFunction(true);
 		}
 		public void SetRulesEntered(bool aAll)
 		{
 			int r;
-			int iTmpVar1;
-			iTmpVar1 = (Count - 1);
-			for (r = 0; r <= iTmpVar1; r++)
+			for (r = 0; r < Count; r++)
 			if ((!get_RuleEntered(r)) && (aAll ? true : get_RuleValue(r).HasIntSingle))
 				set_RuleEntered(r, true);
 			ReviseFunction(true);
@@ -2140,9 +1941,7 @@ namespace DexiLibrary
 			m.ss.ValueType = aSettings.FncDataType;
 			
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (m.aList.Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < m.aList.Count; i++)
 			{
 				var lineParts = SplitLoadLine(ref m, i);
 				int vRule;
@@ -2173,7 +1972,6 @@ namespace DexiLibrary
 			int result = -1;
 			int i, j;
 			List<string> rules;
-			int iTmpVar1;
 			int iMax;
 			ClearValues();
 			if (Attribute == null)
@@ -2181,8 +1979,7 @@ namespace DexiLibrary
 			result = 0;
 			rules = aStr.Split(" ", false);
 			iMax = (Attribute.Scale as DexiDiscreteScale).Count - 1;
-			iTmpVar1 = (rules.Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < rules.Count; i++)
 			if (!ParseRuleToken(ref m, rules[i], iMax))
 				result++;
 			else
@@ -2215,19 +2012,16 @@ namespace DexiLibrary
 		{
 			RuleValue[] result = null;
 			int i;
-			int iTmpVar1;
 			if ((aIdx < 0) || (aIdx >= ArgCount))
 				return result;
 			result = new RuleValue[Attribute[aIdx].Scale.Count];
-			iTmpVar1 = (result == null ? 0 : (result as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (result == null ? 0 : result.Length); i++)
 			{
 				result[i].Low = 0;
 				result[i].High = 0;
 				result[i].Entered = false;
 			}
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if (aAll ? true : get_RuleEntered(i))
 			{
 				result[this[aIdx, i]].Low = result[this[aIdx, i]].Low + get_RuleValLow(i);
@@ -2241,7 +2035,6 @@ namespace DexiLibrary
 		{
 			int n;
 			int i;
-			int iTmpVar1;
 			RuleValue[] result = null;
 			if ((aProj == null ? 0 : aProj.Length) != ArgCount)
 				return result;
@@ -2249,15 +2042,13 @@ namespace DexiLibrary
 			if (n < 0)
 				return result;
 			result = new RuleValue[Attribute[n].Scale.Count];
-			iTmpVar1 = (result == null ? 0 : (result as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (result == null ? 0 : result.Length); i++)
 			{
 				result[i].Low = 0;
 				result[i].High = OutValCount - 1;
 				result[i].Entered = false;
 			}
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if (RuleMatch(i, aProj))
 			{
 				result[this[n, i]].Low = get_RuleValLow(i);
@@ -2277,13 +2068,11 @@ namespace DexiLibrary
 			int f;
 			int[] arTmp;
 			int i;
-			int iTmpVar1;
 			int[] result = null;
-			if ((aMatch == null ? 0 : (aMatch as Array).Length) != ArgCount)
+			if ((aMatch == null ? 0 : aMatch.Length) != ArgCount)
 				return result;
 			n = -1;
-			iTmpVar1 = (aMatch == null ? 0 : (aMatch as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (aMatch == null ? 0 : aMatch.Length); i++)
 			if (aMatch[i] < 0)
 			{
 				if (n >= 0)
@@ -2296,8 +2085,7 @@ namespace DexiLibrary
 			arTmp = Utils.CopyIntArray(aMatch, 0, -1);
 			f = Attribute[n].Scale.Count;
 			result = Utils.NewIntArray(f, -1);
-			iTmpVar1 = (f - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < f; i++)
 			{
 				arTmp[n] = i;
 				result[i] = fVectors.IndexOf(arTmp);
@@ -2310,7 +2098,6 @@ namespace DexiLibrary
 		{
 			int n, m;
 			int i, j;
-			int iTmpVar1;
 			RuleValue[][] result = null;
 			if ((aProj == null ? 0 : aProj.Length) != ArgCount)
 				return result;
@@ -2319,22 +2106,18 @@ namespace DexiLibrary
 			if ((n < 0) || (m < 0))
 				return result;
 			result = new RuleValue[Attribute[n].Scale.Count][];
-			iTmpVar1 = (result == null ? 0 : (result as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (result == null ? 0 : result.Length); i++)
 				result[i] = new RuleValue[Attribute[m].Scale.Count];
-			iTmpVar1 = (result == null ? 0 : (result as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (result == null ? 0 : result.Length); i++)
 			{
-				int iTmpVar3 = (result[i] == null ? 0 : (result[i] as Array).Length) - 1;
-				for (j = 0; j <= iTmpVar3; j++)
+				for (j = 0; j < (result[i] == null ? 0 : result[i].Length); j++)
 				{
 					result[i][j].Low = 0;
 					result[i][j].High = OutValCount - 1;
 					result[i][j].Entered = false;
 				}
 			}
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 			if (RuleMatch(i, aProj))
 			{
 				result[this[n, i]][this[m, i]].Low = get_RuleValLow(i);
@@ -2353,16 +2136,13 @@ namespace DexiLibrary
 			int[] arTmp;
 			int f, g;
 			int i;
-			int iTmpVar1;
 			int k;
-			int iTmpVar2;
 			int[][] result = null;
-			if ((aMatch == null ? 0 : (aMatch as Array).Length) != ArgCount)
+			if ((aMatch == null ? 0 : aMatch.Length) != ArgCount)
 				return result;
 			n = -1;
 			m = -1;
-			iTmpVar1 = (aMatch == null ? 0 : (aMatch as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (aMatch == null ? 0 : aMatch.Length); i++)
 				if (aMatch[i] < 0)
 					if (n < 0)
 						n = i;
@@ -2376,14 +2156,11 @@ namespace DexiLibrary
 			f = Attribute[n].Scale.Count;
 			g = Attribute[m].Scale.Count;
 			result = new int[f][];
-			iTmpVar1 = (result == null ? 0 : (result as Array).Length) - 1;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (result == null ? 0 : result.Length); i++)
 				result[i] = Utils.NewIntArray(g, -1);
-			iTmpVar1 = (f - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < f; i++)
 			{
-				iTmpVar2 = (g - 1);
-				for (k = 0; k <= iTmpVar2; k++)
+				for (k = 0; k < g; k++)
 				{
 					arTmp[n] = i;
 					arTmp[m] = k;
@@ -2472,28 +2249,28 @@ namespace DexiLibrary
 		}
 		public int[] SelectRules(bool aAll)
 		{
-			return aAll ? SelectRules((RemObjects.Elements.RTL.Predicate<int>)null) : SelectRules(new RemObjects.Elements.RTL.Predicate<int>(RuleIsEntered));
+			return aAll ? SelectRules((RemObjects.Elements.RTL.Predicate<int>)null) : SelectRules(RuleIsEntered);
 		}
 		public int[] SelectRules(bool aAll, int aClass)
 		{
 			ClassFilter m = new ClassFilter { aAll = aAll, Owner = this, aClass = aClass };
-			return SelectRules(new RemObjects.Elements.RTL.Predicate<int>(m.Matches));
+			return SelectRules(m.Matches);
 		}
 		public int[] SelectRules(bool aAll, int aArg, int aVal)
 		{
 			ArgValueFilter m = new ArgValueFilter { aAll = aAll, Owner = this, aArg = aArg, aVal = aVal };
-			return SelectRules(new RemObjects.Elements.RTL.Predicate<int>(m.Matches));
+			return SelectRules(m.Matches);
 		}
 		public int[] SelectRules(bool aAll, int aArg, int[] aVals)
 		{
 			ArgValuesFilter m = new ArgValuesFilter { aAll = aAll, Owner = this, aVals = aVals, aArg = aArg };
-			return SelectRules(new RemObjects.Elements.RTL.Predicate<int>(m.Matches));
+			return SelectRules(m.Matches);
 		}
 		public int[] SelectRules(bool aAll, int[] aArgs, int[] aArgVals, int aClass)
 		{
 			ArgsClassFilter m = new ArgsClassFilter { aAll = aAll, Owner = this, aArgs = aArgs, aArgVals = aArgVals, aClass = aClass };
 			Debug.Assert((m.aArgs == null ? 0 : m.aArgs.Length) == (m.aArgVals == null ? 0 : m.aArgVals.Length), "(length(aArgs) = length(aArgVals))");
-			return SelectRules(new RemObjects.Elements.RTL.Predicate<int>(m.Matches));
+			return SelectRules(m.Matches);
 		}
 		/// <summary>
 		/// A null rule list gives null. A null condition gives a copy of the list.
@@ -2503,19 +2280,17 @@ namespace DexiLibrary
 			int n;
 			int i;
 			int j;
-			int iTmpVar1;
 			if (aRules == null)
 				return null;
 			if (aCondition == null)
 				return Utils.CopyIntArray(aRules, 0, -1);
 			n = 0;
-			iTmpVar1 = (aRules.Length - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < aRules.Length; i++)
 				if (aCondition(aRules[i]))
 					n++;
 			int[] result = Utils.NewIntArray(n, 0);
 			j = 0;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < aRules.Length; i++)
 				if (aCondition(aRules[i]))
 				{
 					result[j] = aRules[i];
@@ -2526,12 +2301,12 @@ namespace DexiLibrary
 		public int[] SelectRulesFrom(int[] aRules, int aArg, int aVal)
 		{
 			RuleArgValueFilter m = new RuleArgValueFilter { Owner = this, aArg = aArg, aVal = aVal };
-			return SelectRulesFrom(aRules, new RemObjects.Elements.RTL.Predicate<int>(m.Matches));
+			return SelectRulesFrom(aRules, m.Matches);
 		}
 		public int[] SelectRulesFrom(int[] aRules, int aArg, int[] aVals)
 		{
 			RuleArgValuesFilter m = new RuleArgValuesFilter { aVals = aVals, Owner = this, aArg = aArg };
-			return SelectRulesFrom(aRules, new RemObjects.Elements.RTL.Predicate<int>(m.Matches));
+			return SelectRulesFrom(aRules, m.Matches);
 		}
 		/// <summary>
 		/// Zero or one rule always counts as equal.
@@ -2541,12 +2316,10 @@ namespace DexiLibrary
 			int first;
 			bool result = true;
 			int i;
-			int iTmpVar1;
 			if ((aRules == null ? 0 : aRules.Length) <= 1)
 				return result;
 			first = aRules[0];
-			iTmpVar1 = (aRules.Length - 1);
-			for (i = 1; i <= iTmpVar1; i++)
+			for (i = 1; i < aRules.Length; i++)
 				if (!DexiValue.MetaClass.Instance.ValuesAreEqual(get_RuleValue(first), get_RuleValue(aRules[i])))
 					return false;
 			return result;
@@ -2556,9 +2329,7 @@ namespace DexiLibrary
 		{
 			int[] result = Values.EmptySet();
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (m.Owner.Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < m.Owner.Count; i++)
 			if (((m.fAll ? true : m.Owner.get_RuleEntered(i)) && m.Owner.get_RuleDefined(i)) && (m.Owner.get_RuleValue(i).Member(m.aVal)))
 				Values.IntSetInclude(ref result, i);
 			return result;
@@ -2566,9 +2337,7 @@ namespace DexiLibrary
 		private static void AddFoundRule(ref ComplexRuleState m, int[] aLow, int[] aHigh)
 		{
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (m.FoundRules.Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < m.FoundRules.Count; i++)
 				if ((Utils.IntArrayEq(aLow, m.FoundRules[i].Low)) && (Utils.IntArrayEq(aHigh, m.FoundRules[i].High)))
 					return;
 			DexiComplexRule ResRule = new DexiComplexRule(aLow, aHigh);
@@ -2591,9 +2360,7 @@ namespace DexiLibrary
 			string rulePos;
 			bool OK;
 			int i;
-			int iTmpVar1;
 			int j;
-			int iTmpVar2;
 			bool Le;
 			int aVal;
 			rulePos = DexiComplexRule.ToString(aLow, aHigh);
@@ -2604,13 +2371,11 @@ namespace DexiLibrary
 			else
 			{
 				OK = true;
-				iTmpVar1 = (m.Owner.Count - 1);
-				for (i = 0; i <= iTmpVar1; i++)
+				for (i = 0; i < m.Owner.Count; i++)
 				if (m.Owner.get_RuleDefined(i))
 				{
 					Le = true;
-					iTmpVar2 = (m.Owner.ArgCount - 1);
-					for (j = 0; j <= iTmpVar2; j++)
+					for (j = 0; j < m.Owner.ArgCount; j++)
 					{
 						aVal = m.Owner[j, i];
 						if ((aLow[j] > aVal) || (aVal > aHigh[j]))
@@ -2644,14 +2409,12 @@ namespace DexiLibrary
 			bool result;
 			bool expanded;
 			int i;
-			int iTmpVar1;
 			int[] Le;
 			result = BoxIsPure(ref m, aLow, aHigh);
 			if (!result)
 				return result;
 			expanded = false;
-			iTmpVar1 = (m.Owner.ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < m.Owner.ArgCount; i++)
 			if ((ArgIsVariable(ref m, i)) && (aHigh[i] < m.Owner.Attribute[i].Scale.Count - 1))
 			{
 				Le = Utils.CopyIntArray(aHigh, 0, -1);
@@ -2659,8 +2422,7 @@ namespace DexiLibrary
 				if ((RuleHasValue(ref m, Le)) && (ExpandRule(ref m, aLow, Le)))
 					expanded = true;
 			}
-			iTmpVar1 = (m.Owner.ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < m.Owner.ArgCount; i++)
 			if ((ArgIsVariable(ref m, i)) && (aLow[i] > 0))
 			{
 				Le = Utils.CopyIntArray(aLow, 0, -1);
@@ -2685,9 +2447,7 @@ namespace DexiLibrary
 		private static void RemoveCoveredRules(ref ComplexRuleState m)
 		{
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (m.FoundRules.Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < m.FoundRules.Count; i++)
 			{
 				if ((m.ToCover == null ? 0 : m.ToCover.Length) == 0)
 					return;
@@ -2698,21 +2458,20 @@ namespace DexiLibrary
 				int[] lVars;
 				int l;
 				int aVal;
-				for (aJ = ((iToRemove == null ? 0 : (iToRemove as Array).Length) - 1); aJ >= 0; aJ--)
+				for (aJ = ((iToRemove == null ? 0 : iToRemove.Length) - 1); aJ >= 0; aJ--)
 				{
 					lVars = m.Owner.fRules[iToRemove[aJ]].Args;
-					bool bTmpVar3 = true;
-					int iTmpVar4 = (m.Owner.ArgCount - 1);
-					for (l = 0; l <= iTmpVar4; l++)
+					bool lCovered = true;
+					for (l = 0; l < m.Owner.ArgCount; l++)
 					{
 						aVal = lVars[l];
 						if ((vLow[l] > aVal) || (aVal > vHigh[l]))
 						{
-							bTmpVar3 = false;
+							lCovered = false;
 							break;
 						}
 					}
-					if (bTmpVar3)
+					if (lCovered)
 						Values.IntSetExclude(ref m.ToCover, iToRemove[aJ]);
 				}
 			}
@@ -2733,9 +2492,7 @@ namespace DexiLibrary
 		{
 			int[][] result = new int[OutValCount][];
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (OutValCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < OutValCount; i++)
 				result[i] = UpperBoundRules(aAll, i);
 			return result;
 		}
@@ -2747,15 +2504,11 @@ namespace DexiLibrary
 		{
 			int[] result = SelectRules(aAll, aClass);
 			int i;
-			int iTmpVar1;
 			int j;
-			int iTmpVar2;
-			iTmpVar1 = ((result == null ? 0 : (result as Array).Length) - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (result == null ? 0 : result.Length); i++)
 			if (result[i] >= 0)
 			{
-				iTmpVar2 = ((result == null ? 0 : (result as Array).Length) - 1);
-				for (j = 0; j <= iTmpVar2; j++)
+				for (j = 0; j < (result == null ? 0 : result.Length); j++)
 				if (((i != j) && (result[j] >= 0)) && (CompareRules(result[i], result[j]) == GarneBex.PrefCompare.Greater))
 					result[j] = -1;
 			}
@@ -2765,9 +2518,7 @@ namespace DexiLibrary
 		{
 			int[][] result = new int[OutValCount][];
 			int i;
-			int iTmpVar1;
-			iTmpVar1 = (OutValCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < OutValCount; i++)
 				result[i] = LowerBoundRules(aAll, i);
 			return result;
 		}
@@ -2779,15 +2530,11 @@ namespace DexiLibrary
 		{
 			int[] result = SelectRules(aAll, aClass);
 			int i;
-			int iTmpVar1;
 			int j;
-			int iTmpVar2;
-			iTmpVar1 = ((result == null ? 0 : (result as Array).Length) - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < (result == null ? 0 : result.Length); i++)
 			if (result[i] >= 0)
 			{
-				iTmpVar2 = ((result == null ? 0 : (result as Array).Length) - 1);
-				for (j = 0; j <= iTmpVar2; j++)
+				for (j = 0; j < (result == null ? 0 : result.Length); j++)
 				if (((i != j) && (result[j] >= 0)) && (CompareRules(result[i], result[j]) == GarneBex.PrefCompare.Lower))
 					result[j] = -1;
 			}
@@ -2804,36 +2551,29 @@ namespace DexiLibrary
 			int[][] n;
 			double divideBy;
 			int i;
-			int iTmpVar1;
 			double aVal;
 			int j;
-			int iTmpVar2;
 			n = new int[ArgCount][];
 			divideBy = !aNorm ? 1.0 : OutValCount - 1;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 			{
 				result[i] = Utils.NewFltArray(get_ArgValCount(i), 0.0);
 				n[i] = Utils.NewIntArray(get_ArgValCount(i), 0);
 			}
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 				if (get_RuleDefined(i))
 				{
 					aVal = (get_RuleValHigh(i) + get_RuleValLow(i)) / 2.0;
-					iTmpVar2 = (ArgCount - 1);
-					for (j = 0; j <= iTmpVar2; j++)
+					for (j = 0; j < ArgCount; j++)
 					{
 						var iArg = this[j, i];
 						result[j][iArg] = result[j][iArg] + aVal;
 						n[j][iArg]++;
 					}
 				}
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 			{
-				int iTmpVar3 = (result[i] == null ? 0 : (result[i] as Array).Length) - 1;
-				for (j = 0; j <= iTmpVar3; j++)
+				for (j = 0; j < (result[i] == null ? 0 : result[i].Length); j++)
 					if (n[i][j] > 0)
 						result[i][j] = result[i][j] / n[i][j] / divideBy;
 			}
@@ -2887,9 +2627,7 @@ namespace DexiLibrary
 			if ((result) && ((fRules != null) && (a.fRules != null)))
 			{
 				int i;
-				int iTmpVar1;
-				iTmpVar1 = (Count - 1);
-				for (i = 0; i <= iTmpVar1; i++)
+				for (i = 0; i < Count; i++)
 					if (!fRules[i].EqualTo(a.fRules[i]))
 						return false;
 			}
@@ -2979,17 +2717,13 @@ namespace DexiLibrary
 			internal void IndexRules()
 			{
 				int i;
-				int iTmpVar1;
-				iTmpVar1 = (Owner.Count - 1);
-				for (i = 0; i <= iTmpVar1; i++)
+				for (i = 0; i < Owner.Count; i++)
 					ArgsToIndex[Owner.Rules[i].Text] = i;
 			}
 			internal void CollectToCover()
 			{
 				int i;
-				int iTmpVar1;
-				iTmpVar1 = (Owner.Count - 1);
-				for (i = 0; i <= iTmpVar1; i++)
+				for (i = 0; i < Owner.Count; i++)
 					if ((fSettings.FncEnteredOnly ? Owner.get_RuleEntered(i) : true) && Owner.get_RuleDefined(i) && (Owner.get_RuleValLow(i) <= aVal) && (Owner.get_RuleValHigh(i) >= aVal))
 						ToCover.Add(Owner.Rules[i].Text);
 				ToCover.Sort(CompareText);
@@ -3008,16 +2742,13 @@ namespace DexiLibrary
 			internal void RemoveCovered()
 			{
 				int i;
-				int iTmpVar1;
 				int j;
 				int k;
-				int iTmpVar2;
 				string lLow;
 				string lHigh;
 				string lRule;
 				bool covered;
-				iTmpVar1 = (aRules.Count - 1);
-				for (i = 0; i <= iTmpVar1; i++)
+				for (i = 0; i < aRules.Count; i++)
 				{
 					if (ToCover.Count == 0)
 						return;
@@ -3027,8 +2758,7 @@ namespace DexiLibrary
 					{
 						lRule = ToCover[j];
 						covered = true;
-						iTmpVar2 = (Owner.ArgCount - 1);
-						for (k = 0; k <= iTmpVar2; k++)
+						for (k = 0; k < Owner.ArgCount; k++)
 							if ((lRule[k] < lLow[k]) || (lRule[k] > lHigh[k]))
 							{
 								covered = false;
@@ -3084,14 +2814,12 @@ namespace DexiLibrary
 				int[] args;
 				bool result = false;
 				int i;
-				int iTmpVar1;
 				if (!(aAll ? true : Owner.get_RuleEntered(aRule)))
 					return result;
 				if (!Owner.get_RuleDefined(aRule))
 					return result;
 				args = Owner.get_ArgValues(aRule);
-				iTmpVar1 = ((aArgs == null ? 0 : aArgs.Length) - 1);
-				for (i = 0; i <= iTmpVar1; i++)
+				for (i = 0; i < (aArgs == null ? 0 : aArgs.Length); i++)
 					if (args[aArgs[i]] != aArgVals[i])
 						return result;
 				if (aClass < 0)
