@@ -32,9 +32,7 @@ namespace GarneBex
         /// 10 with Width 5 gives Right 14. A zero width gives Right one less than Left.
         /// </summary>
         protected int GetRight() {
-            var box = this;
-            
-            return box.Left + box.Width - 1;
+            return Left + Width - 1;
         }
         
         /// <summary>
@@ -42,9 +40,7 @@ namespace GarneBex
         /// Right below Left - 1 gives a negative width without complaint.
         /// </summary>
         protected void SetRightFixLeft(int aValue) {
-            var box = this;
-            
-            box.Width = aValue - box.Left + 1;
+            Width = aValue - Left + 1;
         }
         
         /// <summary>
@@ -52,33 +48,23 @@ namespace GarneBex
         /// Width 5 gives Left 10.
         /// </summary>
         protected void SetRightFixWidth(int aValue) {
-            var box = this;
-            
-            box.Left = aValue - box.Width + 1;
+            Left = aValue - Width + 1;
         }
 
         protected int GetBottom() {
-            var box = this;
-            
-            return box.Top + box.Height - 1;
+            return Top + Height - 1;
         }
         
         protected void SetBottomFixTop(int aValue) {
-            var box = this;
-            
-            box.Height = aValue - box.Top + 1;
+            Height = aValue - Top + 1;
         }
         
         protected void SetBottomFixHeight(int aValue) {
-            var box = this;
-            
-            box.Top = aValue - box.Height + 1;
+            Top = aValue - Height + 1;
         }
 
         protected FmtLengths GetExtent() {
-            var box = this;
-            
-            return new FmtLengths(box.Right, box.Bottom);
+            return new FmtLengths(Right, Bottom);
         }
         
         /// <summary>
@@ -86,16 +72,12 @@ namespace GarneBex
         /// Height change. Extent therefore holds the inclusive far corner, not a size.
         /// </summary>
         protected void SetExtent(FmtLengths aExtent) {
-            var box = this;
-            
-            box.Right = aExtent.Horizontal;
-            box.Bottom = aExtent.Vertical;
+            Right = aExtent.Horizontal;
+            Bottom = aExtent.Vertical;
         }
 
         protected FmtRectangle GetRectangle() {
-            var box = this;
-            
-            return new FmtRectangle(box.Left, box.Top, box.Width, box.Height);
+            return new FmtRectangle(Left, Top, Width, Height);
         }
         
         /// <summary>
@@ -103,12 +85,10 @@ namespace GarneBex
         /// setter here derives one value from another.
         /// </summary>
         protected void SetRectangle(FmtRectangle aRectangle) {
-            var box = this;
-            
-            box.Top = aRectangle.Top;
-            box.Left = aRectangle.Left;
-            box.Width = aRectangle.Width;
-            box.Height = aRectangle.Height;
+            Top = aRectangle.Top;
+            Left = aRectangle.Left;
+            Width = aRectangle.Width;
+            Height = aRectangle.Height;
         }
 
         /// <summary>
@@ -118,19 +98,17 @@ namespace GarneBex
         /// other alignment gives 0. If the inner length exceeds the outer, the result is negative.
         /// </summary>
         protected int GetIntOff(RptDirection aDirection) {
-            var box = this;
-            
             int offset = 0;
-            switch(box.IntAlign[aDirection]) {
+            switch(IntAlign[aDirection]) {
                 case RptAlign.Middle :
                     
-                    offset = (box.ExtLengths[aDirection] - box.IntLengths[aDirection]) / 2;
+                    offset = (ExtLengths[aDirection] - IntLengths[aDirection]) / 2;
                     
                     break;
                 
                 case RptAlign.Last :
                     
-                    offset = box.ExtLengths[aDirection] - box.IntLengths[aDirection];
+                    offset = ExtLengths[aDirection] - IntLengths[aDirection];
                     
                     break;
             }
@@ -138,45 +116,31 @@ namespace GarneBex
         }
 
         protected FmtLengths GetIntOffset() {
-            var box = this;
-            
-            return new FmtLengths(box.IntLeft, box.IntTop);
+            return new FmtLengths(IntLeft, IntTop);
         }
         
         protected int GetIntLeft() {
-            var box = this;
-            
-            return box.GetIntOff(RptDirection.Horizontal);
+            return GetIntOff(RptDirection.Horizontal);
         }
         
         protected int GetIntTop() {
-            var box = this;
-            
-            return box.GetIntOff(RptDirection.Vertical);
+            return GetIntOff(RptDirection.Vertical);
         }
         
         protected int GetIntWidth() {
-            var box = this;
-            
-            return box.IntLengths.Horizontal;
+            return IntLengths.Horizontal;
         }
         
         protected void SetIntWidth(int aValue) {
-            var box = this;
-            
-            box.IntLengths.Horizontal = aValue;
+            IntLengths.Horizontal = aValue;
         }
         
         protected int GetIntHeight() {
-            var box = this;
-            
-            return box.IntLengths.Vertical;
+            return IntLengths.Vertical;
         }
         
         protected void SetIntHeight(int aValue) {
-            var box = this;
-            
-            box.IntLengths.Vertical = aValue;
+            IntLengths.Vertical = aValue;
         }
         
         /// <summary>
@@ -184,27 +148,19 @@ namespace GarneBex
         /// get an absolute coordinate.
         /// </summary>
         protected int GetIntRight() {
-            var box = this;
-            
-            return box.IntLeft + box.IntWidth - 1;
+            return IntLeft + IntWidth - 1;
         }
 
         protected int GetIntBottom() {
-            var box = this;
-            
-            return box.IntTop + box.IntHeight - 1;
+            return IntTop + IntHeight - 1;
         }
 
         protected FmtRectangle GetIntRectangle() {
-            var box = this;
-            
-            return new FmtRectangle(box.IntLeft, box.IntTop, box.IntWidth, box.IntHeight);
+            return new FmtRectangle(IntLeft, IntTop, IntWidth, IntHeight);
         }
 
         protected FmtLengths GetExtIntOffset() {
-            var box = this;
-            
-            return FmtLengths.AddLengths(box.Offset, box.IntOffset);
+            return FmtLengths.AddLengths(Offset, IntOffset);
         }
 
         /// <summary>
@@ -212,27 +168,19 @@ namespace GarneBex
         /// Left 100 and IntLeft 6 this gives 106.
         /// </summary>
         protected int GetExtIntLeft() {
-            var box = this;
-            
-            return box.Left + box.IntLeft;
+            return Left + IntLeft;
         }
 
         protected int GetExtIntTop() {
-            var box = this;
-            
-            return box.Top + box.IntTop;
+            return Top + IntTop;
         }
         
         protected int GetExtIntRight() {
-            var box = this;
-            
-            return box.Left + box.IntRight;
+            return Left + IntRight;
         }
 
         protected int GetExtIntBottom() {
-            var box = this;
-            
-            return box.Top + box.IntBottom;
+            return Top + IntBottom;
         }
 
         /// <summary>
@@ -240,21 +188,15 @@ namespace GarneBex
         /// Left.
         /// </summary>
         protected int GetExtIntWidth() {
-            var box = this;
-            
-            return box.ExtIntRight - box.ExtIntLeft + 1;
+            return ExtIntRight - ExtIntLeft + 1;
         }
 
         protected int GetExtIntHeight() {
-            var box = this;
-            
-            return box.ExtIntBottom - box.ExtIntTop + 1;
+            return ExtIntBottom - ExtIntTop + 1;
         }
 
         protected FmtRectangle GetExtIntRectangle() {
-            var box = this;
-            
-            return new FmtRectangle(box.ExtIntLeft, box.ExtIntTop, box.ExtIntWidth, box.ExtIntHeight);
+            return new FmtRectangle(ExtIntLeft, ExtIntTop, ExtIntWidth, ExtIntHeight);
         }
 
         /// <summary>
@@ -262,9 +204,7 @@ namespace GarneBex
         /// do not alter IntLengths through a shared instance.
         /// </summary>
         protected void IntToExt() {
-            var box = this;
-            
-            box.ExtLengths = box.IntLengths.Copy();
+            ExtLengths = IntLengths.Copy();
         }
 
         protected RptDirection OtherDirection(RptDirection aDirection) => 
@@ -278,9 +218,7 @@ namespace GarneBex
             fBoxList != null ? fBoxList.Count : 0;
 
         protected bool GetIsGroup() {
-            var box = this;
-            
-            return box.Count > 0;
+            return Count > 0;
         }
 
         /// <summary>
@@ -298,16 +236,14 @@ namespace GarneBex
         /// last is bumped to an exclusive bound so the do-while stops after the final child.
         /// </summary>
         protected virtual int GetBoxCount() {
-            var box = this;
-            
             int total = 1;
             int idx;
-            int last = box.Count - 1;
+            int last = Count - 1;
             idx = 0;
             if(idx <= last) {
                 last++;
                 do {
-                    total = total + box[idx].BoxCount;
+                    total = total + this[idx].BoxCount;
                     idx++;
                 } while(idx != last);
             }
@@ -320,12 +256,10 @@ namespace GarneBex
         /// </summary>
         public FmtBox(RptElement aElement = null)
         {
-            var box = this;
-            
             fElement = aElement;
             if(fElement != null) {
-                box.IntAlign = fElement.IntAlign.Copy();
-                box.ExtAlign = fElement.ExtAlign.Copy();
+                IntAlign = fElement.IntAlign.Copy();
+                ExtAlign = fElement.ExtAlign.Copy();
             }
             fOffset = new FmtLengths(0, 0) ?? throw new System.NullReferenceException("new FmtLengths(0, 0)");
             fIntLengths = new FmtLengths(0, 0) ?? throw new System.NullReferenceException("new FmtLengths(0, 0)");
@@ -399,53 +333,37 @@ namespace GarneBex
 
         public int Left {
             get {
-                var box = this;
-                
-                return box.GetLeft();
+                return GetLeft();
             }
             set {
-                var box = this;
-                
-                box.SetLeft(value);
+                SetLeft(value);
             }
         }
 
         public int Top {
             get {
-                var box = this;
-                
-                return box.GetTop();
+                return GetTop();
             }
             set {
-                var box = this;
-                
-                box.SetTop(value);
+                SetTop(value);
             }
         }
 
         public int Width {
             get {
-                var box = this;
-                
-                return box.GetWidth();
+                return GetWidth();
             }
             set {
-                var box = this;
-                
-                box.SetWidth(value);
+                SetWidth(value);
             }
         }
 
         public int Height {
             get {
-                var box = this;
-                
-                return box.GetHeight();
+                return GetHeight();
             }
             set {
-                var box = this;
-                
-                box.SetHeight(value);
+                SetHeight(value);
             }
         }
 
@@ -455,14 +373,10 @@ namespace GarneBex
         /// </summary>
         public int Right {
             get {
-                var box = this;
-                
-                return box.GetRight();
+                return GetRight();
             }
             set {
-                var box = this;
-                
-                box.SetRightFixLeft(value);
+                SetRightFixLeft(value);
             }
         }
 
@@ -472,40 +386,28 @@ namespace GarneBex
         /// </summary>
         public int Bottom {
             get {
-                var box = this;
-                
-                return box.GetBottom();
+                return GetBottom();
             }
             set {
-                var box = this;
-                
-                box.SetBottomFixTop(value);
+                SetBottomFixTop(value);
             }
         }
 
         public FmtLengths Extent {
             get {
-                var box = this;
-                
-                return box.GetExtent();
+                return GetExtent();
             }
             set {
-                var box = this;
-                
-                box.SetExtent(value);
+                SetExtent(value);
             }
         }
         
         public FmtRectangle Rectangle {
             get {
-                var box = this;
-                
-                return box.GetRectangle();
+                return GetRectangle();
             }
             set {
-                var box = this;
-                
-                box.SetRectangle(value);
+                SetRectangle(value);
             }
         }
 
@@ -515,139 +417,103 @@ namespace GarneBex
         /// </summary>
         public FmtLengths IntOffset {
             get {
-                var box = this;
-                
-                return box.GetIntOffset();
+                return GetIntOffset();
             }
         }
         
         public int IntLeft {
             get {
-                var box = this;
-                
-                return box.GetIntLeft();
+                return GetIntLeft();
             }
         }
         
         public int IntTop {
             get {
-                var box = this;
-                
-                return box.GetIntTop();
+                return GetIntTop();
             }
         }
         
         public int IntWidth {
             get {
-                var box = this;
-                
-                return box.GetIntWidth();
+                return GetIntWidth();
             }
             set {
-                var box = this;
-                
-                box.SetIntWidth(value);
+                SetIntWidth(value);
             }
         }
         
         public int IntHeight {
             get {
-                var box = this;
-                
-                return box.GetIntHeight();
+                return GetIntHeight();
             }
             set {
-                var box = this;
-                
-                box.SetIntHeight(value);
+                SetIntHeight(value);
             }
         }
         
         public int IntRight {
             get {
-                var box = this;
-                
-                return box.GetIntRight();
+                return GetIntRight();
             }
         }
         
         public int IntBottom {
             get {
-                var box = this;
-                
-                return box.GetIntBottom();
+                return GetIntBottom();
             }
         }
 
         public FmtRectangle IntRectangle {
             get {
-                var box = this;
-                
-                return box.GetIntRectangle();
+                return GetIntRectangle();
             }
         }
         
         public FmtLengths ExtIntOffset {
             get {
-                var box = this;
-                
-                return box.GetExtIntOffset();
+                return GetExtIntOffset();
             }
         }
         
         public int ExtIntLeft {
             get {
-                var box = this;
-                
-                return box.GetExtIntLeft();
+                return GetExtIntLeft();
             }
         }
         
         public int ExtIntTop {
             get {
-                var box = this;
-                
-                return box.GetExtIntTop();
+                return GetExtIntTop();
             }
         }
         
         public int ExtIntRight {
             get {
-                var box = this;
-                
-                return box.GetExtIntRight();
+                return GetExtIntRight();
             }
         }
         
         public int ExtIntBottom {
             get {
-                var box = this;
-                
-                return box.GetExtIntBottom();
+                return GetExtIntBottom();
             }
         }
         
         public int ExtIntWidth {
             get {
-                var box = this;
-                
-                return box.GetExtIntWidth();
+                return GetExtIntWidth();
             }
         }
         
         public int ExtIntHeight {
             get {
-                var box = this;
-                
-                return box.GetExtIntHeight();
+                return GetExtIntHeight();
             }
         }
 
         public FmtRectangle ExtIntRectangle {
             get {
-                var box = this;
-                
-                return box.GetExtIntRectangle();
+                return GetExtIntRectangle();
             }
         }
 
@@ -657,9 +523,7 @@ namespace GarneBex
 
         public bool IsGroup {
             get {
-                var box = this;
-                
-                return box.GetIsGroup();
+                return GetIsGroup();
             }
         }
 
@@ -695,9 +559,7 @@ namespace GarneBex
         /// </summary>
         public RptDirection SecondaryDirection {
             get {
-                var box = this;
-                
-                return box.OtherDirection(fPrimaryDirection);
+                return OtherDirection(fPrimaryDirection);
             }
         }
         
