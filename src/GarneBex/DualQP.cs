@@ -48,9 +48,9 @@ namespace GarneBex
         {
             // Number of columns usable in every row: the shortest row length, or 0 when M is null
             // or has no rows, so a ragged matrix is judged by its narrowest row.
-            var res = ((M != null) ? ((System.Array)M).Length : 0) == 0 ? 0 : ((M[0] != null) ? ((System.Array)M[0]).Length : 0);
-            for (int i = 1; i <= ((M != null) ? ((System.Array)M).Length : 0) - 1; i++)
-              res = Math.Min(res, (M[i] != null) ? ((System.Array)M[i]).Length : 0);
+            var res = ((M != null) ? M.Length : 0) == 0 ? 0 : ((M[0] != null) ? M[0].Length : 0);
+            for (int i = 1; i <= ((M != null) ? M.Length : 0) - 1; i++)
+              res = Math.Min(res, (M[i] != null) ? M[i].Length : 0);
             return res;
         }
 
@@ -62,7 +62,7 @@ namespace GarneBex
         private static void LeftEl(double[][] A, double[] b, double[] y, out double yl)
         {
             yl = 0.0;
-            for (int i = 0; i <= ((A != null) ? ((System.Array)A).Length : 0) - 1; i++)
+            for (int i = 0; i <= ((A != null) ? A.Length : 0) - 1; i++)
             {
               var S = b[i];
               for (int j = 0; j <= i - 1; j++)
@@ -76,27 +76,26 @@ namespace GarneBex
         public static double[][] QPMatrix(int m, int n)
         {
             var res = new double[m][];
-            for (int i = 0; i <= ((res != null) ? ((System.Array)res).Length : 0) - 1; i++)
+            for (int i = 0; i <= ((res != null) ? res.Length : 0) - 1; i++)
               res[i] = Utils.NewFltArray(n, 0.0);
             return res;
         }
 
         public static void ZeroMatrix(double[][] M)
         {
-            for (int i = 0; i <= ((M != null) ? ((System.Array)M).Length : 0) - 1; i++)
-              for (int j = 0; j <= ((M[i] != null) ? ((System.Array)M[i]).Length : 0) - 1; j++)
+            for (int i = 0; i <= ((M != null) ? M.Length : 0) - 1; i++)
+              for (int j = 0; j <= ((M[i] != null) ? M[i].Length : 0) - 1; j++)
                 M[i][j] = 0.0;
         }
 
         public static double SProd(double[] a, double[] b)
         {
             double res = 0;
-            double dummy = ((a != null) ? ((System.Array)a).Length : 0);
-            double dummy1 = ((b != null) ? ((System.Array)b).Length : 0);
+            double lenA = ((a != null) ? a.Length : 0);
+            double lenB = ((b != null) ? b.Length : 0);
             // Computed in double so that a null or empty array gives -1 and the loop runs zero
             // times; only the common prefix of a and b is summed.
-            var stop = System.Math.Min(dummy - 1, dummy1 - 1);
-            for (int i = 0; i <= stop; i++)
+            for (int i = 0; i <= System.Math.Min(lenA - 1, lenB - 1); i++)
               res = res + a[i]*b[i];
             return res;
         }
@@ -124,7 +123,7 @@ namespace GarneBex
         /// </summary>
         public static void Chol(double[][] A)
         {
-            for (int k = 0; k <= ((A != null) ? ((System.Array)A).Length : 0) - 1; k++)
+            for (int k = 0; k <= ((A != null) ? A.Length : 0) - 1; k++)
             {
               var Akk = A[k][k];
               for (int i = 0; i <= k - 1; i++)
@@ -134,7 +133,7 @@ namespace GarneBex
               Akk = Math.Sqrt(Akk);
               A[k][k] = Akk;
               Akk = 1/Akk;
-              for (int j = k + 1; j <= ((A != null) ? ((System.Array)A).Length : 0) - 1; j++)
+              for (int j = k + 1; j <= ((A != null) ? A.Length : 0) - 1; j++)
               {
                 var S = 0.0;
                 for (int i = 0; i <= k - 1; i++)
@@ -153,18 +152,18 @@ namespace GarneBex
         /// </summary>
         public static void CholSolve(double[][] A, double[] b, double[] x)
         {
-            var d = Utils.NewFltArray((A != null) ? ((System.Array)A).Length : 0, 0.0);
-            for (int i = 0; i <= ((A != null) ? ((System.Array)A).Length : 0) - 1; i++)
+            var d = Utils.NewFltArray((A != null) ? A.Length : 0, 0.0);
+            for (int i = 0; i <= ((A != null) ? A.Length : 0) - 1; i++)
             {
               var S = 0.0;
               for (int k = 0; k <= i - 1; k++)
                 S = S + A[k][i]*d[k];
               d[i] = (b[i] - S)/A[i][i];
             }
-            for (int i = ((A != null) ? ((System.Array)A).Length : 0) - 1; i >= 0; i--)
+            for (int i = ((A != null) ? A.Length : 0) - 1; i >= 0; i--)
             {
               var S = 0.0;
-              for (int k = i + 1; k <= ((A != null) ? ((System.Array)A).Length : 0) - 1; k++)
+              for (int k = i + 1; k <= ((A != null) ? A.Length : 0) - 1; k++)
                 S = S + A[i][k]*x[k];
               x[i] = (d[i] - S)/A[i][i];
             }
@@ -212,9 +211,9 @@ namespace GarneBex
         {
             // Problem sizes come from the vector lengths. G must be n x n, CI must be n x mi and
             // CE must be n x me, with each column holding one constraint.
-            a.n = (a.g0 != null) ? ((System.Array)a.g0).Length : 0;
-            a.mi = (a.ci0 != null) ? ((System.Array)a.ci0).Length : 0;
-            a.me = (a.ce0 != null) ? ((System.Array)a.ce0).Length : 0;
+            a.n = (a.g0 != null) ? a.g0.Length : 0;
+            a.mi = (a.ci0 != null) ? a.ci0.Length : 0;
+            a.me = (a.ce0 != null) ? a.ce0.Length : 0;
             if (a.n == 0)
               throw new EQPError(SQPZero);
             ValidateMatrix(a.G, a.n, a.n, "G");
@@ -349,37 +348,37 @@ namespace GarneBex
             if (a.q != 0)
               for (int i = j; i <= a.q - 1; i++)
               {
-                var xSM = a.R[i][i];
-                var ySM = a.R[i + 1][i];
-                c = SSqr(xSM, ySM);
+                var x = a.R[i][i];
+                var y = a.R[i + 1][i];
+                c = SSqr(x, y);
                 if (c != 0)
                 {
-                  s = xSM/c;
-                  var tSM = ySM/c;
+                  s = x/c;
+                  var t = y/c;
                   a.R[i + 1][i] = 0;
                   double z;
                   if (s < 0)
                   {
                     a.R[i][i] = -c;
                     s = -s;
-                    tSM = -tSM;
+                    t = -t;
                   }
                   else
                     a.R[i][i] = c;
-                  z = tSM/(1 + s);
+                  z = t/(1 + s);
                   for (int k = i + 1; k <= a.q - 1; k++)
                   {
-                    var vSM = a.R[i][k];
-                    var wSM = a.R[i + 1][k];
-                    a.R[i][k] = vSM*s + wSM*tSM;
-                    a.R[i + 1][k] = z*(vSM + a.R[i][k]) - wSM;
+                    var v = a.R[i][k];
+                    var w = a.R[i + 1][k];
+                    a.R[i][k] = v*s + w*t;
+                    a.R[i + 1][k] = z*(v + a.R[i][k]) - w;
                   }
                   for (int k = 0; k <= a.n - 1; k++)
                   {
-                    var vSM = a.XJ[k][i];
-                    var wSM = a.XJ[k][i + 1];
-                    a.XJ[k][i] = vSM*s + wSM*tSM;
-                    a.XJ[k][i + 1] = z*(a.XJ[k][i] + vSM) - wSM;
+                    var v = a.XJ[k][i];
+                    var w = a.XJ[k][i + 1];
+                    a.XJ[k][i] = v*s + w*t;
+                    a.XJ[k][i + 1] = z*(a.XJ[k][i] + v) - w;
                   }
                 }
               }

@@ -15,16 +15,15 @@ namespace GarneBex {
     private static int LowGridIndex(double x, double[] aGrid) {
       var lResult = 0;
       int count;
-      var lGrid = aGrid;
-      if (lGrid  != null) {
-          count = lGrid.Length;
+      if (aGrid  != null) {
+          count = aGrid.Length;
       }
       else {
           count = 0;
       }
-      // The stop value reduces to count-1, so the last grid point is never chosen as the lower
+      // The loop stops below count-1, so the last grid point is never chosen as the lower
       // bound. For a grid {0, 1, 2} and x = 5 the result is 1, the cell from 1 to 2.
-      for (int i = 1, stop = count - 1 - 1 + 1; i < stop; i++) {
+      for (int i = 1; i < count - 1; i++) {
         if (x >= aGrid[i])
           lResult = i;
         else
@@ -40,29 +39,26 @@ namespace GarneBex {
     /// <param name="aValues">Values of the function on the grid points, where the grid points are given by "aGrid"</param>
     /// <param name="aGrid">An array with grid points for each of the arguments in aArgs</param>
     public static double MultilinearInterpolation(double[] aArgs, double[] aValues, double[][] aGrid) {
-      int lArgCount;
-      var lArgs = aArgs;
-      if (lArgs  != null) {
-          lArgCount = lArgs.Length;
+      int lCount;
+      if (aArgs  != null) {
+          lCount = aArgs.Length;
       }
       else {
-          lArgCount = 0;
+          lCount = 0;
       }
-      var lCount = lArgCount;
       var lDiff1 = Utils.NewFltArray(lCount, 0d);
       var lIdxSizeV = Utils.NewIntArray(lCount, 0);
       var lIdxLower = Utils.NewIntArray(lCount, 0);
       var lIdxUpper = Utils.NewIntArray(lCount, 0);
       var lIdxSB = Utils.NewIntArray(lCount, 0);
-      double[] lDiffs = lDiff1;
       int count;
       if (lDiff1  != null) {
-          count = lDiffs.Length;
+          count = lDiff1.Length;
       }
       else {
           count = 0;
       }
-      for (int i = 0, stop = count - 1 + 1; i != stop; i++) {
+      for (int i = 0; i < count; i++) {
         var lIdxLow = LowGridIndex(aArgs[i], aGrid[i]);
         lIdxLower[i] = lIdxLow;
         lIdxUpper[i] = lIdxLow + 1;
@@ -72,9 +68,8 @@ namespace GarneBex {
         // zero.
         lDiff1[i] = (aArgs[i] - aGrid[i][lIdxLow]) / (aGrid[i][lIdxLow + 1] - aGrid[i][lIdxLow]);
         var lGridSize = 0;
-        var lGridRow = aGrid[i];
-        if (lGridRow  != null) {
-            lGridSize = lGridRow.Length;
+        if (aGrid[i]  != null) {
+            lGridSize = aGrid[i].Length;
         }
         else {
             lGridSize = 0;
@@ -92,7 +87,7 @@ namespace GarneBex {
       // dimension. Each corner is weighted by the product of (1-d) or d for each dimension.
       do {
         var curd = 1d;
-        for (int i = 0, stop = lCount - 1 + 1; i != stop; i++) {
+        for (int i = 0; i < lCount; i++) {
           // A corner on the lower index of a dimension takes weight 1-d, and one on the upper
           // index takes weight d. In one dimension with d = 0.25 the result is 0.75*v0 + 0.25*v1.
           if (lIterUpper.Vector[i] == lIdxLower[i])
@@ -105,8 +100,7 @@ namespace GarneBex {
         lDenom += curd;
         lAccu += curd * aValues[lIter.IndexOf(lIterUpper.Vector)];
       } while (lIterUpper.Next());
-      var lResult = lAccu / lDenom;
-      return lResult;
+      return lAccu / lDenom;
     }
 
     /// <summary>
@@ -123,11 +117,11 @@ namespace GarneBex {
       // sides fall in different cells, so the result is their average slope.
       var lStepSize = 1e-12 * Math.Max(1.0, Math.Abs(aArgs[aArg]));
       // The copy keeps aArgs itself unchanged while one argument is shifted.
-      var aArgsCopy = Utils.CopyFltArray(aArgs, 0, -1);
-      aArgsCopy[aArg] = aArgs[aArg] - lStepSize;
-      var lLeft = MultilinearInterpolation(aArgsCopy, aValues, aGrid);
-      aArgsCopy[aArg] = aArgs[aArg] + lStepSize;
-      var lRight = MultilinearInterpolation(aArgsCopy, aValues, aGrid);
+      var lArgsCopy = Utils.CopyFltArray(aArgs, 0, -1);
+      lArgsCopy[aArg] = aArgs[aArg] - lStepSize;
+      var lLeft = MultilinearInterpolation(lArgsCopy, aValues, aGrid);
+      lArgsCopy[aArg] = aArgs[aArg] + lStepSize;
+      var lRight = MultilinearInterpolation(lArgsCopy, aValues, aGrid);
       return (lRight - lLeft) / (2 * lStepSize);
     }
 
@@ -142,32 +136,23 @@ namespace GarneBex {
       // turn.
       var lStepSize = 1e-12;
       int count;
-      var lArgs = aArgs;
-      if (lArgs  != null) {
-          count = lArgs.Length;
+      if (aArgs  != null) {
+          count = aArgs.Length;
       }
       else {
           count = 0;
       }
       var lResult = Utils.NewFltArray(count, 0d);
-      var aArgsCopy = Utils.CopyFltArray(aArgs, 0, -1);
-      int lArgCount;
-      var lArgsRef = aArgs;
-      if (lArgsRef  != null) {
-          lArgCount = lArgsRef.Length;
-      }
-      else {
-          lArgCount = 0;
-      }
-      for (int i = 0, stop = lArgCount - 1 + 1; i != stop; i++) {
+      var lArgsCopy = Utils.CopyFltArray(aArgs, 0, -1);
+      for (int i = 0; i < count; i++) {
         // The shifted argument stays at aArgs[i] + step after each pass. Later arguments are
         // therefore evaluated with earlier ones offset by one step, which has no effect unless a
         // grid cell boundary lies within that step.
         var lStep = lStepSize * Math.Max(1.0, Math.Abs(aArgs[i]));
-        aArgsCopy[i] = aArgs[i] - lStep;
-        var lLeft = MultilinearInterpolation(aArgsCopy, aValues, aGrid);
-        aArgsCopy[i] = aArgs[i] + lStep;
-        var lRight = MultilinearInterpolation(aArgsCopy, aValues, aGrid);
+        lArgsCopy[i] = aArgs[i] - lStep;
+        var lLeft = MultilinearInterpolation(lArgsCopy, aValues, aGrid);
+        lArgsCopy[i] = aArgs[i] + lStep;
+        var lRight = MultilinearInterpolation(lArgsCopy, aValues, aGrid);
         lResult[i] = (lRight - lLeft) / (2 * lStep);
       }
       return lResult;

@@ -128,7 +128,7 @@ public static class Utils
   {
     if ((aArray1 != null ? aArray1.Length : 0) != (aArray2 != null ? aArray2.Length : 0))
       return false;
-    for (Int32 i = 0, _end_i = (aArray1 != null ? aArray1.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aArray1 != null ? aArray1.Length : 0); i++)
       if (aArray1[i] != aArray2[i])
         return false;
     return true;
@@ -333,7 +333,7 @@ public static class Utils
   public static Double Entropy(Double[] aProbabilities)
   {
     Double Result = 0;
-    for (Int32 i = 0, _end_i = (aProbabilities != null ? aProbabilities.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aProbabilities != null ? aProbabilities.Length : 0); i++)
       if (aProbabilities[i] > 0)
         Result -= aProbabilities[i] * Math.Log2(aProbabilities[i]);
     return Result;
@@ -345,7 +345,7 @@ public static class Utils
   public static Double Gini(Double[] aProbabilities)
   {
     Double Result = 1;
-    for (Int32 i = 0, _end_i = (aProbabilities != null ? aProbabilities.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aProbabilities != null ? aProbabilities.Length : 0); i++)
       Result -= aProbabilities[i] * aProbabilities[i];
     return Result;
   }

@@ -72,7 +72,7 @@ public static class Values
   public static Int32 Sum(Int32[] aArr)
   {
     Int32 result = 0;
-    for (Int32 i = 0, _end_i = (aArr != null ? aArr.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aArr != null ? aArr.Length : 0); i++)
       result += aArr[i];
     return result;
   }
@@ -80,7 +80,7 @@ public static class Values
   public static Double Sum(Double[] aArr)
   {
     Double result = 0;
-    for (Int32 i = 0, _end_i = (aArr != null ? aArr.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aArr != null ? aArr.Length : 0); i++)
       result += aArr[i];
     return result;
   }
@@ -91,7 +91,7 @@ public static class Values
   public static Double MinValue(Double[] aArr)
   {
     Double result = Consts.PositiveInfinity;
-    for (Int32 i = 0, _end_i = (aArr != null ? aArr.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aArr != null ? aArr.Length : 0); i++)
       result = Math.Min(result, aArr[i]);
     return result;
   }
@@ -102,7 +102,7 @@ public static class Values
   public static Int32 MinValue(Int32[] aArr)
   {
     Int32 result = Int32.MaxValue;
-    for (Int32 i = 0, _end_i = (aArr != null ? aArr.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aArr != null ? aArr.Length : 0); i++)
       result = Math.Min(result, aArr[i]);
     return result;
   }
@@ -110,7 +110,7 @@ public static class Values
   public static Double MaxValue(Double[] aArr)
   {
     Double result = Consts.NegativeInfinity;
-    for (Int32 i = 0, _end_i = (aArr != null ? aArr.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aArr != null ? aArr.Length : 0); i++)
       result = Math.Max(result, aArr[i]);
     return result;
   }
@@ -118,7 +118,7 @@ public static class Values
   public static Int32 MaxValue(Int32[] aArr)
   {
     Int32 result = Int32.MinValue;
-    for (Int32 i = 0, _end_i = (aArr != null ? aArr.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aArr != null ? aArr.Length : 0); i++)
       result = Math.Max(result, aArr[i]);
     return result;
   }
@@ -131,7 +131,7 @@ public static class Values
   {
     var lSum = Sum(aArr);
     if (!(Utils.FloatEq(lSum, 0)))
-      for (Int32 i = 0, _end_i = (aArr != null ? aArr.Length : 0) - 1; i <= _end_i; i++)
+      for (Int32 i = 0; i < (aArr != null ? aArr.Length : 0); i++)
         aArr[i] = aArr[i] * aNorm / lSum;
   }
 
@@ -150,7 +150,7 @@ public static class Values
   {
     var lMax = MaxValue(aArr);
     if (!(Utils.FloatEq(lMax, 0)))
-      for (Int32 i = 0, _end_i = (aArr != null ? aArr.Length : 0) - 1; i <= _end_i; i++)
+      for (Int32 i = 0; i < (aArr != null ? aArr.Length : 0); i++)
         aArr[i] = aArr[i] * aNorm / lMax;
   }
 
@@ -236,7 +236,7 @@ public static class Values
     IntInterval lIntInt = IntInt(aLow, aHigh);
     NormIntInt(ref lIntInt);
     var Result = new Int32[0];
-    for (Int32 i = 0, _end_i = (aSet != null ? aSet.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aSet != null ? aSet.Length : 0); i++)
     {
       var lVal = aSet[i];
       if ((lIntInt.Low <= lVal) && (lVal <= lIntInt.High))
@@ -253,7 +253,7 @@ public static class Values
     IntInterval lIntInt = IntInt(aLow, aHigh);
     NormIntInt(ref lIntInt);
     Distribution Result = Values.Distr(aDistr);
-    for (Int32 i = DistrLowIndex(aDistr), _end_i = DistrHighIndex(aDistr); i <= _end_i; i++)
+    for (Int32 i = DistrLowIndex(aDistr); i <= DistrHighIndex(aDistr); i++)
       if ((i < lIntInt.Low) || (i > lIntInt.High))
         Values.SetDistribution(ref Result, i, 0);
     return Result;
@@ -382,9 +382,9 @@ public static class Values
   /// </summary>
   public static IntOffset IntOff(Double aFlt, OffsetRounding aRound)
   {
-    var lRound = (Int64)(RtlMath.Round(aFlt));
-    Int64 lFloor = (Int64)(RtlMath.Round(aFlt - 1.0E-12));
-    Int64 lCeil = (Int64)(RtlMath.Round(aFlt + 1.0E-12));
+    var lRound = RtlMath.Round(aFlt);
+    Int64 lFloor = RtlMath.Round(aFlt - 1.0E-12);
+    Int64 lCeil = RtlMath.Round(aFlt + 1.0E-12);
     if (lFloor != lCeil)
       lRound = aRound == OffsetRounding.Down ? lFloor : lCeil;
     return IntOff((Int32)(lRound), aFlt - lRound);
@@ -469,8 +469,7 @@ public static class Values
   /// </summary>
   public static Int32[] IntSet(Int32 aFrom, Int32 aTo)
   {
-    var Count = aTo - aFrom + 1;
-    var Result = Utils.NewIntArray(Math.Max(0, Count), 0);
+    var Result = Utils.NewIntArray(Math.Max(0, aTo - aFrom + 1), 0);
     for (Int32 i = aFrom; i <= aTo; i++)
       Result[i - aFrom] = i;
     return Result;
@@ -491,7 +490,7 @@ public static class Values
   public static Int32[] IntSet(Distribution aDistr)
   {
     var Result = Utils.NewIntArray(0, 0);
-    for (Int32 i = DistrLowIndex(aDistr), _end_i = DistrHighIndex(aDistr); i <= _end_i; i++)
+    for (Int32 i = DistrLowIndex(aDistr); i <= DistrHighIndex(aDistr); i++)
     {
       var lVal = GetDistribution(aDistr, i);
       if (lVal > 0)
@@ -508,12 +507,12 @@ public static class Values
   public static Double[] IntSetMembers(Distribution aDistr)
   {
     var Count = 0;
-    for (Int32 i = DistrLowIndex(aDistr), _end_i = DistrHighIndex(aDistr); i <= _end_i; i++)
+    for (Int32 i = DistrLowIndex(aDistr); i <= DistrHighIndex(aDistr); i++)
       if (GetDistribution(aDistr, i) > 0)
         Count += 1;
     var Result = Utils.NewFltArray(Count, 0);
     var j = 0;
-    for (Int32 i = DistrLowIndex(aDistr), _end_i = DistrHighIndex(aDistr); i <= _end_i; i++)
+    for (Int32 i = DistrLowIndex(aDistr); i <= DistrHighIndex(aDistr); i++)
     {
       var lVal = GetDistribution(aDistr, i);
       if (lVal > 0)
@@ -537,7 +536,7 @@ public static class Values
   public static Boolean IntSetNormalized(Int32[] aSet)
   {
     Boolean Result = false;
-    for (Int32 i = 1, _end_i = (aSet != null ? aSet.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 1; i < (aSet != null ? aSet.Length : 0); i++)
       if (aSet[i - 1] >= aSet[i])
         return Result;
     Result = true;
@@ -553,7 +552,7 @@ public static class Values
     Boolean Result = false;
     if ((aSet1 != null ? aSet1.Length : 0) != (aSet2 != null ? aSet2.Length : 0))
       return Result;
-    for (Int32 i = 0, _end_i = (aSet1 != null ? aSet1.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aSet1 != null ? aSet1.Length : 0); i++)
       if (aSet1[i] != aSet2[i])
         return Result;
     Result = true;
@@ -618,7 +617,7 @@ public static class Values
       {
         var lTemp = Utils.CopyIntArray(aSet, 0, aSet.Length + (aIncl != null ? aIncl.Length : 0));
         var idx = aSet.Length - 1;
-        for (Int32 i = 0, _end_i = (aIncl != null ? aIncl.Length : 0) - 1; i <= _end_i; i++)
+        for (Int32 i = 0; i < (aIncl != null ? aIncl.Length : 0); i++)
         {
           idx += 1;
           lTemp[idx] = aIncl[i];
@@ -636,14 +635,14 @@ public static class Values
     var lIdx = IntSetFind(aSet, aInt);
     if (lIdx < 0)
       return;
-    for (Int32 i = lIdx + 1, _end_i = aSet.Length - 1; i <= _end_i; i++)
+    for (Int32 i = lIdx + 1; i < aSet.Length; i++)
       aSet[i - 1] = aSet[i];
     aSet = Utils.CopyIntArray(aSet, 0, aSet.Length - 1);
   }
 
   public static void IntSetExclude(ref Int32[] aSet, Int32[] aExcl)
   {
-    for (Int32 i = 0, _end_i = (aExcl != null ? aExcl.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aExcl != null ? aExcl.Length : 0); i++)
       Values.IntSetExclude(ref aSet, aExcl[i]);
   }
 
@@ -652,8 +651,8 @@ public static class Values
     var Result = Values.EmptySet();
     if ((Values.IntSetEmpty(aSet1)) || (Values.IntSetEmpty(aSet2)))
       return Result;
-    for (Int32 i = 0, _end_i = aSet1.Length - 1; i <= _end_i; i++)
-      for (Int32 j = 0, _end_j = aSet2.Length - 1; j <= _end_j; j++)
+    for (Int32 i = 0; i < aSet1.Length; i++)
+      for (Int32 j = 0; j < aSet2.Length; j++)
         if (aSet1[i] == aSet2[j])
           Values.IntSetInclude(ref Result, aSet1[i]);
     Values.NormIntSet(ref Result);
@@ -703,7 +702,7 @@ public static class Values
   public static Int32[] IntSetInsertValue(Int32[] aSet, Int32 aVal)
   {
     var Result = Values.IntSet(aSet);
-    for (Int32 i = 0, _end_i = (Result != null ? Result.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (Result != null ? Result.Length : 0); i++)
       if (Result[i] >= aVal)
         Result[i] = Result[i] + 1;
     return Result;
@@ -716,7 +715,7 @@ public static class Values
   {
     var Result = Values.IntSet(aSet);
     Values.IntSetExclude(ref Result, aVal);
-    for (Int32 i = 0, _end_i = (Result != null ? Result.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (Result != null ? Result.Length : 0); i++)
       if (Result[i] > aVal)
         Result[i] = Result[i] - 1;
     return Result;
@@ -735,14 +734,14 @@ public static class Values
 
   public static void IntSetMoveValue(ref Int32[] aSet, Int32 aFrom, Int32 aTo)
   {
-    for (Int32 i = 0, _end_i = (aSet != null ? aSet.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aSet != null ? aSet.Length : 0); i++)
       aSet[i] = Utils.MoveIndex(aSet[i], aFrom, aTo);
     Values.NormIntSet(ref aSet);
   }
 
   public static void IntSetExchangeValues(ref Int32[] aSet, Int32 aIdx1, Int32 aIdx2)
   {
-    for (Int32 i = 0, _end_i = (aSet != null ? aSet.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aSet != null ? aSet.Length : 0); i++)
       if (aSet[i] == aIdx1)
         aSet[i] = aIdx2;
       else if (aSet[i] == aIdx2)
@@ -858,7 +857,7 @@ public static class Values
   public static Distribution Distr(Int32 aBase, Int32 aLen, Int32[] aSet)
   {
     var Result = Distr(aBase, aLen);
-    for (Int32 i = 0, _end_i = (aSet != null ? aSet.Length : 0) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < (aSet != null ? aSet.Length : 0); i++)
       Values.SetDistribution(ref Result, aSet[i], 1);
     return Result;
   }
@@ -866,7 +865,7 @@ public static class Values
   public static Distribution Distr(Int32 aBase, Int32 aLen, Distribution aDistr)
   {
     var Result = Distr(aBase, aLen);
-    for (Int32 i = DistrLowIndex(aDistr), _end_i = DistrHighIndex(aDistr); i <= _end_i; i++)
+    for (Int32 i = DistrLowIndex(aDistr); i <= DistrHighIndex(aDistr); i++)
       Values.SetDistribution(ref Result, i, GetDistribution(aDistr, i));
     return Result;
   }
@@ -884,7 +883,7 @@ public static class Values
   public static Boolean DistrEmpty(Distribution aDistr)
   {
     if (aDistr.Distr != null)
-      for (Int32 i = 0, _end_i = aDistr.Distr.Length - 1; i <= _end_i; i++)
+      for (Int32 i = 0; i < aDistr.Distr.Length; i++)
         if (!(Utils.FloatZero(aDistr.Distr[i])))
           return false;
     return true;
@@ -924,7 +923,7 @@ public static class Values
 
   public static void DistrClear(ref Distribution aDistr)
   {
-    for (Int32 i = 0, _end_i = DistrLength(aDistr) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < DistrLength(aDistr); i++)
       aDistr.Distr[i] = 0;
   }
 
@@ -933,7 +932,7 @@ public static class Values
   /// </summary>
   public static void DistrClean(ref Distribution aDistr)
   {
-    for (Int32 i = 0, _end_i = DistrLength(aDistr) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < DistrLength(aDistr); i++)
       if (aDistr.Distr[i] < 1.0E-12)
         aDistr.Distr[i] = 0;
       else if (Utils.FloatEq(aDistr.Distr[i], 1))
@@ -964,7 +963,7 @@ public static class Values
   public static Int32 DistrCount(Distribution aDistr)
   {
     Int32 Result = 0;
-    for (Int32 i = 0, _end_i = DistrLength(aDistr) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < DistrLength(aDistr); i++)
       if (!(Utils.FloatEq(aDistr.Distr[i], 0)))
         Result += 1;
     return Result;
@@ -1021,7 +1020,7 @@ public static class Values
       return 0;
     else {
       Double Result = aDistr.Distr[0];
-      for (Int32 i = 1, _end_i = aDistr.Distr.Length - 1; i <= _end_i; i++)
+      for (Int32 i = 1; i < aDistr.Distr.Length; i++)
         if (aDistr.Distr[i] < Result)
           Result = aDistr.Distr[i];
       return Result;
@@ -1034,7 +1033,7 @@ public static class Values
       return 0;
     else {
       Double Result = aDistr.Distr[0];
-      for (Int32 i = 1, _end_i = aDistr.Distr.Length - 1; i <= _end_i; i++)
+      for (Int32 i = 1; i < aDistr.Distr.Length; i++)
         if (aDistr.Distr[i] > Result)
           Result = aDistr.Distr[i];
       return Result;
@@ -1044,7 +1043,7 @@ public static class Values
   public static Double DistrSum(Distribution aDistr)
   {
     Double Result = 0;
-    for (Int32 i = 0, _end_i = DistrLength(aDistr) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < DistrLength(aDistr); i++)
       Result += aDistr.Distr[i];
     return Result;
   }
@@ -1070,7 +1069,7 @@ public static class Values
   public static Double DistrMedium(Distribution aDistr)
   {
     Double Result = 0;
-    for (Int32 i = DistrLowIndex(aDistr), _end_i = DistrHighIndex(aDistr); i <= _end_i; i++)
+    for (Int32 i = DistrLowIndex(aDistr); i <= DistrHighIndex(aDistr); i++)
       Result += i * GetDistribution(aDistr, i);
     return Result;
   }
@@ -1090,7 +1089,7 @@ public static class Values
 
   public static void DistrMul(ref Distribution aDistr, Double aMul)
   {
-    for (Int32 i = 0, _end_i = DistrLength(aDistr) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < DistrLength(aDistr); i++)
       aDistr.Distr[i] = aMul * aDistr.Distr[i];
   }
 
@@ -1102,7 +1101,7 @@ public static class Values
   {
     if ((aDiv == 0) || (aDiv == 1))
       return;
-    for (Int32 i = 0, _end_i = DistrLength(aDistr) - 1; i <= _end_i; i++)
+    for (Int32 i = 0; i < DistrLength(aDistr); i++)
       aDistr.Distr[i] = aDistr.Distr[i] / aDiv;
   }
 
@@ -1125,7 +1124,7 @@ public static class Values
       // Length grows so that it covers both aVal and the shifted top entry.
       var lLen = Math.Max(aVal, lHighIdx + 1) - aDistr.Base + 1;
       var Result = Distr(aDistr.Base, lLen);
-      for (Int32 i = DistrLowIndex(aDistr), _end_i = DistrHighIndex(aDistr); i <= _end_i; i++)
+      for (Int32 i = DistrLowIndex(aDistr); i <= DistrHighIndex(aDistr); i++)
       {
         Int32 lIdx = i < aVal ? i : i + 1;
         Values.SetDistribution(ref Result, lIdx, GetDistribution(aDistr, i), false);
@@ -1140,7 +1139,7 @@ public static class Values
   public static Distribution DistrDeleteValue(Distribution aDistr, Int32 aVal)
   {
     var Result = Distr(aDistr.Base, DistrLength(aDistr));
-    for (Int32 i = DistrLowIndex(aDistr), _end_i = DistrHighIndex(aDistr); i <= _end_i; i++)
+    for (Int32 i = DistrLowIndex(aDistr); i <= DistrHighIndex(aDistr); i++)
       if (i != aVal)
       {
         Int32 lIdx = i < aVal ? i : i - 1;
@@ -1198,7 +1197,7 @@ public static class Values
       return aDistr;
     else {
       var Result = Distr(aDistr.Base, DistrLength(aDistr));
-      for (Int32 i = DistrLowIndex(aDistr), _end_i = DistrHighIndex(aDistr); i <= _end_i; i++)
+      for (Int32 i = DistrLowIndex(aDistr); i <= DistrHighIndex(aDistr); i++)
         Values.SetDistribution(ref Result, Utils.MoveIndex(i, aFrom, aTo), GetDistribution(aDistr, i), true);
       return Result;
     }
@@ -1220,7 +1219,7 @@ public static class Values
     lHigh1 = Utils.ReverseIndex(lHigh, aLow, aHigh);
     Values.NormIntInt(ref lLow1, ref lHigh1);
     Result = Values.Distr(lLow1, lHigh1 - lLow1 + 1);
-    for (Int32 i = lLow, _end_i = lHigh; i <= _end_i; i++)
+    for (Int32 i = lLow; i <= lHigh; i++)
       Values.SetDistribution(ref Result, Utils.ReverseIndex(i, aLow, aHigh), GetDistribution(aDistr, i), true);
     return Result;
   }
@@ -1271,13 +1270,13 @@ public static class Values
   {
     if (Values.IntSetNormalized(aSet))
       return;
-    for (Int32 i = 0, _end_i = aSet.Length - 1 - 1; i <= _end_i; i++)
-      for (Int32 k = i + 1, _end_k = aSet.Length - 1; k <= _end_k; k++)
+    for (Int32 i = 0; i < aSet.Length - 1; i++)
+      for (Int32 k = i + 1; k < aSet.Length; k++)
         if (aSet[k] < aSet[i])
           Utils.SwapInt(ref aSet[i], ref aSet[k]);
     var lIdx = 0;
     // Compaction relies on the sort above, because equal members must be adjacent.
-    for (Int32 i = 1, _end_i = aSet.Length - 1; i <= _end_i; i++)
+    for (Int32 i = 1; i < aSet.Length; i++)
       if (aSet[lIdx] != aSet[i])
       {
         lIdx += 1;
@@ -1304,7 +1303,7 @@ public static class Values
           DistrDiv(ref aDistr, DistrMax(aDistr));
           break;
       case Normalization.normSet:
-          for (Int32 i = 0, _end_i = DistrLength(aDistr) - 1; i <= _end_i; i++)
+          for (Int32 i = 0; i < DistrLength(aDistr); i++)
             if (aDistr.Distr[i] > 0)
               aDistr.Distr[i] = 1;
           break;
@@ -1376,7 +1375,7 @@ public static class Values
   {
     Boolean Result = false;
     if (Values.IntSetEmpty(aSet)) return Result;
-    for (Int32 i = 1, _end_i = aSet.Length - 1; i <= _end_i; i++)
+    for (Int32 i = 1; i < aSet.Length; i++)
       if (aSet[i - 1] != aSet[i] - 1)
         return Result;
     Result = true;
