@@ -207,7 +207,7 @@ namespace GarneBex {
         var lTextPage = this[i];
         lTextPage.TrimPage();
         if (lTextPage is List<String>)
-          lText.AddRange(lTextPage as List<String>);
+          lText.AddRange(lTextPage);
         // A form feed is put in front of the first line of a page only when earlier lines were
         // already collected. The first written page never gets one, and neither does a page whose
         // earlier pages were all empty, nor an empty page.
@@ -474,7 +474,7 @@ namespace GarneBex {
     protected void SetByte(Byte aByte, Byte aShift) {
       var lMask = ~(0xFF << aShift);
       var lByte = (uint)aByte << aShift;
-      fARGB = unchecked((uint)((int)fARGB & (int)lMask | (int)lByte));
+      fARGB = unchecked((uint)((int)fARGB & lMask | (int)lByte));
     }
 
     protected void SetAlpha(Byte aAlpha) {

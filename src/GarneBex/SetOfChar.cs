@@ -50,7 +50,7 @@ namespace GarneBex
 
         public void Include(SetOfChar aSet)
         {
-            this.Include((IEnumerable<char>)aSet.fChars.ToCharArray());
+            this.Include(aSet.fChars.ToCharArray());
         }
 
         public void Include(IEnumerable<char> aChars)
@@ -62,7 +62,7 @@ namespace GarneBex
 
         public void Exclude(SetOfChar aSet)
         {
-            this.Exclude((IEnumerable<char>)aSet.fChars.ToCharArray());
+            this.Exclude(aSet.fChars.ToCharArray());
         }
 
         public void Exclude(IEnumerable<char> aChars)
@@ -74,10 +74,8 @@ namespace GarneBex
 
         public bool Contains(char aChar)
         {
-            var lIndex = -1;
             // Ordinal search for a single char; membership is case sensitive.
-            lIndex = fChars.IndexOf(aChar, 0);
-            return lIndex >= 0;
+            return fChars.IndexOf(aChar, 0) >= 0;
         }
 
         public string Chars

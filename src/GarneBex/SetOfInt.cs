@@ -55,8 +55,7 @@ namespace GarneBex
         public void All(int aFrom, int aTo)
         {
             // Inclusive range: All(3, 5) gives 3, 4, 5; aTo below aFrom gives an empty set.
-            var lCount = aTo - aFrom + 1;
-            fInts = new int[Math.Max(lCount, 0)];
+            fInts = new int[Math.Max(aTo - aFrom + 1, 0)];
             for (int i = 0; i < fInts.Length; i++)
             {
                 fInts[i] = aFrom;
@@ -79,7 +78,7 @@ namespace GarneBex
 
         public void Include(SetOfInt aSet)
         {
-            this.Include((IEnumerable<int>)aSet.fInts);
+            this.Include(aSet.fInts);
         }
 
         public void Include(IEnumerable<int> aInts)
@@ -98,7 +97,7 @@ namespace GarneBex
 
         public void Exclude(SetOfInt aSet)
         {
-            this.Exclude((IEnumerable<int>)aSet.fInts);
+            this.Exclude(aSet.fInts);
         }
 
         public void Exclude(IEnumerable<int> aInts)

@@ -9,17 +9,17 @@ namespace GarneBex
     /// </summary>
     public class FmtHorizontalVertical<T>
     {
-        private T mv;
-        private T mw;
+        private T fHorizontal;
+        private T fVertical;
 
         protected T GetValue(RptDirection aDirection)
         {
-            return aDirection == RptDirection.Horizontal ? mv : mw;
+            return aDirection == RptDirection.Horizontal ? fHorizontal : fVertical;
         }
 
         protected void SetValue(RptDirection aDirection, T aValue)
         {
-            if (aDirection == RptDirection.Horizontal) mv = aValue; else mw = aValue;
+            if (aDirection == RptDirection.Horizontal) fHorizontal = aValue; else fVertical = aValue;
         }
 
         [System.Runtime.CompilerServices.IndexerName("Value")]
@@ -37,25 +37,25 @@ namespace GarneBex
 
         public FmtHorizontalVertical(T aHorizontal, T aVertical)
         {
-            this.mv = aHorizontal;
-            this.mw = aVertical;
+            this.fHorizontal = aHorizontal;
+            this.fVertical = aVertical;
         }
 
         public override
         string ToString()
         {
-            return string.Format("{0}, {1}", this.mv, this.mw);
+            return string.Format("{0}, {1}", this.fHorizontal, this.fVertical);
         }
 
         public T Horizontal
         {
             get
             {
-                return this.mv;
+                return this.fHorizontal;
             }
             set
             {
-                this.mv = value;
+                this.fHorizontal = value;
             }
         }
 
@@ -63,11 +63,11 @@ namespace GarneBex
         {
             get
             {
-                return this.mw;
+                return this.fVertical;
             }
             set
             {
-                this.mw = value;
+                this.fVertical = value;
             }
         }
     }
@@ -134,8 +134,7 @@ namespace GarneBex
 
         public FmtLengths Copy()
         {
-            var self = this;
-            return new FmtLengths(self.Horizontal, self.Vertical);
+            return new FmtLengths(Horizontal, Vertical);
         }
 
         public void AssignDistances(double aHorizontal, double aVertical, double aMultiply = 1.0)
@@ -188,8 +187,7 @@ namespace GarneBex
 
         public FmtDistances Copy()
         {
-            var self = this;
-            return new FmtDistances(self.Horizontal, self.Vertical);
+            return new FmtDistances(Horizontal, Vertical);
         }
 
         public FmtDistances(double aHorizontal, double aVertical) : base(aHorizontal, aVertical)

@@ -94,8 +94,7 @@ namespace GarneBex
             var lList = new List<IUndoable>(fState.Keys);
             foreach (IUndoable l in lList)
             {
-                var s = this[l];
-                l.SetUndoState(s);
+                l.SetUndoState(this[l]);
             }
         }
     }
@@ -112,8 +111,7 @@ namespace GarneBex
                 foreach (object l in aList)
                     if (l is IUndoable)
                     {
-                        var lUndoable = l as IUndoable;
-                        result.Add(lUndoable);
+                        result.Add(l as IUndoable);
                     }
             return result;
         }
@@ -168,8 +166,7 @@ namespace GarneBex
             if (aList != null)
                 foreach (var u in aList)
                 {
-                    var l = u.GetUndoState();
-                    result.Add(l);
+                    result.Add(u.GetUndoState());
                 }
             return result;
         }
