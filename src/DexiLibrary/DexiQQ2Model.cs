@@ -26,8 +26,7 @@ public class DexiQQ2Model : DexiQModel
      DexiAttribute lAttribute = Funct.Attribute;
      System.Collections.Generic.List<DexiAttribute> inList = lAttribute.UnorderedInputs();
      Int32[] result = Utils.NewIntArray(inList.Count, 0);
-     Int32 loopTo = inList.Count - 1;
-     for (Int32 i = 0; i <= loopTo; ++i)
+     for (Int32 i = 0; i < inList.Count; ++i)
         result[i] = lAttribute.InpIndex(inList[i]);
      return result;
    }  //UnorderedAtts
@@ -37,8 +36,7 @@ public class DexiQQ2Model : DexiQModel
    {
      Int32[] result = Utils.NewIntArray(this.ArgCount, 1);
      if (aUnordered == null) return result;
-     Int32 loopTo = aUnordered.Length - 1;
-     for (Int32 i = 0; i <= loopTo; ++i)
+     for (Int32 i = 0; i < aUnordered.Length; ++i)
         result[aUnordered[i]] = 0;
      return result;
    }  //OrderedMask
@@ -51,8 +49,7 @@ public class DexiQQ2Model : DexiQModel
      // The result is two shorter than the input, so callers must supply the two extra boundary
      // levels.
      Double[] result = Utils.NewFltArray((aLevels?.Length ?? 0) - 2, 0);
-     Int32 loopTo = (result?.Length ?? 0) - 1;
-     for (Int32 i = 0; i <= loopTo; ++i)
+     for (Int32 i = 0; i < (result?.Length ?? 0); ++i)
         result[i] = (aLevels[i + 1] - halfGap) / maxLevel - 0.5;
      return result;
    }  //TransformLevels
@@ -68,15 +65,12 @@ public class DexiQQ2Model : DexiQModel
      // as the maximum gap, so it must be gathered before the solve.
      Double maxJ = Consts.MinDouble;
      Int32 lJCount = 0;
-     Int32[][] loopTo = lTransitive;
-     for (Int32 k = 0; k < (loopTo?.Length ?? 0); ++k)
+     for (Int32 k = 0; k < (lTransitive?.Length ?? 0); ++k)
      {
-       var aFrom = loopTo[k];
-        Int32 loopTo1 = lTransitive.Length - 1;
-        for (Int32 i = 0; i <= loopTo1; ++i)
+       var lFrom = lTransitive[k];
+        for (Int32 i = 0; i < lTransitive.Length; ++i)
         {
-          Double d = aFrom[i];
-          maxJ = Math.Max(maxJ, d);
+          maxJ = Math.Max(maxJ, lFrom[i]);
           if (lTransitive[k][i] > 0)
             lJCount += 1;
         }
@@ -90,12 +84,10 @@ public class DexiQQ2Model : DexiQModel
      Double[][] A_eq = Utils.NewFltMatrix(n, 1, 0.0);
      A_eq[0] = new[] { 1.0 };
      Double[] b_eq = new[] { 0.0 };
-     Int32 loopTo2 = n - 1;
-     for (Int32 k = 0; k <= loopTo2; ++k)
+     for (Int32 k = 0; k < n; ++k)
      {
        Int32 count2 = 0;
-       Int32 loopTo3 = n - 1;
-       for (Int32 i = 0; i <= loopTo3; ++i)
+       for (Int32 i = 0; i < n; ++i)
         if ((lTransitive[k][i] <= 0 && lTransitive[i][k] > 0) || lTransitive[k][i] > 0)
             count2 += 1;
        H[k][k] = count2;
@@ -105,11 +97,9 @@ public class DexiQQ2Model : DexiQModel
      H[0][0] = H[0][0] + im;
      H[n - 1][n - 1] = H[n - 1][n - 1] + im;
      Int32 j = 0;
-     Int32 loopTo4 = n - 1;
-     for (Int32 k = 0; k <= loopTo4; ++k)
+     for (Int32 k = 0; k < n; ++k)
      {
-       Int32 loopTo5 = n - 1;
-       for (Int32 i = 0; i <= loopTo5; ++i)
+       for (Int32 i = 0; i < n; ++i)
         if (lTransitive[k][i] > 0)
          {
            H[k][i] = -1.0;
@@ -135,20 +125,17 @@ public class DexiQQ2Model : DexiQModel
    protected void CalculateGaps()
    {
      Debug.Assert(Funct.Count == fGraph.Count, "(Funct.Count = fGraph.Count)");
-     Int32 loopTo = Funct.Count - 1;
-     for (Int32 r = 0; r <= loopTo; ++r)
+     for (Int32 r = 0; r < Funct.Count; ++r)
      {
         if (!Funct.get_RuleDefined(r))
           continue;
-        Int32 loopTo1 = Funct.get_RuleValHigh(r);
-        for (Int32 i = Funct.get_RuleValLow(r); i <= loopTo1; ++i)
+        for (Int32 i = Funct.get_RuleValLow(r); i <= Funct.get_RuleValHigh(r); ++i)
         {
           Double lQP = fQP[i][r];
           if (IsNaN(lQP))
             continue;
           Double lGap = 0.5 - Math.Abs(lQP);
-          Int32 loopTo2 = Funct.Count - 1;
-          for (Int32 j = 0; j <= loopTo2; ++j)
+          for (Int32 j = 0; j < Funct.Count; ++j)
           {
             if (IsNaN(fQP[i][j]))
               continue;
@@ -157,8 +144,7 @@ public class DexiQQ2Model : DexiQModel
               Double lQD = Math.Abs(lQP - fQP[i][j]);
               // Halves the level distance and scales it by the number of ordered arguments,
               // because FunctionValue divides the gap by OrderedCount again.
-              Double g2 = OrderedCount * lQD / 2;
-              lGap = Math.Min(lGap, g2);
+              lGap = Math.Min(lGap, OrderedCount * lQD / 2);
             }
           }
           fGaps[i][r] = lGap;
@@ -174,16 +160,14 @@ public class DexiQQ2Model : DexiQModel
      // A single rule has no ordering constraints, so it is placed at the class centre (0) without
      // solving.
      Double[] levels = ((lRules?.Length ?? 0) != 1) ? SolveQP(lRules) : new[] { 0.0 };
-     Int32 loopTo = (levels?.Length ?? 0) - 1;
-     for (Int32 i = 0; i <= loopTo; ++i)
+     for (Int32 i = 0; i < (levels?.Length ?? 0); ++i)
         fQP[aClass][lRules[i]] = levels[i];
    }  //MapPartition
 
 
    protected void MapPartitions(Int32[] aArgs, Int32[] aArgVals)
    {
-     Int32 loopTo = ClassCount - 1;
-     for (Int32 i = 0; i <= loopTo; ++i)
+     for (Int32 i = 0; i < ClassCount; ++i)
         MapPartition(i, aArgs, aArgVals);
    }  //MapPartitions
 
@@ -199,8 +183,7 @@ public class DexiQQ2Model : DexiQModel
      {
        Int32[] lOffMasks = Utils.NewIntArray(lUnordered?.Length ?? 0, 0);
        Int32[] lMaxVals = Utils.NewIntArray(lUnordered?.Length ?? 0, 0);
-       Int32 loopTo = (lUnordered?.Length ?? 0) - 1;
-       for (Int32 i = 0; i <= loopTo; ++i)
+       for (Int32 i = 0; i < (lUnordered?.Length ?? 0); ++i)
         lMaxVals[i] = Funct.Attribute[fUnordered[i]].Scale.Count - 1;
        Vectors lVectors = new Vectors(lOffMasks, lMaxVals);
        do
@@ -254,17 +237,14 @@ public class DexiQQ2Model : DexiQModel
    public Double FunctionValue(Int32 aRule, Double[] aOffs, Int32 aClass)
    {
      Debug.Assert(!(Funct == null), "(Funct <> nil)");
-     Int32 i = aRule;
-     Debug.Assert(0 <= i && i < Funct.Count, "0 <= aRule < Funct.Count");
-     Int32 j = aClass;
-     Debug.Assert(0 <= j && j < ClassCount, "0 <= aClass < ClassCount");
+     Debug.Assert(0 <= aRule && aRule < Funct.Count, "0 <= aRule < Funct.Count");
+     Debug.Assert(0 <= aClass && aClass < ClassCount, "0 <= aClass < ClassCount");
      Double lQP = QP[aClass][aRule];
      Double lGap = Gaps[aClass][aRule];
      if (IsNaN(lQP) || IsNaN(lGap))
        return NaN;
      Double result = aClass + lQP;
-     Int32 loopTo = (aOffs?.Length ?? 0) - 1;
-     for (Int32 k = 0; k <= loopTo; ++k)
+     for (Int32 k = 0; k < (aOffs?.Length ?? 0); ++k)
      {
        if (fOrderedMask[k] > 0)
           result += (2 * aOffs[k] * lGap) / OrderedCount;
@@ -276,8 +256,7 @@ public class DexiQQ2Model : DexiQModel
    public Double[] FunctionValue(Int32 aRule, Double[] aOffs)
    {
      Double[] result = Offsets.NewClassOffsets(ClassCount);
-     Int32 loopTo = ClassCount - 1;
-     for (Int32 i = 0; i <= loopTo; ++i)
+     for (Int32 i = 0; i < ClassCount; ++i)
         result[i] = FunctionValue(aRule, aOffs, i);
      return result;
    }  //FunctionValue
@@ -322,8 +301,7 @@ public class DexiQQ2Model : DexiQModel
    {
      Int32[] lArgs = Utils.NewIntArray(aArgs?.Length ?? 0, 0);
      Double[] lOffs = Utils.NewFltArray(aArgs?.Length ?? 0, 0.0);
-     Int32 loopTo1 = (aArgs?.Length ?? 0) - 1;
-     for (Int32 i = 0; i <= loopTo1; ++i)
+     for (Int32 i = 0; i < (aArgs?.Length ?? 0); ++i)
      {
        IntOffset lIntOff = Values.IntOff(aArgs[i], aRound);
        lArgs[i] = lIntOff.Int;
@@ -338,15 +316,13 @@ public class DexiQQ2Model : DexiQModel
      Double[] lClOffs = Offsets.NewClassOffsets(ClassCount);
      Int32[] lArgs = Utils.NewIntArray(aArgs?.Length ?? 0, 0);
      Double[] lOffs = Utils.NewFltArray(aArgs?.Length ?? 0, 0.0);
-     Int32 loopTo = (aArgs?.Length ?? 0) - 1;
-     for (Int32 i = 0; i <= loopTo; ++i)
+     for (Int32 i = 0; i < (aArgs?.Length ?? 0); ++i)
      {
        IntOffset lIntOff = Values.IntOff(aArgs[i], aRound);
        lArgs[i] = lIntOff.Int;
        lOffs[i] = lIntOff.Off;
      }
-     Int32 loopTo1 = ClassCount - 1;
-     for (Int32 i = 0; i <= loopTo1; ++i)
+     for (Int32 i = 0; i < ClassCount; ++i)
         lClOffs[i] = Evaluate(lArgs, lOffs, i);
      return lClOffs;
    }
