@@ -271,18 +271,15 @@ namespace DexiLibrary {
       // constructors for DexiDistribution
 
       public Object @new() {
-        DexiDistribution obj = new DexiDistribution();
-        return obj;
+        return new DexiDistribution();
       }
 
       public Object @new(GarneBex.Distribution aDistr) {
-        DexiDistribution obj = new DexiDistribution(aDistr);
-        return obj;
+        return new DexiDistribution(aDistr);
       }
 
       public Object @new(Int32 aBase, double[] aDistr) {
-        DexiDistribution obj = new DexiDistribution(aBase, aDistr);
-        return obj;
+        return new DexiDistribution(aBase, aDistr);
       }
     }
 

@@ -521,10 +521,8 @@ namespace DexiLibrary
                     {
                         // Interval values count with their low end for the minimum and their high
                         // end for the maximum.
-                        double lTemp = lValue.LowFloat;
-                        lMinData = System.Math.Min(lMinData, lTemp);
-                        lTemp = lValue.HighFloat;
-                        lMaxData = System.Math.Max(lMaxData, lTemp);
+                        lMinData = System.Math.Min(lMinData, lValue.LowFloat);
+                        lMaxData = System.Math.Max(lMaxData, lValue.HighFloat);
                     }
                 }
 
@@ -545,8 +543,7 @@ namespace DexiLibrary
                     // 0.25, the ticks are 0, 0.25, 0.5, 0.75 and 1.
                     while (lValue < fMaxValue + 1e-12)
                     {
-                        var lValueStr = Utils.FltToStr(lValue, 2, true);
-                        fTicks.Add(lValueStr);
+                        fTicks.Add(Utils.FltToStr(lValue, 2, true));
                         lValue += fTickSpacing;                        
                     }
                 }
@@ -737,8 +734,7 @@ namespace DexiLibrary
 
         public void AddAlternative(int aAlt, int aPoint)
         {
-            var lAlt = new ScatterAlternative(aAlt, aPoint);
-            fAlternatives.Add(lAlt);
+            fAlternatives.Add(new ScatterAlternative(aAlt, aPoint));
         }
 
         public double ValueX
@@ -1047,8 +1043,7 @@ namespace DexiLibrary
                     fMatch[lIdx] = fMatch[lIdx] - 1;
                     if (fMatch[lIdx] < 0)
                     {
-                        int lTemp = fDimension[lIdx] - 1;
-                        fMatch[lIdx] = Math.Max(0, lTemp);
+                        fMatch[lIdx] = Math.Max(0, fDimension[lIdx] - 1);
                     }
                     else
                         break;

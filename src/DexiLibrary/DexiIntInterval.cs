@@ -209,23 +209,19 @@ namespace DexiLibrary
       // constructors for DexiIntInterval
 
       public Object @new() {
-        DexiIntInterval obj = new DexiIntInterval();
-        return obj;
+        return new DexiIntInterval();
       }
 
       public Object @new(Int32 aLow, Int32 aHigh) {
-        DexiIntInterval obj = new DexiIntInterval(aLow, aHigh);
-        return obj;
+        return new DexiIntInterval(aLow, aHigh);
       }
 
       public Object @new(Int32 aLowHigh) {
-        DexiIntInterval obj = new DexiIntInterval(aLowHigh);
-        return obj;
+        return new DexiIntInterval(aLowHigh);
       }
 
       public Object @new(GarneBex.IntInterval aIntInt) {
-        DexiIntInterval obj = new DexiIntInterval(aIntInt);
-        return obj;
+        return new DexiIntInterval(aIntInt);
       }
     }
 

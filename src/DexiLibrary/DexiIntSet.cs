@@ -134,21 +134,21 @@ namespace DexiLibrary {
     }
 
     public override void Insert(Int32 aIdx) {
-      // Members are remapped in place. The null guard makes stop -1, so an empty set skips the
+      // Members are remapped in place. The null guard makes the bound 0, so an empty set skips the
       // loop.
-      for (Int32 i = 0, stop = ((fValue != null) ? fValue.Length : 0) - 1; i <= stop; i++) {
+      for (Int32 i = 0; i < ((fValue != null) ? fValue.Length : 0); i++) {
         fValue[i] = Utils.InsertIndex(fValue[i], aIdx);
       }
     }
 
     public override void Delete(Int32 aIdx) {
-      for (Int32 i = 0, stop = ((fValue != null) ? fValue.Length : 0) - 1; i <= stop; i++) {
+      for (Int32 i = 0; i < ((fValue != null) ? fValue.Length : 0); i++) {
         fValue[i] = Utils.DeleteIndex(fValue[i], aIdx);
       }
     }
 
     public override void Duplicate(Int32 aIdx) {
-      for (Int32 i = 0, stop = ((fValue != null) ? fValue.Length : 0) - 1; i <= stop; i++) {
+      for (Int32 i = 0; i < ((fValue != null) ? fValue.Length : 0); i++) {
         fValue[i] = Utils.DuplicateIndex(fValue[i], aIdx);
       }
     }
@@ -156,19 +156,19 @@ namespace DexiLibrary {
     public override void Merge(Int32 aFrom, Int32 aTo) {
       // Merging can map two members to the same index, and the result is not normalized, so
       // duplicates may remain.
-      for (Int32 i = 0, stop = ((fValue != null) ? fValue.Length : 0) - 1; i <= stop; i++) {
+      for (Int32 i = 0; i < ((fValue != null) ? fValue.Length : 0); i++) {
         fValue[i] = Utils.MergeIndex(fValue[i], aFrom, aTo);
       }
     }
 
     public override void Move(Int32 aFrom, Int32 aTo) {
-      for (Int32 i = 0, stop = ((fValue != null) ? fValue.Length : 0) - 1; i <= stop; i++) {
+      for (Int32 i = 0; i < ((fValue != null) ? fValue.Length : 0); i++) {
         fValue[i] = Utils.MoveIndex(fValue[i], aFrom, aTo);
       }
     }
 
     public override void Reverse(Int32 aLow, Int32 aHigh) {
-      for (Int32 i = 0, stop = ((fValue != null) ? fValue.Length : 0) - 1; i <= stop; i++) {
+      for (Int32 i = 0; i < ((fValue != null) ? fValue.Length : 0); i++) {
         // Reversal reorders members and the array is not resorted afterwards.
         fValue[i] = Utils.ReverseIndex(fValue[i], aLow, aHigh);
       }
@@ -232,13 +232,11 @@ namespace DexiLibrary {
       // constructors for DexiIntSet
 
       public Object @new(Int32[] aSet) {
-        DexiIntSet obj = new DexiIntSet(aSet);
-        return obj;
+        return new DexiIntSet(aSet);
       }
 
       public Object @new(int aLow, int aHigh) {
-        DexiIntSet obj = new DexiIntSet(aLow, aHigh);
-        return obj;
+        return new DexiIntSet(aLow, aHigh);
       }
     }
 

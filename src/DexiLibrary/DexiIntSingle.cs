@@ -177,8 +177,7 @@ namespace DexiLibrary {
       // constructors for DexiIntSingle
 
       public Object @new(Int32 aValue) {
-        DexiIntSingle obj = new DexiIntSingle(aValue);
-        return obj;
+        return new DexiIntSingle(aValue);
       }
     }
 

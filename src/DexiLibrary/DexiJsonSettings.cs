@@ -143,8 +143,7 @@ public class DexiJsonSettings: IUndoable
                 {
                     while (enumerator.MoveNext())
                     {
-                        var lElement = enumerator.Current;
-                        lState = Utils.AddFlag(lState, (int)lElement);
+                        lState = Utils.AddFlag(lState, (int)enumerator.Current);
                     }
                 }
                 finally
@@ -171,8 +170,7 @@ public class DexiJsonSettings: IUndoable
                 {
                     while (enumerator.MoveNext())
                     {
-                        var lElement = enumerator.Current;
-                        lState = Utils.AddFlag(lState, (int)lElement);
+                        lState = Utils.AddFlag(lState, (int)enumerator.Current);
                     }
                 }
                 finally
@@ -458,7 +456,6 @@ public class DexiJsonSettings: IUndoable
 	/// </summary>
 	public void SetUndoState(IUndoable aState)
 	{
-		var lState = (DexiJsonSettings)aState;
-		Assign(lState);
+		Assign((DexiJsonSettings)aState);
 	}
 }

@@ -417,7 +417,7 @@ public class DexiJsonWriter  : JsonWriter  {
     }
     else if (this.Settings.StructureFormat == DexiJsonStructureFormat.Recursive)
       for (var i = 0; i < aModel!.Root.InpCount; i++)
-        data.Add(DexiJsonAttribute(aModel.Root[i] as DexiAttribute, aAlt, aOffAlt));
+        data.Add(DexiJsonAttribute(aModel.Root[i], aAlt, aOffAlt));
     return data;
   }
   
@@ -439,7 +439,7 @@ public class DexiJsonWriter  : JsonWriter  {
     if (Settings!.IncludeModel.GetValueOrDefault())
       mdl.Add("model", DexiJsonData(aModel, null, null));
     if (Settings!.IncludeAlternatives.GetValueOrDefault())
-      mdl.Add("alternatives", DexiJsonAlternatives(aModel, aModel as IDexiAlternatives, aModel!.OffAlternatives!));
+      mdl.Add("alternatives", DexiJsonAlternatives(aModel, aModel, aModel!.OffAlternatives!));
     return mdl;
   }
   
@@ -448,8 +448,6 @@ public class DexiJsonWriter  : JsonWriter  {
     // Without explicit offset alternatives, the model's own list is used.
     if (aOffAlternatives == null)
       aOffAlternatives = aModel!.OffAlternatives;
-    JsonArray altsArray = new JsonArray();
-    {
     var alts = new JsonArray();
     for (var i = 0; i < aAlternatives!.AltCount; i++)
       if (aModel!.get_Selected(i)) 
@@ -459,13 +457,10 @@ public class DexiJsonWriter  : JsonWriter  {
         DexiOffAlternative offAlt = 
           (aOffAlternatives != null) && i >= 0 && i < aOffAlternatives!.Count ? aOffAlternatives![i] : null;
         AddNameDescription(altObj, alt, true);
-        JsonArray val = DexiJsonData(aModel, alt, offAlt);
-        altObj.Add("values", val);
+        altObj.Add("values", DexiJsonData(aModel, alt, offAlt));
         alts.Add(altObj);
       }
-    altsArray = alts;
-    }
-    return altsArray;
+    return alts;
   }
 
   public JsonObject DexiJsonDocument(JsonObject aObject, Boolean aWithHeader = true) 
@@ -489,7 +484,7 @@ public class DexiJsonWriter  : JsonWriter  {
   public void SaveModelToFile(DexiModel aModel, String aFileName) 
   {
     var text = SaveModelToString(aModel);
-    RemObjects.Elements.RTL.File.WriteText(aFileName, text, (RemObjects.Elements.RTL.Encoding)(null), false);
+    RemObjects.Elements.RTL.File.WriteText(aFileName, text, null, false);
   }
   
   /// <summary>

@@ -22,7 +22,7 @@ namespace DexiLibrary
             // detect such parents.
             var vWeights = Utils.NewFltArray(fAttributes.Count, -1.0);
 
-            for (int i = 0, b = fAttributes.Count - 1; i <= b; ++i)
+            for (int i = 0; i < fAttributes.Count; ++i)
             {
                 var att = fAttributes[i];
                 if (att?.Funct as DexiTabularFunction == null)
@@ -125,7 +125,7 @@ namespace DexiLibrary
                 return null;
 
             var res = Utils.NewIntArray(aAtt.InpCount, -1);
-            for (int i = 0, b = aAtt.InpCount - 1; i <= b; ++i)
+            for (int i = 0; i < aAtt.InpCount; ++i)
                 res[i] = IndexOf(aAtt[i]);
 
             return res;
