@@ -1876,21 +1876,21 @@ namespace DexiLibrary
 
 			//! Local variable(s).
 
-			DexiAttribute aInpAtt;
-			DexiValue aInpValue;
+			DexiAttribute inpAtt;
+			DexiValue inpValue;
 			//! 1) First determine absolute values of each inputs
 			inputValues = new int[aNode.InpCount][];
 			for (i = 0; i <= aNode.InpCount - 1; i++)
 			{
-				aInpAtt = aNode.Inputs[i].Attribute;
-				aInpValue = context.aAlternative[aInpAtt];
+				inpAtt = aNode.Inputs[i].Attribute;
+				inpValue = context.aAlternative[inpAtt];
 
 				// If any input is undefined, null is returned, and EvaluateNode stores it as the
 				// node value.
-				if (!DexiValue.MetaClass.Instance.ValueIsDefined(aInpValue))
+				if (!DexiValue.MetaClass.Instance.ValueIsDefined(inpValue))
 					return Result;
 
-				inputValues[i] = aInpValue.AsIntSet;
+				inputValues[i] = inpValue.AsIntSet;
 			}
 
 			//! 2) Produce Result empty assignment

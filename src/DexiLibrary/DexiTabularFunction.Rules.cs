@@ -157,7 +157,7 @@ namespace DexiLibrary
 			int[] args = new int[f.ArgCount];
 			for (int i = 0; i < f.ArgCount; i++)
 			{
-				DexiValue v = m.ss.TryParseScaleValue(aLineParts[i + 1], f.Attribute[i].Scale)?.Value;
+				DexiValue v = m.ScaleStrings.TryParseScaleValue(aLineParts[i + 1], f.Attribute[i].Scale)?.Value;
 				if ((v == null) || !v.HasIntSingle)
 					return false;
 				args[i] = v.AsInteger;

@@ -1937,8 +1937,8 @@ namespace DexiLibrary
 			aChanged = 0;
 			if ((m.aList == null) || (m.aList.Count == 0))
 				return;
-			m.ss = new DexiScaleStrings(true, ValueStringType.Text, -1);
-			m.ss.ValueType = aSettings.FncDataType;
+			m.ScaleStrings = new DexiScaleStrings(true, ValueStringType.Text, -1);
+			m.ScaleStrings.ValueType = aSettings.FncDataType;
 			
 			int i;
 			for (i = 0; i < m.aList.Count; i++)
@@ -1948,7 +1948,7 @@ namespace DexiLibrary
 				bool vEntered;
 				if (ParseLoadLine(ref m, lineParts, out vRule, out vEntered))
 				{
-					var iParser = m.ss.TryParseScaleValue(lineParts[ArgCount + 1], Attribute.Scale);
+					var iParser = m.ScaleStrings.TryParseScaleValue(lineParts[ArgCount + 1], Attribute.Scale);
 					if (iParser?.Value == null && !String.IsNullOrEmpty(iParser.Error))
 						break;
 					aLoaded++;
@@ -2683,7 +2683,7 @@ namespace DexiLibrary
 		{
 			public List<string> aList;
 			public DexiTabularFunction Owner;
-			public DexiScaleStrings ss;
+			public DexiScaleStrings ScaleStrings;
 		};
 		private static List<string> SplitLoadLine(ref LoadState m, int aLoadLine)
 		{
