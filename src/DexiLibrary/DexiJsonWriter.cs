@@ -54,9 +54,9 @@ public class DexiJsonWriter  : JsonWriter  {
     // attributes.
     Int32? flags = this.Settings.AttributeTypes;
     return (flags == null) ||
-      (aAtt.IsBasic && GarneBex.Utils.IncludesFlag(flags.GetValueOrDefault(), 1)) ||
-      (aAtt.IsAggregate && GarneBex.Utils.IncludesFlag(flags.GetValueOrDefault(), 2)) ||
-      (aAtt.IsLinked && GarneBex.Utils.IncludesFlag(flags.GetValueOrDefault(), 4));
+      (aAtt.IsBasic && GarneBex.Utils.IncludesFlag(flags.GetValueOrDefault(), (int)DexiJsonAttributeType.Basic)) ||
+      (aAtt.IsAggregate && GarneBex.Utils.IncludesFlag(flags.GetValueOrDefault(), (int)DexiJsonAttributeType.Aggregate)) ||
+      (aAtt.IsLinked && GarneBex.Utils.IncludesFlag(flags.GetValueOrDefault(), (int)DexiJsonAttributeType.Linked));
   }
   
   protected void AddArray(JsonObject aObject, String aKey, Int32[] aArray) 
