@@ -1238,14 +1238,14 @@ namespace GarneBex
 			// PageBreak -2 forces a new page before the box. -1, or a box that cannot be split,
 			// keeps the box whole and opens a new page only when it does not fit. A positive value
 			// N keeps the first N children together. Zero lets the box split freely.
-			if (aBox.PageBreak  == -2)
+			if (aBox.PageBreak == RptSection.BreakUncond)
 				NewPage();
-			else if (aBox.PageBreak == -1 || !CanBreak(aBox))
+			else if (aBox.PageBreak == RptSection.BreakAll || !CanBreak(aBox))
 			{
 				if (!IsFree(aBox.Height))
 					NewPage();
 			}
-			else if (aBox.PageBreak != 0)
+			else if (aBox.PageBreak != RptSection.BreakNone)
 			{
 				// Sums the heights of the first PageBreak children. For example, with PageBreak 2
 				// and children 30 and 40 high, the page needs 70 free, or the box starts on a new
