@@ -1330,13 +1330,13 @@ namespace DexiLibrary
 		private static void BackSubstitution(ref WeightCalcState m, ref double[][] U, ref double[] x, ref double[] y)
 		{
 			int i, j;
-			int iTmpVar1;
+			int n;
 			double sum;
-			iTmpVar1 = System.Math.Min((x == null ? 0 : x.Length) - 1, (y == null ? 0 : y.Length) - 1);
-			for (i = iTmpVar1; i >= 0; i--)
+			n = System.Math.Min((x == null ? 0 : x.Length) - 1, (y == null ? 0 : y.Length) - 1);
+			for (i = n; i >= 0; i--)
 			{
 				sum = 0.0;
-				for (j = i + 1; j <= iTmpVar1; j++)
+				for (j = i + 1; j <= n; j++)
 					sum = sum + U[i][j] * x[j];
 				x[i] = !Utils.FloatEq(U[i][i], 0.0) ? (y[i] - sum) / U[i][i] : 0.0;
 			}
@@ -1730,21 +1730,17 @@ namespace DexiLibrary
 			double iBefore;
 			int iCount;
 			int i;
-			int iTmpVar1;
 			int j;
-			int iTmpVar2;
 			int iCur;
 			double iAfter;
 			iBefore = aImpurity(ClassProb(aAll));
 			iCount = CountWhere(aAll);
 			if (iCount <= 0)
 				return result;
-			iTmpVar1 = (ArgCount - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < ArgCount; i++)
 			{
 				result[i] = iBefore;
-				iTmpVar2 = (fAttribute[i].Scale.Count - 1);
-				for (j = 0; j <= iTmpVar2; j++)
+				for (j = 0; j < fAttribute[i].Scale.Count; j++)
 				{
 					iCur = CountWhere(aAll, i, j);
 					iAfter = aImpurity(ClassProbWhere(aAll, i, j));
@@ -1755,11 +1751,11 @@ namespace DexiLibrary
 		}
 		public double[] GiniGain(bool aAll)
 		{
-			return WeightsByGain(aAll, new GarneBex.ImpurityFunction(GarneBex.Utils.Gini));
+			return WeightsByGain(aAll, GarneBex.Utils.Gini);
 		}
 		public double[] InformationGain(bool aAll)
 		{
-			return WeightsByGain(aAll, new GarneBex.ImpurityFunction(Utils.Entropy));
+			return WeightsByGain(aAll, Utils.Entropy);
 		}
 		/// <summary>
 		/// Information gain divided by the entropy of the argument's own split.
@@ -2229,17 +2225,15 @@ namespace DexiLibrary
 			int n;
 			int i;
 			int j;
-			int iTmpVar1;
 			if (aCondition == null)
 				return Utils.RangeArray(Count, 0, 1);
 			n = 0;
-			iTmpVar1 = (Count - 1);
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 				if (aCondition(i))
 					n++;
 			int[] result = Utils.NewIntArray(n, 0);
 			j = 0;
-			for (i = 0; i <= iTmpVar1; i++)
+			for (i = 0; i < Count; i++)
 				if (aCondition(i))
 				{
 					result[j] = i;
